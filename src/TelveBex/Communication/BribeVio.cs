@@ -1,0 +1,66 @@
+/*
+ * Exception type for the PridaRix communication layer that can carry a CommLayer.PridaRixError code,
+ * readable through CErrorCode. Only the two constructors taking a PridaRixError set that code, and
+ * every other constructor leaves it at the enum's default value.
+ */
+namespace TelveBex.Communication
+{
+    using System;
+    using System.Runtime.Serialization;
+
+    public class BribeVio : Exception
+    {
+        private CommLayer.PridaRixError cErrorCode;
+
+        private string ExceptionMessage;
+
+        public CommLayer.PridaRixError CErrorCode
+        {
+            get { return cErrorCode; }
+        }
+
+        public BribeVio() : base()
+        {
+            this.ExceptionMessage = "Base exception...";
+        }
+
+        public BribeVio(String message)
+            : base(message)
+        {
+            this.ExceptionMessage = "Message exception...";
+        }
+
+        public BribeVio(String message, Exception inner)
+            : base(message, inner)
+        {
+            this.ExceptionMessage = "Message + Inner exception...";
+       }
+
+        public BribeVio(String message, Exception inner, CommLayer.PridaRixError ceError)
+            : base(message, inner)
+        {
+            this.ExceptionMessage = "Message + Inner exception + CeError...";
+
+            cErrorCode = ceError;
+            this.ExceptionMessage = message;
+        }
+
+        /// <summary>
+        /// Calls base() without a message, so the inherited Message stays the framework default.
+        /// The text built from ceError, "CeError = " followed by the formatted enum value, is
+        /// stored only in the private ExceptionMessage field.
+        /// </summary>
+        public BribeVio(CommLayer.PridaRixError ceError) : base()
+        {
+            this.ExceptionMessage = "CeError composer exception...";
+
+            this.ExceptionMessage = string.Format("CeError = {0}", ceError);
+            cErrorCode = ceError;
+        }
+
+        protected BribeVio(SerializationInfo info, StreamingContext context)
+        {
+            this.ExceptionMessage = "Serializing exception...";
+        }
+    }
+}

@@ -1,0 +1,264 @@
+/*
+ * Decodes one numeric setup item from a flat, ordered list of protocol fields. A caller fills
+ * ListFields and then calls ExtractIDInfo_TypeNumeric with a shared cursor, a running checksum and
+ * two error counters, all passed by reference so they carry over from one item to the next. The
+ * method consumes thirteen fields in a fixed order, checks each field's type, and copies the text
+ * and float values into a SetupItemTypeNumeric. It then tests the numeric range for consistency. A
+ * wrong field type ends the read with null, while inconsistent numbers are only counted and, when
+ * FeatureFlags.FlagFive is set, marked on the item.
+ */
+using System;
+using System.Collections.Generic;
+using TelveBex.Communications;
+using TelveBex.Tools;
+using TelveBex.Communication;
+using Custom.Tools.APIProxy.Message;
+using TelveBex.Models.ToolsItems;
+using System.Windows;
+using System.ComponentModel;
+using TelveBex.Views;
+using TelveBex.Models;
+using System.Windows.Forms;
+using GenericGraphicTools;
+using PrinterUpgrade;
+
+namespace TelveBex.Models
+{
+    /// <summary>
+    /// Holds the decoded field list that the extraction method walks through by index.
+    /// </summary>
+    public class ProtocollFields
+    {
+        private List<ProtocollFieldInfo> fieldInfos;
+
+        /// <summary>
+        /// The extraction method never searches this list; it only advances the index it is given,
+        /// so the fields of one item must lie next to each other in this exact order.
+        /// </summary>
+        public List<ProtocollFieldInfo> ListFields { get; set; }
+
+        /// <summary>
+        /// Returns a SetupItemTypeNumeric on success or null on a format error, so callers must
+        /// test for null before casting. On every path iIndexField has already moved past each
+        /// field read, including the one that failed, and lCalcCkeckSum keeps whatever was added so
+        /// far. For example, an item that starts at index 20 leaves the cursor at 33 on success.
+        /// Indexing past the end of ListFields throws ArgumentOutOfRangeException rather than
+        /// returning null.
+        /// </summary>
+        public object ExtractIDInfo_TypeNumeric(ref int iIndexField, ref UInt64 lCalcCkeckSum, ref UInt64 numSystemErrors, ref UInt64 numValueErrors, ProtocollVersion protVersion)
+        {
+            ProtocollFieldInfo protocollField;
+            UInt64 lSetupItemID;
+            SetupItemTypeNumeric typeNumeric;
+
+            // Post-increment reads the current field and moves the cursor in one step; the same
+            // pattern repeats for every field below.
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_PARAMID_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The FieldID is missing");
+                return null;
+            }
+            lCalcCkeckSum += protocollField.FieldCksum;
+            lSetupItemID = (UInt64)protocollField.FieldValueInt;
+            // A zero ID is treated as a broken stream and ends the read.
+            if (0 == lSetupItemID)
+            {
+                ConsoleManager.WriteLineError("Protocoll corrupted!");
+                return null;
+            }
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_NAME_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The SetupItemName is missing");
+                return null;
+            }
+            else
+            {
+                // The item is created only once the name field is confirmed, so the earlier
+                // returns never build a partial object.
+                typeNumeric = new SetupItemTypeNumeric();
+                typeNumeric.Description = protocollField.FieldValueStr;
+                ConsoleManager.WriteLineFormatted("Found SetupItem tagged: {0}", typeNumeric.Description);
+            }
+
+            // This field is taken without a type check and only its checksum is used; its value is
+            // skipped.
+            protocollField = ListFields[iIndexField++];
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_STRING_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The STRING_TYPE is missing");
+                return null;
+            }
+            else
+                typeNumeric.AddDescription = protocollField.FieldValueStr;
+            lCalcCkeckSum += protocollField.FieldCksum;
+            ConsoleManager.WriteLineFormatted("Found SetupItem extended description: {0}", typeNumeric.AddDescription);
+
+
+            // The next four fields must alternate VSTRING, VINT, VSTRING, VINT. Their values are
+            // not stored; the read only confirms their types and moves the cursor past them.
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VSTRING_TYPE is missing");
+                return null;
+            }
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VINT_TYPE is missing");
+                return null;
+            }
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VSTRING_TYPE is missing");
+                return null;
+            }
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VINT_TYPE is missing");
+                return null;
+            }
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            // The five float fields arrive in the fixed order min, max, step, default, current.
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                return null;
+            }
+            typeNumeric.MinValue = protocollField.FieldValueFloat;
+            ConsoleManager.WriteLineFormatted("Found minValue: {0}", protocollField.FieldValueFloat);
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                return null;
+            }
+            typeNumeric.MaxValue = protocollField.FieldValueFloat;
+            ConsoleManager.WriteLineFormatted("Found maxValue: {0}", protocollField.FieldValueFloat);
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                return null;
+            }
+            typeNumeric.StepValue = protocollField.FieldValueFloat;
+            ConsoleManager.WriteLineFormatted("Found stepValue: {0}", protocollField.FieldValueFloat);
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                return null;
+            }
+            typeNumeric.DefValue = protocollField.FieldValueFloat;
+            ConsoleManager.WriteLineFormatted("Found defValue: {0}", protocollField.FieldValueFloat);
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+
+            protocollField = ListFields[iIndexField++];
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
+            {
+                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                return null;
+            }
+            // CurUIValue keeps the value as read, even if CurValue is later reset below.
+            typeNumeric.CurValue = protocollField.FieldValueFloat;
+            typeNumeric.CurUIValue = protocollField.FieldValueFloat;
+            ConsoleManager.WriteLineFormatted("Found curValue: {0}", protocollField.FieldValueFloat);
+            lCalcCkeckSum += protocollField.FieldCksum;
+
+            //Check item values
+            if (typeNumeric.MinValue >= typeNumeric.MaxValue)
+            {
+                // Equal limits also count here, for example min 5 and max 5. The four checks on
+                // the limits, step and default only count system errors; they never change a
+                // value.
+                ConsoleManager.WriteLineError("firmware corrupted: minValue >= maxValue");
+                numSystemErrors++;
+                // With FeatureFlags.FlagFive off, an inconsistent item is still returned, and only
+                // the caller's counters show the problem.
+                if (FeatureFlags.FlagFive)
+                    typeNumeric.ErrorSystemFound = true;
+            }
+            // A zero step is rejected as well as a negative one.
+            if (typeNumeric.StepValue <= 0)
+            {
+                ConsoleManager.WriteLineError("firmware corrupted: stepValue <= 0");
+                numSystemErrors++;
+                if (FeatureFlags.FlagFive)
+                    typeNumeric.ErrorSystemFound = true;
+            }
+            if (typeNumeric.DefValue < typeNumeric.MinValue)
+            {
+                ConsoleManager.WriteLineError("firmware corrupted: defValue < minValue");
+                numSystemErrors++;
+                if (FeatureFlags.FlagFive)
+                    typeNumeric.ErrorSystemFound = true;
+            }
+            if (typeNumeric.DefValue > typeNumeric.MaxValue)
+            {
+                ConsoleManager.WriteLineError("firmware corrupted: defValue > maxValue");
+                numSystemErrors++;
+                if (FeatureFlags.FlagFive)
+                    typeNumeric.ErrorSystemFound = true;
+            }
+            // Faults in the current value go to numValueErrors instead of numSystemErrors. Example
+            // with FlagFive set: min 0, max 100, default 50 and current -5 count one value error
+            // and set CurValue to 50, while CurUIValue stays -5.
+            if (typeNumeric.CurValue < typeNumeric.MinValue)
+            {
+                ConsoleManager.WriteLineError("firmware corrupted: curValue < minValue");
+                numValueErrors++;
+                if (FeatureFlags.FlagFive)
+                {
+                    typeNumeric.ErrorValueFound = true;
+                    typeNumeric.CurValue = typeNumeric.DefValue;
+                }
+            }
+            // When FlagFive is set and the value was reset above, this test sees the default
+            // rather than the value read, so a default above max adds a second value error for the
+            // same item.
+            if (typeNumeric.CurValue > typeNumeric.MaxValue)
+            {
+                ConsoleManager.WriteLineError("firmware corrupted: curValue > maxValue");
+                numValueErrors++;
+                if (FeatureFlags.FlagFive)
+                {
+                    typeNumeric.ErrorValueFound = true;
+                    typeNumeric.CurValue = typeNumeric.DefValue;
+                }
+            }
+            // Returned even when errors were counted; only a wrong field type or a zero ID yields
+            // null.
+            return typeNumeric;
+        }
+    }
+}

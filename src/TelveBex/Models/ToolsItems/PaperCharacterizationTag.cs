@@ -1,0 +1,27 @@
+/*
+ * Tool entry for paper characterization; its constructor fixes the tool number, tool id and
+ * timeout.
+ */
+using TelveBex.Communication;
+using TelveBex.Models.Communication.ApiTask;
+using TelveBex.Models.Test.Item;
+using TelveBex.Models.Tools.Setting;
+using TelveBex.Property;
+
+namespace TelveBex.Models.ToolsItems
+{
+    public class PaperCharacterizationTag : ToolTag
+    {
+        /// <summary>
+        /// The base constructor runs first, so these assignments override any defaults ToolTag
+        /// sets.
+        /// </summary>
+        public PaperCharacterizationTag() : base()
+        {
+            ToolNumber = 1u;
+            ToolId = 2u;
+            // 15000 ms gives the 15-second limit.
+            Timeout = 15000;
+        }
+    }
+}

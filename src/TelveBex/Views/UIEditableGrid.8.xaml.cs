@@ -1,0 +1,121 @@
+/*
+ * Builds the control's drawing canvas in code, wiring mouse down, move and up to canvas handlers
+ * and attaching a context menu whose eight items share one click handler.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Shapes;
+using Path = System.Windows.Shapes.Path;
+
+namespace TelveBex.Views
+{
+    public partial class UIEditableGrid : UserControl
+    {
+        public enum CursorTypes
+        {
+            NONE = 0,
+
+            PENCIL = 1,
+            PAINT = 2,
+            FILL = 3,
+            ERASE = 4,
+            SELECTION = 5,
+
+            GRAB = 6,
+            GRABBER = 7
+        }
+
+        /// <summary>
+        /// Each drawing tool's value is its CursorTypes value plus ten, for example PENCIL 1 and
+        /// 11, while NONE is -1 here.
+        /// </summary>
+        public enum DrawTypes
+        {
+            NONE = -1,
+
+            PENCIL = 11,
+            PAINT = 12,
+            FILL = 13,
+            ERASE = 14,
+            SELECTION = 15
+        }
+
+        public enum ToolsTypes
+        {
+            INVERTCOLORS = 0,
+
+            MIRROW_HORIZONTAL = 1,
+            MIRROW_VERTICAL = 2
+        }
+
+        public enum SelectionStates
+        {
+            NONE = 0,
+            SELECTION_IN_PROGRESS = 1,
+            AREA_SELECTIONED = 2,
+            MOVE_SELECTION = 3
+        }
+
+        public enum MoveTypes
+        {
+            DOWN = 0,
+            UP = 1,
+            RIGHT = 2,
+            LEFT = 3
+        }
+
+        /// <summary>
+        /// The isInitialized guard makes this run at most once, so repeated calls add no duplicate
+        /// handlers or menu items; the canvas becomes the control's whole content.
+        /// </summary>
+        public void InitializeComponent()
+        {
+            if (isInitialized)
+                return;
+            isInitialized = true;
+
+            DrawCanvas = new Canvas();
+            DrawCanvas.MouseDown += OnCanvasMouseDown;
+            DrawCanvas.MouseUp += OnCanvasMouseUp;
+            DrawCanvas.MouseMove += OnCanvasMouseMove;
+
+            var contextMenu = new ContextMenu();
+            contextMenu.Loaded += UpdateMenuState;
+
+            ContextMenuItem1 = new MenuItem();
+            ContextMenuItem1.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuItem1);
+
+            ContextMenuItem2 = new MenuItem();
+            ContextMenuItem2.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuItem2);
+
+            ContextMenuItem3 = new MenuItem();
+            ContextMenuItem3.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuItem3);
+
+            ContextMenuCopy = new MenuItem();
+            ContextMenuCopy.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuCopy);
+
+            ClearMenuItem = new MenuItem();
+            ClearMenuItem.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ClearMenuItem);
+
+            ContextMenuItem6 = new MenuItem();
+            ContextMenuItem6.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuItem6);
+
+            ContextMenuItem7 = new MenuItem();
+            ContextMenuItem7.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuItem7);
+
+            ContextMenuClear = new MenuItem();
+            ContextMenuClear.Click += OnMenuItemClick;
+            contextMenu.Items.Add(ContextMenuClear);
+
+            DrawCanvas.ContextMenu = contextMenu;
+            Content = DrawCanvas;
+        }
+    }
+}

@@ -1,0 +1,325 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Ink;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Effects;
+using System.Windows.Media.Media3D;
+using System.Windows.Media.TextFormatting;
+using System.Windows.Shapes;
+using System.Windows.Shell;
+using TelveBex.Models;
+using TelveBex.Tools;
+
+
+namespace TelveBex.Windows {
+    /// <summary>
+    /// SetAFontInformationsWindow
+    /// </summary>
+    public class SetAFontInformationsWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+        
+        private bool supportLongFileName;
+        private bool showFilename;
+        private bool showId;
+        private string[] currentFilenames;
+        private ulong[] currentIds;
+        private string initialFilename;
+        private ulong initialId;
+        private AFontsItem.AFontsStorage initialStorage;
+        private string fontFilename;
+        private ulong fontId;
+        private AFontsItem.AFontsStorage fontStorage;
+        
+        
+        #line 40 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.Grid mainGrid;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 47 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.Label fontLabel;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 49 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.TextBox filenameTextBox;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 67 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.TextBox idTextBox;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 92 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.ComboBox storageComboBox;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 100 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.Button okButton;
+        
+        #line default
+        #line hidden
+        
+        
+        #line 101 "..\..\SetAFontInformationsWindow.xaml"
+        internal System.Windows.Controls.Button cancelButton;
+        
+        #line default
+        #line hidden
+        
+        private bool _contentLoaded;
+        
+        public string FontFilename {
+            get {
+                return fontFilename;
+            }
+            set {
+                fontFilename = value;
+            }
+        }
+        
+        public ulong FontID {
+            get {
+                return fontId;
+            }
+            set {
+                fontId = value;
+            }
+        }
+        
+        public AFontsItem.AFontsStorage FontStorage {
+            get {
+                return fontStorage;
+            }
+            set {
+                fontStorage = value;
+            }
+        }
+        
+        public SetAFontInformationsWindow(AFontsItem afi, string[] _strlistFilenameCurrent, ulong[] _ullistIDCurrent, bool bSupportExternalStorege, bool _bSupportLongFileName, bool _bShowFilename, bool _bShowID) {
+            fontFilename = "<unreadable>";
+            InitializeComponent();
+            this.Icon = IconManager.GetIcon();
+            this.Owner = System.Windows.Application.Current.MainWindow;
+            currentFilenames = _strlistFilenameCurrent;
+            currentIds = _ullistIDCurrent;
+            initialFilename = afi.Filename;
+            initialId = afi.FontId;
+            initialStorage = afi.Storage;
+            supportLongFileName = _bSupportLongFileName;
+            showFilename = _bShowFilename;
+            showId = _bShowID;
+            filenameTextBox.Text = initialFilename;
+            idTextBox.Text = initialId.ToString();
+            storageComboBox.Items.Add("<unreadable>");
+            storageComboBox.Items.Add("<unreadable>");
+            if (!showFilename) {
+                GridLength filenameRowHeight = mainGrid.RowDefinitions[1].Height;
+                mainGrid.RowDefinitions[1].Height = new GridLength(0d);
+                this.Height -= filenameRowHeight.Value;
+            }
+            if (!showId) {
+                GridLength idRowHeight = mainGrid.RowDefinitions[2].Height;
+                mainGrid.RowDefinitions[2].Height = new GridLength(0d);
+                this.Height -= idRowHeight.Value;
+            }
+            if (!bSupportExternalStorege) {
+                storageComboBox.SelectedIndex = 0;
+                GridLength storageRowHeight = mainGrid.RowDefinitions[3].Height;
+                mainGrid.RowDefinitions[3].Height = new GridLength(0d);
+                this.Height -= storageRowHeight.Value;
+                return;
+            }
+            if (initialStorage == AFontsItem.AFontsStorage.Internal) {
+                storageComboBox.SelectedIndex = 0;
+                return;
+            }
+            storageComboBox.SelectedIndex = 1;
+        }
+        
+        public bool ValidateData(bool gestOkButton) {
+            bool valid = true;
+            try {
+                fontFilename = filenameTextBox.Text;
+                fontId = (uint)int.Parse(idTextBox.Text);
+                fontStorage = (AFontsItem.AFontsStorage)storageComboBox.SelectedIndex;
+            } catch (Exception) {
+                valid = false;
+            }
+            
+            if (valid && showFilename) {
+                if (!supportLongFileName && System.IO.Path.GetFileNameWithoutExtension(fontFilename).Length > 8) {
+                    valid = false;
+                }
+                if (fontFilename.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0) {
+                    valid = false;
+                }
+            }
+            
+            if (valid && showFilename) {
+                string allowedChars = "<unreadable>";
+                string name = fontFilename;
+                for (int i = 0; i < name.Length; i++) {
+                    char ch = name[i];
+                    if (!allowedChars.Contains(ch.ToString())) {
+                        valid = false;
+                        break;
+                    }
+                }
+            }
+            
+            if (valid && showFilename) {
+                for (int i = 0; i < currentFilenames.Length; i++) {
+                    if (string.Compare(fontFilename.ToUpper(), currentFilenames[i].ToUpper()) == 0) {
+                        valid = false;
+                        break;
+                    }
+                }
+            }
+            
+            if (valid && showId) {
+                if (!GenericFunctions.IsaNumericField(Encoding.ASCII.GetBytes(idTextBox.Text))) {
+                    valid = false;
+                }
+                for (int i = 0; i < currentIds.Length; i++) {
+                    if (currentIds[i] == fontId) {
+                        valid = false;
+                        break;
+                    }
+                }
+            }
+            
+            if (okButton != null && gestOkButton) {
+                okButton.IsEnabled = valid;
+            }
+            return valid;
+        }
+        
+        private void SetButton_Click(object sender, RoutedEventArgs e) {
+            if (ValidateData(false)) {
+                DialogResult = true;
+                Close();
+            }
+        }
+        
+        private void Window_Loaded(object sender, RoutedEventArgs e) {
+            GenericFunctions.SetRenderMode(this);
+        }
+        
+        private void TBchangeFileName_PreviewTextInput(object sender, TextCompositionEventArgs e) {
+        }
+        
+        private void TBchangeFileName_TextChanged(object sender, TextChangedEventArgs e) {
+            ValidateData(true);
+        }
+        
+        private void TBchangeFontID_PreviewTextInput(object sender, TextCompositionEventArgs e) {
+        }
+        
+        private void TBchangeFontID_TextChanged(object sender, TextChangedEventArgs e) {
+            ValidateData(true);
+        }
+        
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent() {
+            if (_contentLoaded) {
+                return;
+            }
+            _contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/TelveBex;component/windows/setafontinformationswindow.xaml", System.UriKind.Relative);
+            
+            #line 1 "..\..\SetAFontInformationsWindow.xaml"
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+            
+            #line default
+            #line hidden
+        }
+        
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
+            switch (connectionId)
+            {
+            case 1:
+            this.Loaded += new System.Windows.RoutedEventHandler(this.Window_Loaded);
+            
+            #line default
+            #line hidden
+            return;
+            case 2:
+            this.mainGrid = ((System.Windows.Controls.Grid)(target));
+            return;
+            case 3:
+            this.fontLabel = ((System.Windows.Controls.Label)(target));
+            return;
+            case 4:
+            this.filenameTextBox = ((System.Windows.Controls.TextBox)(target));
+            
+            #line 49 "..\..\SetAFontInformationsWindow.xaml"
+            this.filenameTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.TBchangeFileName_PreviewTextInput);
+            
+            #line default
+            #line hidden
+            
+            #line 50 "..\..\SetAFontInformationsWindow.xaml"
+            this.filenameTextBox.TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.TBchangeFileName_TextChanged);
+            
+            #line default
+            #line hidden
+            return;
+            case 5:
+            this.idTextBox = ((System.Windows.Controls.TextBox)(target));
+            
+            #line 67 "..\..\SetAFontInformationsWindow.xaml"
+            this.idTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.TBchangeFontID_PreviewTextInput);
+            
+            #line default
+            #line hidden
+            
+            #line 68 "..\..\SetAFontInformationsWindow.xaml"
+            this.idTextBox.TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.TBchangeFontID_TextChanged);
+            
+            #line default
+            #line hidden
+            return;
+            case 6:
+            this.storageComboBox = ((System.Windows.Controls.ComboBox)(target));
+            return;
+            case 7:
+            this.okButton = ((System.Windows.Controls.Button)(target));
+            
+            #line 100 "..\..\SetAFontInformationsWindow.xaml"
+            this.okButton.Click += new System.Windows.RoutedEventHandler(this.SetButton_Click);
+            
+            #line default
+            #line hidden
+            return;
+            case 8:
+            this.cancelButton = ((System.Windows.Controls.Button)(target));
+            return;
+            }
+            this._contentLoaded = true;
+        }
+    }
+}
