@@ -21,8 +21,7 @@ using Microsoft.CSharp.RuntimeBinder;
 
 using TelveBex;
 using TelveBex.Models.ToolsItems;
-using TelveBex.OSManager;
-using TelveBex.ResultWriteDataToPrinter;
+using static TelveBex.ResultWriteDataToPrinter;
 using TelveBex.Tools;
 using TelveBex.Views;
 using TelveBex.Windows;

@@ -10,7 +10,7 @@ namespace PrinterUpgrade
     using TelveBex.Windows;
     using System;
     using System.IO;
-    using UsbDeviceChange.UsbDeviceChangeWpf;
+    using static UsbDeviceChange.UsbDeviceChangeWpf;
     using XamlGeneratedNamespace;
 
     internal static class FileCleaner

@@ -23,7 +23,7 @@ using TelveBex.Models.UpgradeItems;
 
 using TelveBex.Upgrade;
 
-using TelveBex.PrinterSetException;
+using static TelveBex.PrinterSetException;
 
 #endregion
 

@@ -14,7 +14,7 @@ using TelveBex.CommunicationPorts;
 using TelveBex.Models;
 using TelveBex.Models.ToolsItems;
 using TelveBex.Models.UpgradeItems;
-using TelveBex.PrinterSetException;
+using static TelveBex.PrinterSetException;
 using TelveBex.Tools;
 using TelveBex.Upgrade;
 using TelveBex.Views;

@@ -12,11 +12,9 @@ using System.IO;
 using System.Xml.Serialization;
 using System.Globalization;
 
-using WpfPrinterDriver;
 using TelveBex.Models;
 using TelveBex.Communication;
 using TelveBex.Windows;
-using WpfPrinterDriver.Graphs;
 using System.Xaml;
 
 

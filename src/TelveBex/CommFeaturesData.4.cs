@@ -12,16 +12,8 @@ using TelveBex.Windows;
 using TelveBex.Properties;
 using System.Windows;
 using TelveBex.Models.ToolsItems;
-using TelveBex.Layer;
 using TelveBex.Models;
 using System.Windows.Media.Effects;
-using TelveBex.Windows.PP2000DataBaseWin;
-using TelveBex.Windows.PP2000DataBaseWin.RequestParam;
-using TelveBex.Windows.Editor;
-using TelveBex.Windows.Editor.EditorBasic;
-using TelveBex.Models.EditorBasic;
-using TelveBex.EditorControl;
-using TelveBex.Models.EditorBasic.CanvasDesc;
 using Custom.Tools.APIProxy;
 
 

@@ -22,7 +22,7 @@ using XamlGeneratedNamespace;
 
 namespace TelveBex
 {
-    public static class CommFeaturesData
+    public static partial class CommFeaturesData
     {
         public static string FEAT_READBARCODE;
         public static string FEAT_RFIDMODULE;

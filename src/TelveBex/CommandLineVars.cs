@@ -5,7 +5,6 @@
  * every option back to its default and should run before options are assigned, because anything
  * set earlier is overwritten.
  */
-using TelveBex.Common;
 using TelveBex.Upgrade;
 
 namespace TelveBex

@@ -12,7 +12,7 @@ using System.Drawing;
 using System.IO;
 
 using TelveBex.Communication;
-using TelveBex.Communication.PrinterComm;
+using static TelveBex.Communication.PrinterComm;
 using TelveBex.Models;
 using TelveBex.Tools;
 using TelveBex.Views;

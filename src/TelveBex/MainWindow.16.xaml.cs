@@ -9,10 +9,7 @@
 namespace TelveBex
 {
     using PrinterUpgrade;
-    using TelveBex.AttributeHelpers;
     using TelveBex.Communication;
-    using TelveBex.Groups;
-    using TelveBex.Main;
     using TelveBex.Models;
     using TelveBex.Models.ToolsItems;
     using TelveBex.Tools;

@@ -20,15 +20,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using TelveBex.Communication;
-using TelveBex.Servers;
 using Microsoft.Win32;
 using Custom.Tools.APIProxy.Message;
 using System.Windows.Interop;
 using TelveBex.Windows;
-using TelveBex.Languages;
-using TelveBex.Enums;
 using System.Windows.Markup;
-using TelveBex.Tools.Imports;
 
 namespace TelveBex
 {

@@ -18,11 +18,9 @@ using System.Linq;
 
 using TelveBex.Communication;
 using TelveBex.Models;
-using TelveBex.ViewModels;
 using TelveBex.Views;
 using TelveBex.Tools;
 using TelveBex.Windows;
-using Custom.Models;
 using Custom.Tools;
 
 namespace TelveBex {

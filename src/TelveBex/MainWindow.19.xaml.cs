@@ -26,7 +26,6 @@ using TelveBex.Models.ToolsItems;
 using TelveBex.Windows;
 using TelveBex.Tools;
 using TelveBex.Views;
-using TelveBex.Views.Cell;
 using PrinterUpgrade;
 
 namespace TelveBex

@@ -22,9 +22,7 @@ namespace TelveBex
 	using TelveBex.Views;
 	using TelveBex.Windows;
 	using Microsoft.Win32;
-	using Custom.Tools.APIProxy.Tools;
 	using Custom.Tools;
-	using TelveBex.Communication.Message.Request;
 	using System.Collections.Generic;
 	using PrinterUpgrade;
 	using XamlGeneratedNamespace;

@@ -13,7 +13,7 @@ using TelveBex.Tools;
 using TelveBex.Views;
 using TelveBex.Windows;
 using PrinterUpgrade;
-using ProtocollDataAvailable;
+using static TelveBex.ProtocollDataAvailable;
 using System;
 using System.ComponentModel;
 using System.Drawing.Imaging;

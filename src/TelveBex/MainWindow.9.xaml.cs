@@ -18,7 +18,6 @@ using TelveBex.Tools;
 using TelveBex.Upgrade;
 using TelveBex.Views;
 using TelveBex.Windows;
-using DeepSeaObfuscator;
 using XamlGeneratedNamespace;
 using System;
 using System.Windows;

@@ -15,7 +15,7 @@ using TelveBex.Windows;
 using TelveBex.Models;
 using TelveBex.Models.ToolsItems;
 using PrinterUpgrade;
-using ProtocollDataAvailable;
+using static TelveBex.ProtocollDataAvailable;
 
 
 

@@ -14,20 +14,6 @@ namespace TelveBex
 {
 	public partial class MainWindow : Window
 	{
-		partial class ButtonContext
-		{
-			public MainWindow Owner;
-			public ProtocollDataAvailable DataType;
-			public WaitingWindow Waiter;
-		}
-		
-		partial class SaveContext
-		{
-			public ProtocollDataAvailable dataAvailable;
-			public WaitingWindow waitingWindow;
-			public MainWindow owner;
-		}
-		
 		#region File menu functions	
 		bool LoadPrinterData( string sPath, ref PrinterData myData )
 		{

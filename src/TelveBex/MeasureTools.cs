@@ -6,7 +6,7 @@ using XamlGeneratedNamespace;
 
 namespace TelveBex
 {
-    public class MeasureTools
+    public partial class MeasureTools
     {
         public enum MeasuresType { DOT, MM, MM10, INC};
 

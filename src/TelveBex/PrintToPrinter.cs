@@ -15,7 +15,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using TelveBex.Models;
-using CSV;
 using Custom;
 using PrinterUpgrade;
 

@@ -85,5 +85,22 @@ namespace XamlGeneratedNamespace {
 		internal static double GetScreenHeight(int key1, short key2) {
 			return System.Windows.SystemParameters.PrimaryScreenHeight;
 		}
+
+		// The five members that XAML loading calls on the helper, as the markup compiler writes them.
+		protected override object CreateInstance(System.Type type, System.Globalization.CultureInfo culture) {
+			return System.Activator.CreateInstance(type, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.CreateInstance, null, null, culture);
+		}
+		protected override object GetPropertyValue(System.Reflection.PropertyInfo propertyInfo, object target, System.Globalization.CultureInfo culture) {
+			return propertyInfo.GetValue(target, System.Reflection.BindingFlags.Default, null, null, culture);
+		}
+		protected override void SetPropertyValue(System.Reflection.PropertyInfo propertyInfo, object target, object value, System.Globalization.CultureInfo culture) {
+			propertyInfo.SetValue(target, value, System.Reflection.BindingFlags.Default, null, null, culture);
+		}
+		protected override System.Delegate CreateDelegate(System.Type delegateType, object target, string handler) {
+			return ((System.Delegate)(target.GetType().InvokeMember("_CreateDelegate", System.Reflection.BindingFlags.InvokeMethod | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, target, new object[] { delegateType, handler }, null)));
+		}
+		protected override void AddEventHandler(System.Reflection.EventInfo eventInfo, object target, System.Delegate handler) {
+			eventInfo.AddEventHandler(target, handler);
+		}
 	}
 }

@@ -15,11 +15,9 @@ using System.Windows.Forms;
 using TelveBex.Models;
 using TelveBex.Models.UpgradeItems;
 using System.Text;
-using TelveBex.Communication.PrinterSetException;
 using TelveBex.Tools;
 using Custom.Tools;
 using PrinterUpgrade;
-using PrinterSetException = TelveBex.Communication.PrinterSetException.PrinterSetException;
 
 namespace TelveBex.Communication
 {

@@ -15,19 +15,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
-using HelperLib;
-using TelveBex.CommLib;
-using TelveBex.Logs;
 using TelveBex.Models;
 using TelveBex.Windows;
-using StringProgressWindow;
-using TelveBex.Models.Windows;
-using TelveBex.Models.Windows.SptItems;
 using Custom.Tools.APIProxy;
 using Custom.Tools.APIProxy.Message;
 using TelveBex.Communication;
 using TelveBex.Models.OptFeatItems;
-using TelveBex.HRControls;
 using TelveBex.Tools;
 
 

@@ -16,8 +16,6 @@ using System.Linq;
 using TelveBex.Models;
 using TelveBex.Models.ToolsItems;
 using TelveBex.Properties;
-using UserControls;
-using TelveBex.Manager;
 using System.Threading;
 using System.Text;
 using TelveBex;

@@ -16,7 +16,7 @@ using TelveBex.Tools;
 using TelveBex.Windows;
 
 using Custom.Tools.APIProxy.Message;
-using TelveBex.Models.LogosInfo;
+using static TelveBex.Models.LogosInfo;
 
 using PrinterUpgrade;
 

@@ -13,7 +13,6 @@ using System.Threading;
 using TelveBex.Upgrade;
 using System.Windows.Threading;
 using TelveBex.Communication;
-using TelveBex.Resources;
 using TelveBex.Views;
 using TelveBex.Tools;
 using TelveBex.Models;

@@ -14,7 +14,6 @@ using TelveBex.Models.ToolsItems;
 using TelveBex.Tools;
 using Custom;
 using Custom.Tools.APIProxy.Message;
-using Custom.Tools.APIProxy.Tool;
 using PrinterUpgrade;
 using System;
 using System.Collections.Generic;

@@ -11,14 +11,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using PrninfInterface;
-using scancfgfile;
 using System.Threading;
-using TelveBex.API;
 using TelveBex.CommunicationPorts;
 using TelveBex.Models;
 using Custom.Tools.APIProxy.Message;
-using Custom.Tools.APIProxy.Status;
 using TelveBex.Tools;
 using PrinterUpgrade;
 

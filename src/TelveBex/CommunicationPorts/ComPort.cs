@@ -2,18 +2,14 @@
 #define eUSB
 using System;
 using System.Linq;
-using TelveBex.Process;
 
 #if SERIAL
-using TelveBex.CommunicationPorts.Serial;
 #endif
 #if eUSB
-using TelveBex.CommunicationPorts.eUsb;
 #endif
 using System.Windows;
 using TelveBex.Communication;
 using System.IO.Ports;
-using TelveBex.Printers;
 using TelveBex.Models;
 using System.Threading;
 using TelveBex.Models.ToolsItems;

@@ -2,7 +2,7 @@
  * Holds one module file's header fields, whose string defaults are set through
  * ConsoleManager.DecodeText, along with its file size, scramble byte and encryption mode.
  */
-using TelveBex.ModulesAvailable;
+using static TelveBex.ModulesAvailable;
 
 namespace TelveBex.Models
 {

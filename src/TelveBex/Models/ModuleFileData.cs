@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TelveBex.ModulesAvailable;
+using static TelveBex.ModulesAvailable;
 
 namespace TelveBex.Models
 {

@@ -10,7 +10,6 @@ using System.Timers;
 using Custom.Tools;
 using TelveBex.Communication;
 using TelveBex.Models.ToolsItems;
-using TelveBex.Enumerations;
 using TelveBex.Tools;
 using Custom.Tools.APIProxy.Message;
 

@@ -30,14 +30,13 @@ namespace TelveBex.Models
     /// update: 24-12-2019
     /// </para>
     /// </summary>
-    public class ProtocollFields
+    public partial class ProtocollFields
     {
         /// <summary>
         /// Holds the result of the last CreateFields call. Nothing here creates the list, so it
         /// must be assigned before CreateFields runs, because the first thing that method does is
         /// call Clear on it.
         /// </summary>
-        public List<ProtocollFieldInfo> ListFields { get; set; }
 
         /// <summary>
         /// Returns ListFields.Count after parsing. Fields still open when the buffer ends (an

@@ -21,7 +21,6 @@ namespace TelveBex.Models
         /// Read strictly by position, so the header, command id and command must be the first three
         /// entries.
         /// </summary>
-        public List<ProtocollFieldInfo> ListFields { get; set; }
 
         /// <summary>
         ///  Создает объект тулза-ответа по массиву полей ListFields.

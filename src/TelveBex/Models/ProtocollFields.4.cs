@@ -17,7 +17,6 @@ using System.Windows;
 using System.Drawing;
 using System.Web.Script.Serialization;
 
-using TelveBex.Common;
 using TelveBex.Tools;
 using TelveBex.Models.ToolsItems;
 using TelveBex.Models.StatusItems;

@@ -17,9 +17,8 @@ namespace TelveBex.Models
     /// Holds the parsed fields of one message. ListFields must be filled in wire order before
     /// CreateSetupItemType is called.
     /// </summary>
-    public class ProtocollFields
+    public partial class ProtocollFields
     {
-        public List<ProtocollFieldInfo> ListFields { get; set; }
 
         /// <summary>
         /// Returns a SetupItemType as object, or null on a field of the wrong type, a bad

@@ -9,7 +9,6 @@
  */
 using System;
 using System.Collections.Generic;
-using TelveBex.Communications;
 using TelveBex.Tools;
 using TelveBex.Communication;
 using Custom.Tools.APIProxy.Message;
@@ -19,7 +18,7 @@ using System.ComponentModel;
 using TelveBex.Views;
 using TelveBex.Models;
 using System.Windows.Forms;
-using GenericGraphicTools;
+using static TelveBex.GenericGraphicTools;
 using PrinterUpgrade;
 
 namespace TelveBex.Models
@@ -27,15 +26,13 @@ namespace TelveBex.Models
     /// <summary>
     /// Holds the decoded field list that the extraction method walks through by index.
     /// </summary>
-    public class ProtocollFields
+    public partial class ProtocollFields
     {
-        private List<ProtocollFieldInfo> fieldInfos;
 
         /// <summary>
         /// The extraction method never searches this list; it only advances the index it is given,
         /// so the fields of one item must lie next to each other in this exact order.
         /// </summary>
-        public List<ProtocollFieldInfo> ListFields { get; set; }
 
         /// <summary>
         /// Returns a SetupItemTypeNumeric on success or null on a format error, so callers must

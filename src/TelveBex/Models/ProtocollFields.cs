@@ -14,7 +14,7 @@ namespace TelveBex.Models
     using TelveBex.Tools;
     using PrinterUpgrade;
 
-    public class ProtocollFields
+    public partial class ProtocollFields
     {
         #region -> Private Variables
         /// <summary>

@@ -243,16 +243,16 @@ namespace TelveBex.Models
         /// CurrentUIValue; if no option matches, it returns null rather than an empty array, so
         /// callers must check for null.
         /// </summary>
-        public override Models.ObjectToPrint[] GetPrintLine()
+        public override ObjectToPrint[] GetPrintLine()
         {
-            Models.ObjectToPrint op = new Models.ObjectToPrint(Models.ObjectToPrint.ObjectToPrintType.PRNOBJ_SETUPITEM);
+            ObjectToPrint op = new ObjectToPrint(ObjectToPrint.ObjectToPrintType.PRNOBJ_SETUPITEM);
             op.Description = Description;
             for (int i = 0; i < Items.Count; i++)
             {
                 if (Items[i].Index == CurrentUIValue)
                 {
                     op.Text = Items[i].Text;
-                    Models.ObjectToPrint[] opTable = new Models.ObjectToPrint[1];
+                    ObjectToPrint[] opTable = new ObjectToPrint[1];
                     opTable[0] = op;
                     return opTable;
                 }

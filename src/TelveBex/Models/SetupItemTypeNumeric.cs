@@ -21,13 +21,9 @@ namespace TelveBex.Models
     using System.Windows.Controls;
 
 	using TelveBex.Views;
-	using TelveBex.Views.PrintModelSetup;
 	using TelveBex.Models;
 	using TelveBex.Tools;
     using TelveBex.Communication;
-    using TelveBex.LogoItem;
-	using TelveBex.HeadSetup;
-	using FlashTable;
     using PrinterUpgrade;
 
     public class SetupItemTypeNumeric : SetupItemType

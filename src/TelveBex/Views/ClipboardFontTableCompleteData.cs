@@ -4,7 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
-using TelveBex.Models.LogoItem;
+using static TelveBex.Models.LogoItem;
 using TelveBex.Models.ToolsItems;
 
 namespace TelveBex.Views

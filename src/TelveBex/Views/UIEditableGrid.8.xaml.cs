@@ -11,20 +11,6 @@ namespace TelveBex.Views
 {
     public partial class UIEditableGrid : UserControl
     {
-        public enum CursorTypes
-        {
-            NONE = 0,
-
-            PENCIL = 1,
-            PAINT = 2,
-            FILL = 3,
-            ERASE = 4,
-            SELECTION = 5,
-
-            GRAB = 6,
-            GRABBER = 7
-        }
-
         /// <summary>
         /// Each drawing tool's value is its CursorTypes value plus ten, for example PENCIL 1 and
         /// 11, while NONE is -1 here.

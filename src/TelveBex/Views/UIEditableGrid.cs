@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using TelveBex.Interface;
 using Microsoft.Win32;
 
 namespace TelveBex.Views

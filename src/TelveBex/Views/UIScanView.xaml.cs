@@ -20,7 +20,6 @@ using System.Windows.Ink;
 using Bitmap = System.Drawing.Bitmap;
 using System.Windows.Interop;
 using TelveBex.Models;
-using TelveBex.Win32Native;
 using TelveBex.Communication;
 
 namespace TelveBex.Views

@@ -8,7 +8,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TelveBex.Relations;
 using TelveBex.Windows;
 using TelveBex.Tools;
 using TelveBex.Models;

@@ -16,7 +16,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using TelveBex.Communication;
 using TelveBex.CommunicationPorts;
-using TelveBex.Controllers;
 using TelveBex.Tools;
 using PrinterUpgrade;
 

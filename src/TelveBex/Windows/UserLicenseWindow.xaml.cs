@@ -10,7 +10,6 @@
 using TelveBex.Communication;
 using TelveBex.Models.ToolsItems;
 using TelveBex.Tools;
-using TelveBex.Tools.Extend;
 using Custom.Tools.APIProxy.Message;
 using System;
 using System.Collections.Generic;

@@ -3,13 +3,6 @@
  * field carries a serialization StreamingContext.
  */
 using TelveBex.Communication;
-using TelveBex.Models.Communication.ApiTask.BlackMark;
-using TelveBex.Models.Communication.ApiTask.BlackMark.AutoSet;
-using TelveBex.Models.Test.Item;
-using TelveBex.Models.Test.Plugin;
-using TelveBex.Models.Tools.Setting;
-using TelveBex.Property;
-using DeepSeaDataPlugin;
 using System.Runtime.Serialization;
 
 namespace TelveBex.Models.ToolsItems

@@ -1,12 +1,10 @@
 /*
  * Gives the black-mark autoset tool its fixed number, identifier and timeout when constructed.
  */
-using Com.CG.VS.MD;
-using VarHelpClass;
 
 namespace TelveBex.Models.ToolsItems
 {
-    public class BlackmarkAutosetTag : ToolTag
+    public partial class BlackmarkAutosetTag : ToolTag
     {
         public BlackmarkAutosetTag()
         {

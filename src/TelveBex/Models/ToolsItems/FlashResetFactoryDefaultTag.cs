@@ -2,7 +2,6 @@
  * Sets up the factory-default reset as tool 1, id 64, with the same 5000 ms timeout as the upload.
  */
 using System.Windows;
-using TelveBex.Messages.Base;
 
 namespace TelveBex.Models.ToolsItems
 {

@@ -3,10 +3,6 @@
  * timeout.
  */
 using TelveBex.Communication;
-using TelveBex.Models.Communication.ApiTask;
-using TelveBex.Models.Test.Item;
-using TelveBex.Models.Tools.Setting;
-using TelveBex.Property;
 
 namespace TelveBex.Models.ToolsItems
 {

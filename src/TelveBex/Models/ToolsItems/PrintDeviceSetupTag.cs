@@ -2,10 +2,6 @@
  * Tool entry for print device setup, configured entirely by its constructor.
  */
 using TelveBex.Communication;
-using TelveBex.Models.Communication.ApiTask;
-using TelveBex.Models.Test.Item;
-using TelveBex.Models.Tools.Setting;
-using TelveBex.Property;
 
 namespace TelveBex.Models.ToolsItems
 {

@@ -17,12 +17,8 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 
 
-using TelveBex.Defines;
 using System.Reflection;
 using System.Windows.Threading;
-using TelveBex.Defines.Constants;
-using TelveBex.Defines.PageEnum;
-using StickSeeker.Views.PreImg;
 namespace TelveBex.Models.ToolsItems
 {
 	public partial class SetDateTimeTag : ToolTag
@@ -31,8 +27,6 @@ namespace TelveBex.Models.ToolsItems
 		/// Both fields are static readonly, so only a field initializer or static constructor of
 		/// this type can assign them.
 		/// </summary>
-		private static readonly System.Array sharedArray;
-		private static readonly object syncLock;
 
 		[System.Security.SecuritySafeCritical]
 		internal static System.Reflection.MethodBase GetFrameMethod<T0>(T0 frame, int selector, char check) where T0 : System.Diagnostics.StackFrame

@@ -23,8 +23,6 @@ namespace TelveBex.Models.ToolsItems
 #pragma warning disable
     public partial class SetDateTimeTag : ToolTag
     {
-        private static readonly Array sharedArray;
-        private static readonly object syncLock;
 
         #region Helpers
 

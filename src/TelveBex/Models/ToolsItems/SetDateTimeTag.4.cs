@@ -12,7 +12,6 @@ using TelveBex.Windows;
 using Custom.Tools;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
-using TelveBex.ViewModels;
 using System.Threading;
 using System.Windows.Forms;
 using Clipboard = System.Windows.Clipboard;
@@ -29,8 +28,6 @@ namespace TelveBex.Models.ToolsItems
     /// </summary>
     public partial class SetDateTimeTag : ToolTag
     {
-        private static readonly Array sharedArray;
-        private static readonly object syncLock;
 
         [System.Security.SecuritySafeCritical]
         internal static object FindResource<T0, T1>(T1 element, T0 resourceKey, int tag1, int tag2) where T1 : FrameworkElement

@@ -17,12 +17,8 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 
 
-using TelveBex.Defines;
 using System.Reflection;
 using System.Windows.Threading;
-using TelveBex.Defines.Constants;
-using TelveBex.Defines.PageEnum;
-using StickSeeker.Views.PreImg;
 namespace TelveBex.Models.ToolsItems
 {
 	public partial class SetDateTimeTag : ToolTag

@@ -13,8 +13,6 @@ namespace TelveBex.Models.ToolsItems
 {
     public partial class SetDateTimeTag : ToolTag
     {
-        private static readonly Array sharedArray;
-        private static readonly object syncLock;
 
         [System.Security.SecuritySafeCritical]
         internal static System.Xml.XmlDeclaration BuildXmlDeclaration<T0, T1, T2, T3>(T3 document, T1 version, T2 encoding, T0 standalone, int tag, short key) where T0 : class where T1 : class where T2 : class where T3 : System.Xml.XmlDocument

@@ -15,9 +15,7 @@ namespace TelveBex.Models.ToolsItems
 {
 	public partial class SetDateTimeTag : ToolTag
 	{
-		private static readonly Array sharedArray;
 
-		private static readonly object syncLock;
 
 		[SecuritySafeCritical]
 		internal static void PrintPair<T0, T1>(T0 format, T1 arg, short key1, short key2) where T0 : class

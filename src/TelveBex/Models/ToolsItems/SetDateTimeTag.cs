@@ -3,7 +3,7 @@
  */
 namespace TelveBex.Models.ToolsItems
 {
-    public class SetDateTimeTag : ToolTag
+    public partial class SetDateTimeTag : ToolTag
     {
         public SetDateTimeTag ()
         {

@@ -9,13 +9,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using TelveBex.Tools;
-using TelveBex.Tools.PML;
-using TelveBex.Tools.PMLDefinedDataType;
-using TelveBex.Common.VerifyException;
-using TelveBex.Common;
-using TelveBex.Models.Interfaces;
 using TelveBex.Models.ToolsItems;
-using TelveBex.Models.HeadTestItems;
 using TelveBex.Views;
 
 namespace TelveBex.Models.ToolsItems
