@@ -20,5 +20,10 @@ namespace TelveBex.Tools
         {
             return string.Empty;
         }
+
+        internal static string ThreadDecrypt(string fallback, object textId, params object[] args)
+        {
+            return string.Empty;
+        }
     }
 }
