@@ -46,6 +46,11 @@ namespace PrinterUpgrade
         public static readonly byte StoppedState = CanceledState;
         public static readonly byte ResetState = IdleState;
         public static readonly byte SavedState = StoppedState;
+        // The severities that the files from other versions name: errors always pass a non-zero
+        // threshold, warnings at the default one, information from the next level up.
+        public static readonly byte Error = ActiveState;
+        public static readonly byte Warning = BusyState;
+        public static readonly byte Information2 = WaitingState;
         public static readonly string FirstPathTemplate = SetDateTimeTag.DecodeString(null, 0, 40855261, null);
         public static readonly string SecondPathTemplate = SetDateTimeTag.DecodeString(null, 7, 40855268, null);
         public static readonly string ThirdPathTemplate = SetDateTimeTag.DecodeString(null, 4, 40855281, null);

@@ -16,6 +16,9 @@ using TelveBex.Models;
 using TelveBex.Communication;
 using TelveBex.Windows;
 using System.Xaml;
+using PrinterUpgrade;
+using TelveBex.Models.ToolsItems;
+using TelveBex.Tools;
 
 
 namespace TelveBex
@@ -93,6 +96,41 @@ namespace TelveBex
         {
             internal bool IsEnabled;
             internal string Text;
+        }
+
+        public static AppStartMode StartMode { get; set; }
+
+        /// <summary>
+        /// The Startup of App.xaml: options, logging, then command-line mode (help or an operation,
+        /// ending the process with its result code) or the main window.
+        /// </summary>
+        private void App_Startup(object sender, StartupEventArgs e)
+        {
+            string[] args = SetDateTimeTag.GetStartupArgs<StartupEventArgs>(e, 'a', 'b');
+            CommandLineVars.Init();
+
+            RegistryKeys registryKeys = new RegistryKeys();
+            registryKeys.RegistryKeysRead();
+            StatusLogger.Level = FileCleaner.EnabledFlag;
+            StatusLogger.Threshold = (byte)(CommandLineVars.RegParamVerbosity ?? registryKeys.RegKeyVerbosity);
+            StatusLogger.MaxSizeMb = CommandLineVars.RegParamMaxLogFileSizeMB ?? registryKeys.RegKeyMaxLogFileSizeMB;
+            if (CommandLineVars.LogPath != null)
+                StatusLogger.SetFilePath(CommandLineVars.LogPath);
+            Log.Init();
+
+            if (ManageCommandLine.IsCmdLineOnlyParam(args))
+            {
+                StartMode = AppStartMode.COMMANDLINE;
+                CmdConsole.ShowToVideo = true;
+                bool completeHelp = ManageCommandLine.IsHelpParam(args, true);
+                if (completeHelp || ManageCommandLine.IsHelpParam(args, false))
+                    CmdConsole.WriteToConsoleStrings(ManageCommandLine.GetHelpMessage(completeHelp), true);
+                CmdConsole.EndConsole();
+                SetDateTimeTag.ExitProcess(ManageCommandLine.cmdLineRetValue, 1, 2);
+                return;
+            }
+            StartMode = AppStartMode.WINDOW;
+            StartupUri = new Uri("TelveBex/MainWindow.xaml", UriKind.Relative);
         }
 
         // app 運行模式, 包含命令列及視窗模式 (視窗模式啟用 UI )

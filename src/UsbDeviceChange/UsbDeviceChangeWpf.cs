@@ -47,6 +47,12 @@ namespace UsbDeviceChange
         // Windows registration code
         public const Int32 DEVICE_NOTIFY_WINDOW_HANDLE = 0;
         #region Variables
+        public delegate void OnDeviceChangePlugDelegate(string devicePath);
+        public delegate void OnDeviceChangeUnPlugDelegate(string devicePath);
+        public delegate void OnDeviceChangeResetDelegate(string devicePath);
+        internal sealed class ResetWaiter
+        {
+        }
         /// <summary>
         /// Called from WndProc with the upper-cased device path of a matching device, on the thread
         /// that runs the window's message hook.
