@@ -393,7 +393,7 @@ namespace PrinterUpgrade
                     return session.Succeeded;
                 }
 
-                if (session.Comm.GetCommPortType() == TelveBex.CommunicationPorts.ComPort.COMMPORTTYPE.SERLSTAT)
+                if (session.Comm.GetCommPortType() == TelveBex.CommunicationPorts.ComPort.COMMPORTTYPE.SERIAL)
                 {
                     if (session.Comm.IsVirtualPort())
                     {
@@ -434,13 +434,13 @@ namespace PrinterUpgrade
         /// Holds the printer's release and the dotted package release, which both the comparison
         /// and the confirmation dialog use.
         /// </summary>
-        private sealed class FirmwareVersionInfo
+        internal sealed class FirmwareVersionInfo
         {
             public string FirmwareRelease;
             public string PswRelease;
         }
 
-        private sealed class UpgradeConfirmation2
+        internal sealed class UpgradeConfirmation2
         {
             public FirmwareVersionInfo VersionInfo;
             public bool Accepted;
@@ -468,7 +468,7 @@ namespace PrinterUpgrade
             public CommLayer Comm;
         }
 
-        private sealed partial class ComPortContext
+        internal sealed partial class ComPortContext
         {
             /// <summary>
             /// Carries the session and the port into WaitVirtualPortResponse, which runs on the UI

@@ -77,7 +77,7 @@ namespace PrinterUpgrade
                 && objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.USBHID
                 && objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.USBSCANNER)
             {
-                if (objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.RS232C || !objCommLayer.IsVirtualPort())
+                if (objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objCommLayer.IsVirtualPort())
                 {
                     // BeginInvoke queues the message on the window's UI thread and does not wait,
                     // so false is returned before the user has seen or closed the box.
@@ -141,7 +141,7 @@ namespace PrinterUpgrade
                 && objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.USBHID
                 && objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.USBSCANNER)
             {
-                if (objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.RS232C || !objCommLayer.IsVirtualPort())
+                if (objCommLayer.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objCommLayer.IsVirtualPort())
                 {
                     objWindow.Dispatcher.BeginInvoke(
                       DispatcherPriority.Normal, new System.Action(

@@ -68,7 +68,7 @@ namespace PrinterUpgrade
 			{
 				// A port that is not USB is accepted only when it is RS232 and also virtual; a
 				// physical serial port gets the error box.
-				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.RS232 || !objComPortCommunication.IsVirtualPort())
+				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objComPortCommunication.IsVirtualPort())
 				{
 					Dispatcher objCallerDispatcher = caller.Dispatcher;
 					// Invoke blocks until the message box is dismissed, so false is returned only
@@ -113,7 +113,7 @@ namespace PrinterUpgrade
 			    objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.USBHID &&
 			    objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.USBSCANNER)
 			{
-				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.RS232 || !objComPortCommunication.IsVirtualPort())
+				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objComPortCommunication.IsVirtualPort())
 				{
 					Dispatcher dispatcher = caller.Dispatcher;
 					dispatcher.Invoke(DispatcherPriority.Normal, (Action)(delegate {
@@ -375,7 +375,7 @@ namespace PrinterUpgrade
 			// accepted, and any other port throws rather than returning false.
 			if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.USBPRN)
 			{
-				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.RS232 || !objComPortCommunication.IsVirtualPort())
+				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objComPortCommunication.IsVirtualPort())
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689610458, 6, 0L));
 					throw new BribeVio(CommLayer.PridaRixError.PRIDARIXERR_UNSUPPORTEDPORT);

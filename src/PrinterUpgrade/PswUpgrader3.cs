@@ -877,7 +877,7 @@ namespace PrinterUpgrade
             public CommLayer Comm;
         }
 
-        private sealed partial class PortContext
+        internal sealed partial class PortContext
         {
             /// <summary>
             /// Bundles the session with the port cast to BitSourceType, for ReadPortInfo running on

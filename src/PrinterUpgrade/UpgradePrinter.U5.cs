@@ -429,7 +429,7 @@ namespace PrinterUpgrade
 					// before.
 					Application.Current.Dispatcher.Invoke(new Action(context.WaitForReset), new object[0]);
 				}
-				else if (context.Comm.GetCommPortType() != ComPort.COMMPORTTYPE.COM)
+				else if (context.Comm.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Wait printer reset");
 					Thread.Sleep(20000);
@@ -575,12 +575,12 @@ namespace PrinterUpgrade
 		/// A shared flag object, so a worker run through the dispatcher can report completion to
 		/// the code that started it.
 		/// </summary>
-		private sealed class ResetState
+		internal sealed class ResetState
 		{
 			public bool Completed;
 		}
 
-		private sealed class UsbResetWorker
+		internal sealed class UsbResetWorker
 		{
 			public ResetState State;
 			public UsbPrnPort Context;
@@ -617,7 +617,7 @@ namespace PrinterUpgrade
 			public CommLayer Comm;
 		}
 
-		private sealed partial class ComWriteContext
+		internal sealed partial class ComWriteContext
 		{
 			/// <summary>
 			/// Links a COM port reset wait back to the WriteContext whose Finished flag SendFW

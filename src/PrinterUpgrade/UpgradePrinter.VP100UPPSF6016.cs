@@ -554,7 +554,7 @@ namespace PrinterUpgrade
 		/// Carries the release data into the UI-thread callback and returns the user's choice
 		/// through isDone.
 		/// </summary>
-		private sealed class ConfirmationContext
+		internal sealed class ConfirmationContext
 		{
 			public void ShowConfirmation()
 			{

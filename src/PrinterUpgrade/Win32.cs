@@ -1,5 +1,6 @@
 /*
- * The Windows calls that the logger makes: the executable's path.
+ * The Windows calls that the logger and the USB device watch make: the executable's path and the
+ * device-change notifications.
  */
 namespace PrinterUpgrade
 {
@@ -11,6 +12,12 @@ namespace PrinterUpgrade
     {
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         internal static extern uint GetModuleFileName(IntPtr hModule, StringBuilder lpFilename, int nSize);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        internal static extern IntPtr RegisterDeviceNotification(IntPtr hRecipient, IntPtr notificationFilter, int flags);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        internal static extern bool UnregisterDeviceNotification(IntPtr handle);
 
         internal sealed class OSVersionInfo
         {

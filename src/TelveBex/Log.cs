@@ -23,6 +23,9 @@ namespace TelveBex
         public const byte DBGLVL_DEFAULT = 2;
         public const byte DBGLVL_MEDIUM = 3;
         public const byte DBGLVL_HIGH = 4;
+        // Levels of the parser messages: its steps at the default level, each field it reads at the highest.
+        public const byte LOGAPP = DBGLVL_DEFAULT;
+        public const byte LOGCOMM = DBGLVL_HIGH;
         public const byte VERBOSITY_DEFAULT = 0;
         #endregion
 

@@ -320,7 +320,7 @@ namespace TelveBex
 			}
 		}
 
-		private sealed partial class DragWorkerState
+		internal sealed partial class DragWorkerState
 		{
 			/// <summary>
 			/// Holds the image processor and the cursor to restore, so both are available when the

@@ -352,7 +352,7 @@ namespace TelveBex
         /// <summary>
         /// Completion callback for a setup job. e.Result must be a ReturnFunc.
         /// </summary>
-        private sealed class SetupCompletionHandler
+        internal sealed class SetupCompletionHandler
         {
             public WaitingWindow Waiter;
             public MainWindow Owner;
@@ -429,7 +429,7 @@ namespace TelveBex
         /// Completion callback for an upgrade job. e.Result must be a bool; it carries no message
         /// text.
         /// </summary>
-        private sealed class FilePrintContext
+        internal sealed class FilePrintContext
         {
             public WaitingWindow Waiter;
             public MainWindow Owner;

@@ -151,7 +151,7 @@ namespace TelveBex
         /// Shared completion handler for jobs whose worker returns a bool; it closes its wait
         /// dialog, then shows success or failure.
         /// </summary>
-        private sealed class ResultNotifier
+        internal sealed class ResultNotifier
         {
             public TelveBex.Windows.WaitingWindow waitingWindow;
 

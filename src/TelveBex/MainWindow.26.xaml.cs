@@ -32,7 +32,7 @@ namespace TelveBex
         /// Carries one printer command's inputs and output from RunPrintJob, which runs on the
         /// worker, to OnPrintJobCompleted, which runs after it.
         /// </summary>
-        private sealed class PrintJobState
+        internal sealed class PrintJobState
         {
             public object[] ExtraArgs;
             /// <summary>

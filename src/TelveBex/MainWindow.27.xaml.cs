@@ -137,7 +137,7 @@ namespace TelveBex
         /// Carries one job's parameters to the background thread; Owner supplies the shared
         /// communication layer, printer data and port settings.
         /// </summary>
-        private sealed class SettingsLoadContext
+        internal sealed class SettingsLoadContext
         {
             public uint Mode;
             public uint Offset;

@@ -21,7 +21,7 @@ namespace TelveBex
 {
     public partial class MainWindow
     {
-        private sealed partial class DragWorkerState
+        internal sealed partial class DragWorkerState
         {
             /// <summary>
             /// Runs when the image-loading job ends: a non-null result is taken to be a
@@ -54,7 +54,7 @@ namespace TelveBex
         /// Runs the logo preview print on a worker thread and reports to the user whether it
         /// worked.
         /// </summary>
-        private sealed class ExportWorkHandler
+        internal sealed class ExportWorkHandler
         {
             public WaitingWindow Waiter;
             public MainWindow Owner;
@@ -181,7 +181,7 @@ namespace TelveBex
         /// Finishes a job that prepares the character editor window and then restores the grid's
         /// draw mode.
         /// </summary>
-        private sealed class CellSetupHandler
+        internal sealed class CellSetupHandler
         {
             /// <summary>
             /// Draw mode saved by the code that starts the job; it is written back to the grid once

@@ -81,7 +81,7 @@ namespace TelveBex.Communication
             }
         }
 
-        private sealed class MessageNotifier
+        internal sealed class MessageNotifier
         {
             public PrinterComm.LicenseFlow Flow;
 

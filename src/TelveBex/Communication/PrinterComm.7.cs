@@ -28,7 +28,7 @@ namespace TelveBex.Communication
 		{
 			// This stays empty unless the Ethernet branch runs, where it becomes the Open address.
 			string address = "";
-			if (portSettings.CommPortType == ComPort.COMMPORTTYPE.RS232)
+			if (portSettings.CommPortType == ComPort.COMMPORTTYPE.SERIAL)
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Warning, UiHelpers.DecodeString(null, 6, 1108687232));
 				try

@@ -43,7 +43,7 @@ namespace TelveBex.Communication
             printerData.PrinterAlreadyInit = false;
 
             // COM PORT COMMUNICATION
-            if (commPortSettings.CommPortType == ComPort.COMMPORTTYPE.RS232)
+            if (commPortSettings.CommPortType == ComPort.COMMPORTTYPE.SERIAL)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Printer is in COM Port Communication mode");
                 // This stays ERR_NO unless a busy port is reported while opening. It lets the

@@ -46,7 +46,7 @@ namespace TelveBex.Views
         /// "11", with gaps between groups. ImgSel never assigns Default (0), and no branch in
         /// SetIconColor matches it.
         /// </summary>
-        private enum ToolKind
+        internal enum ToolKind
         {
             Default,
             Invert,

@@ -25,7 +25,7 @@ namespace TelveBex.Views
         /// Values 1 to 6 match the strings ImgSel accepts; Op_Back, the default of gBtnOpType,
         /// means no icon was chosen.
         /// </summary>
-        private enum ToolKind
+        internal enum ToolKind
         {
             Op_Back = 0,
             Op_Horizontal_mirror = 1,

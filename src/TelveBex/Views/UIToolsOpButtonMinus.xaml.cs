@@ -8,7 +8,7 @@ namespace TelveBex.Views
 {
     public class UIToolsOpButtonMinus : UserControl, System.Windows.Markup.IComponentConnector
     {
-        private enum MinusButtonState
+        internal enum MinusButtonState
         {
             Normal,
             Hover,
