@@ -131,7 +131,7 @@ namespace PrinterUpgrade
 			// The two header kinds carry the same three facts under different field names; the
 			// rest of the method uses only iNumBanks, iBinSize and bBinBuffer, laid out as
 			// iNumBanks contiguous blocks of iBinSize bytes.
-			if (pswFile.PswType == PSWFile.PSWFILETYPE.PSW_ET1)
+			if (pswFile.PswType == PSWFile.PSWTYPE.TYPE1)
 			{
 				iNumBanks = pswFile.GetHeaderBin().iNumBanks;
 				iBinSize = (int)pswFile.GetHeaderBin().uiBinSize;

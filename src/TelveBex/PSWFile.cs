@@ -553,7 +553,7 @@ namespace TelveBex
                         Components.Add(PSWComponents.PSWCOMPONENTS.FW);
                     }
                     // Insertar el componente MOD_BFONTS si es el BFONTS
-                    else if(PSWHeaderModule.PSWMODULEID.BFONTS == ((PSWHeaderModule)pswHeader).modModuleID)
+                    else if(PSWHeaderModule.PSWMODULEID.FONT == ((PSWHeaderModule)pswHeader).modModuleID)
                     {
                         Components.Add(PSWComponents.PSWCOMPONENTS.MOD_BFONTS);
                     }

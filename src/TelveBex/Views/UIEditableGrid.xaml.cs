@@ -40,6 +40,7 @@ namespace TelveBex.Views
 
         private bool[,] FilledCells;
 
+        public delegate void SelectDrawTypeDelegate(UIEditableGrid.DrawTypes dtype);
         public UIEditableGrid.SelectDrawTypeDelegate SelectDrawTypeDelegateCallback = null;
 
         internal Canvas DrawCanvas;

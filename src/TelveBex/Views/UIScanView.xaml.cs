@@ -171,17 +171,17 @@ namespace TelveBex.Views
         /// Each callback receives one value already converted to the current measurement unit; this
         /// control does not read the returned bool.
         /// </summary>
-        public delegate bool PositionChangedBMRightDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedBMRightDelegate(int m);
         public PositionChangedBMRightDelegate PositionChangedBMRightDelegateCallback;
-        public delegate bool PositionChangedBMWidthDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedBMWidthDelegate(int m);
         public PositionChangedBMWidthDelegate PositionChangedBMWidthDelegateCallback;
-        public delegate bool PositionChangedBMHeightDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedBMHeightDelegate(int m);
         public PositionChangedBMHeightDelegate PositionChangedBMHeightDelegateCallback;
-        public delegate bool PositionChangedCutDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedCutDelegate(int m);
         public PositionChangedCutDelegate PositionChangedCutDelegateCallback;
-        public delegate bool PositionChangedStockControlDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedStockControlDelegate(int m);
         public PositionChangedStockControlDelegate PositionChangedStockControlDelegateCallback;
-        public delegate bool PositionChangedStockControlHeightDelegate(MeasureTools.Measure m);
+        public delegate bool PositionChangedStockControlHeightDelegate(int m);
         public PositionChangedStockControlHeightDelegate PositionChangedStockControlHeightDelegateCallback;
 
         /// <summary>

@@ -33,6 +33,11 @@ namespace TelveBex.Windows
         }
 
         #region Declare member
+        public delegate void SelectFontDelegate(int fontPos);
+        public delegate void SelectCharDelegate(int charPos);
+        public delegate void PrintFontDelegate(string strMenuItem);
+        public delegate void UpdateCompleteTableBitmapDelegate(int iAsciiStart, List<List<bool[]>> charData, int sizeX, int sizeY, int dxMargin);
+
         /// <summary>
         /// 確定已選取字型顯示的Callback.
         /// </summary>
