@@ -18,6 +18,7 @@ using System.Text;
 using TelveBex.Tools;
 using Custom.Tools;
 using PrinterUpgrade;
+using static TelveBex.PrinterSetException;
 
 namespace TelveBex.Communication
 {

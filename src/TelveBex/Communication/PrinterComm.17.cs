@@ -21,7 +21,7 @@ namespace TelveBex.Communication
     public partial class PrinterComm
     {
 
-        private sealed partial class LicenseFlow
+        internal sealed partial class LicenseFlow
         {
             [SecuritySafeCritical]
             static LicenseFlow()

@@ -334,6 +334,8 @@ namespace TelveBex.Models
             #region --- save protocoll version data ---
             ProtVersion.Serialize_Save(ref info, ref ctxt, GenericConst.FILE_CURRENT_VERSION);
             ProtDataAvailable.Serialize_Save(ref info, ref ctxt, GenericConst.FILE_CURRENT_VERSION);
+            // Read back by the loader for every file from level 3 on, before any section test.
+            WindowTabsStatus.Serialize_Save(ref info, ref ctxt, GenericConst.FILE_CURRENT_VERSION);
             #endregion
 
             #region --- save printer setup ---
