@@ -458,7 +458,7 @@ namespace PrinterUpgrade
             }
         }
 
-        private sealed partial class CommSession
+        internal sealed partial class CommSession
         {
             /// <summary>
             /// Shared with the wait callbacks, which report their outcome through Succeeded. Comm

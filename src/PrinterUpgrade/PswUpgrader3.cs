@@ -867,7 +867,7 @@ namespace PrinterUpgrade
             }
         }
 
-        private sealed partial class CommSession
+        internal sealed partial class CommSession
         {
             /// <summary>
             /// Set by the confirmation step and returned as the group's result. It starts false, so

@@ -547,7 +547,7 @@ namespace PrinterUpgrade
 		/// <summary>
 		/// Holds the dotted file release and the printer release so the prompt can show both.
 		/// </summary>
-		private sealed class ReleaseInfo
+		internal sealed class ReleaseInfo
 		{
 			public string PrinterRelease;
 			public string PswRelease;
@@ -608,7 +608,7 @@ namespace PrinterUpgrade
 			public BitSourceType Port;
 		}
 
-		private sealed partial class WriteContext
+		internal sealed partial class WriteContext
 		{
 			/// <summary>
 			/// The outcome of the reset wait that SendFW returns for the last bank.

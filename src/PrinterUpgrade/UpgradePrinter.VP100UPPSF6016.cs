@@ -543,7 +543,7 @@ namespace PrinterUpgrade
 		/// Holds the two release strings compared by the firmware step and shown in the
 		/// confirmation prompt.
 		/// </summary>
-		private sealed class ReleaseInfo
+		internal sealed class ReleaseInfo
 		{
 			public string PrinterFwRelease;
 

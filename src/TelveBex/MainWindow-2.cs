@@ -283,7 +283,7 @@ namespace TelveBex
 			}
 		}
 
-		private sealed class DragState
+		internal sealed class DragState
 		{
 			public int LogoPosition;
 			public LogosInfo Info;
