@@ -115,17 +115,17 @@ namespace TelveBex
 				if (!loaded)
 				{
 					Owner.moduleData = null;
-					Owner.wpModuleDisplay.Visibility = Visibility.Collapsed;
-					Owner.wpModuleDisplay.IsEnabled = false;
-					Owner.wpUpgradeDisplay.Visibility = Visibility.Collapsed;
-					Owner.wpUpgradeDisplay.IsEnabled = false;
+					Owner.writeModuleButton.Visibility = Visibility.Collapsed;
+					Owner.writeModuleButton.IsEnabled = false;
+					Owner.upgradeButton.Visibility = Visibility.Collapsed;
+					Owner.upgradeButton.IsEnabled = false;
 					return;
 				}
 
 				// Names are appended after any items already in the list, then the list is shown
 				// and the empty-list label hidden.
 				ItemNames.ForEach(AddItemName);
-				Owner.lbFileComponents.Visibility = Visibility.Visible;
+				Owner.upgradeListBox.Visibility = Visibility.Visible;
 				Owner.lblEmptyList.Visibility = Visibility.Hidden;
 				if (FeatureFlags.FlagFour)
 				{
@@ -136,25 +136,25 @@ namespace TelveBex
 				// focus.
 				if (ModuleLoaded)
 				{
-					Owner.wpModuleDisplay.Visibility = Visibility.Visible;
-					Owner.wpModuleDisplay.IsEnabled = true;
-					Keyboard.Focus(Owner.wpModuleDisplay);
-					Owner.wpUpgradeDisplay.Visibility = Visibility.Collapsed;
-					Owner.wpUpgradeDisplay.IsEnabled = false;
+					Owner.writeModuleButton.Visibility = Visibility.Visible;
+					Owner.writeModuleButton.IsEnabled = true;
+					Keyboard.Focus(Owner.writeModuleButton);
+					Owner.upgradeButton.Visibility = Visibility.Collapsed;
+					Owner.upgradeButton.IsEnabled = false;
 				}
 				else if (UpgradeLoaded)
 				{
-					Owner.wpModuleDisplay.Visibility = Visibility.Collapsed;
-					Owner.wpModuleDisplay.IsEnabled = false;
-					Owner.wpUpgradeDisplay.Visibility = Visibility.Visible;
-					Owner.wpUpgradeDisplay.IsEnabled = true;
-					Keyboard.Focus(Owner.wpUpgradeDisplay);
+					Owner.writeModuleButton.Visibility = Visibility.Collapsed;
+					Owner.writeModuleButton.IsEnabled = false;
+					Owner.upgradeButton.Visibility = Visibility.Visible;
+					Owner.upgradeButton.IsEnabled = true;
+					Keyboard.Focus(Owner.upgradeButton);
 				}
 			}
 
 			private void AddItemName(string b)
 			{
-				Owner.lbFileComponents.Items.Add(b);
+				Owner.upgradeListBox.Items.Add(b);
 			}
 		}
 

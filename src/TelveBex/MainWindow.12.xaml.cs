@@ -124,13 +124,13 @@ namespace TelveBex
         /// </summary>
         private void UpdateControlStates()
         {
-            MainWindowComponentsOutline.Items.Clear();
+            upgradeListBox.Items.Clear();
 
-            MainWindowComponentsOutline.Visibility = Visibility.Hidden;
-            ModuleController.Visibility = Visibility.Visible;
-            UpgradeController.Visibility = Visibility.Collapsed;
+            upgradeListBox.Visibility = Visibility.Hidden;
+            writeModuleButton.Visibility = Visibility.Visible;
+            upgradeButton.Visibility = Visibility.Collapsed;
 
-            UpgradeController.IsEnabled = false;
+            upgradeButton.IsEnabled = false;
             gbPrintDeviceInfo.Visibility = System.Windows.Visibility.Collapsed;
             gbPrintDeviceInfo.IsEnabled = false;
         }

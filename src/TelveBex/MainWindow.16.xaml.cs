@@ -384,27 +384,27 @@ namespace TelveBex
                 return;
             }
 
-            if (System.Convert.ToInt32(optionButtonTwo.Tag.ToString()) == iTag)
+            if (System.Convert.ToInt32(toolsButton2.Tag.ToString()) == iTag)
             {
-                optionButtonTwo.IsChecked = true;
+                toolsButton2.IsChecked = true;
                 return;
             }
 
-            if (System.Convert.ToInt32(optionButtonThree.Tag.ToString()) == iTag)
+            if (System.Convert.ToInt32(toolsButton3.Tag.ToString()) == iTag)
             {
-                optionButtonThree.IsChecked = true;
+                toolsButton3.IsChecked = true;
                 return;
             }
 
-            if (System.Convert.ToInt32(optionButtonFour.Tag.ToString()) == iTag)
+            if (System.Convert.ToInt32(toolsButton4.Tag.ToString()) == iTag)
             {
-                optionButtonFour.IsChecked = true;
+                toolsButton4.IsChecked = true;
                 return;
             }
 
-            if (System.Convert.ToInt32(optionButtonFive.Tag.ToString()) == iTag)
+            if (System.Convert.ToInt32(toolsButton5.Tag.ToString()) == iTag)
             {
-                optionButtonFive.IsChecked = true;
+                toolsButton5.IsChecked = true;
             }
         }
     }

@@ -41,14 +41,14 @@ namespace TelveBex
             if (buttonItem == null) return;
             importToolsButton.IsChecked = false;
             importToolsButton.Refresh(true);
-            btn_Tools_DrawRectangle.IsChecked = false;
-            btn_Tools_DrawRectangle.Refresh(true);
-            btn_Tools_DrawDot.IsChecked = false;
-            btn_Tools_DrawDot.Refresh(true);
-            btn_Tools_DrawLine.IsChecked = false;
-            btn_Tools_DrawLine.Refresh(true);
-            btn_Tools_DrawNone.IsChecked = false;
-            btn_Tools_DrawNone.Refresh(true);
+            toolsButton2.IsChecked = false;
+            toolsButton2.Refresh(true);
+            toolsButton3.IsChecked = false;
+            toolsButton3.Refresh(true);
+            toolsButton4.IsChecked = false;
+            toolsButton4.Refresh(true);
+            toolsButton5.IsChecked = false;
+            toolsButton5.Refresh(true);
             buttonItem.IsChecked = true;
             buttonItem.Refresh(true);
             // Tag must hold integer text. A non-numeric Tag makes Convert.ToInt32 throw
@@ -66,10 +66,10 @@ namespace TelveBex
             if (buttonItem == null) return;
             exportToolsButton.IsChecked = false;
             exportToolsButton.Refresh(true);
-            btn_Tools_ColorRed.IsChecked = false;
-            btn_Tools_ColorRed.Refresh(true);
-            btn_Tools_ColorErase.IsChecked = false;
-            btn_Tools_ColorErase.Refresh(true);
+            toolsButton6.IsChecked = false;
+            toolsButton6.Refresh(true);
+            toolsButton7.IsChecked = false;
+            toolsButton7.Refresh(true);
             buttonItem.IsChecked = true;
             buttonItem.Refresh(true);
             int type = Convert.ToInt32(buttonItem.Tag.ToString());

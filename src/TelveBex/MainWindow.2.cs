@@ -414,92 +414,92 @@ namespace TelveBex
                             // test-images button and ExportButton.
                             if ((printerData.ToolsData.Tools1 & 1u) != 0)
                             {
-                                ButtonToolsTestImages.IsEnabled = true;
-                                ButtonToolsTestImagesIcon.Visibility = Visibility.Visible;
+                                uploadRow1Button.IsEnabled = true;
+                                uploadRow1Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ButtonToolsTestImages.IsEnabled = false;
-                                ButtonToolsTestImagesIcon.Visibility = Visibility.Collapsed;
+                                uploadRow1Button.IsEnabled = false;
+                                uploadRow1Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 2u) != 0)
                             {
-                                ToolsButtonFinishing.IsEnabled = true;
-                                ToolsButtonFinishingIcon.Visibility = Visibility.Visible;
+                                uploadRow2Button.IsEnabled = true;
+                                uploadRow2Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ToolsButtonFinishing.IsEnabled = false;
-                                ToolsButtonFinishingIcon.Visibility = Visibility.Collapsed;
+                                uploadRow2Button.IsEnabled = false;
+                                uploadRow2Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 4u) != 0)
                             {
                                 ExportButton.IsEnabled = true;
-                                ToolsHeadTestIcon.Visibility = Visibility.Visible;
+                                uploadRow3Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
                                 ExportButton.IsEnabled = false;
-                                ToolsHeadTestIcon.Visibility = Visibility.Collapsed;
+                                uploadRow3Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 8u) != 0)
                             {
-                                ToolsJamRecovery.IsEnabled = true;
-                                ToolsJamRecoveryIcon.Visibility = Visibility.Visible;
+                                uploadRow4Button.IsEnabled = true;
+                                uploadRow4Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ToolsJamRecovery.IsEnabled = false;
-                                ToolsJamRecoveryIcon.Visibility = Visibility.Collapsed;
+                                uploadRow4Button.IsEnabled = false;
+                                uploadRow4Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 16u) != 0)
                             {
-                                ToolsAutoInit.IsEnabled = true;
-                                ToolsAutoInitIcon.Visibility = Visibility.Visible;
+                                uploadRow5Button.IsEnabled = true;
+                                uploadRow5Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ToolsAutoInit.IsEnabled = false;
-                                ToolsAutoInitIcon.Visibility = Visibility.Collapsed;
+                                uploadRow5Button.IsEnabled = false;
+                                uploadRow5Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 32u) != 0)
                             {
-                                ToolsFlashReset.IsEnabled = true;
-                                ToolsFlashResetIcon.Visibility = Visibility.Visible;
+                                uploadRow6Button.IsEnabled = true;
+                                uploadRow6Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ToolsFlashReset.IsEnabled = false;
-                                ToolsFlashResetIcon.Visibility = Visibility.Collapsed;
+                                uploadRow6Button.IsEnabled = false;
+                                uploadRow6Text.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.ToolsData.Tools1 & 64u) != 0)
                             {
-                                ToolsGenericCommand.IsEnabled = true;
-                                ToolsGenericCommandIcon.Visibility = Visibility.Visible;
+                                uploadRow7Button.IsEnabled = true;
+                                uploadRow7Text.Visibility = Visibility.Visible;
                             }
                             else // Disable ..
                             {
-                                ToolsGenericCommand.IsEnabled = false;
-                                ToolsGenericCommandIcon.Visibility = Visibility.Collapsed;
+                                uploadRow7Button.IsEnabled = false;
+                                uploadRow7Text.Visibility = Visibility.Collapsed;
                             }
                         }
                         else
                         {
                             // With no ToolsData, only the seven icons are collapsed. Each button
                             // keeps the enabled state left by the previous refresh.
-                            ButtonToolsTestImagesIcon.Visibility = Visibility.Collapsed;
-                            ToolsButtonFinishingIcon.Visibility = Visibility.Collapsed;
-                            ToolsHeadTestIcon.Visibility = Visibility.Collapsed;
-                            ToolsJamRecoveryIcon.Visibility = Visibility.Collapsed;
-                            ToolsAutoInitIcon.Visibility = Visibility.Collapsed;
-                            ToolsFlashResetIcon.Visibility = Visibility.Collapsed;
-                            ToolsGenericCommandIcon.Visibility = Visibility.Collapsed;
+                            uploadRow1Text.Visibility = Visibility.Collapsed;
+                            uploadRow2Text.Visibility = Visibility.Collapsed;
+                            uploadRow3Text.Visibility = Visibility.Collapsed;
+                            uploadRow4Text.Visibility = Visibility.Collapsed;
+                            uploadRow5Text.Visibility = Visibility.Collapsed;
+                            uploadRow6Text.Visibility = Visibility.Collapsed;
+                            uploadRow7Text.Visibility = Visibility.Collapsed;
                         }
 
                         // The tools tab is shown and marked 5 whether or not ToolsData was
@@ -662,19 +662,19 @@ namespace TelveBex
 
                         if (blackmarkData.BackgroundImage != null)
                         {
-                            previewOptionButton.IsEnabled = true;
-                            previewOptionPanel.IsEnabled = true;
-                            previewActionButton.IsEnabled = true;
-                            previewActionPanel.Visibility = Visibility.Visible;
+                            fitWidthButton.IsEnabled = true;
+                            zoomPanel.IsEnabled = true;
+                            fitHeightButton.IsEnabled = true;
+                            scalePanel.Visibility = Visibility.Visible;
                         }
                         else
                         {
-                            previewOptionButton.IsEnabled = false;
-                            previewOptionPanel.IsEnabled = false;
-                            previewActionButton.IsEnabled = false;
+                            fitWidthButton.IsEnabled = false;
+                            zoomPanel.IsEnabled = false;
+                            fitHeightButton.IsEnabled = false;
                             // Hidden, unlike Collapsed, keeps the action panel's layout space
                             // while it is invisible.
-                            previewActionPanel.Visibility = Visibility.Hidden;
+                            scalePanel.Visibility = Visibility.Hidden;
                         }
 
                         // Both DPI values must be set before any conversion below, because every
@@ -705,16 +705,16 @@ namespace TelveBex
 
                         if (blackmarkData.TemplateData[selected].BThreshold != null)
                         {
-                            bThresholdPanel.Visibility = Visibility.Visible;
+                            blackmarkLeftPanel.Visibility = Visibility.Visible;
                             // The edit's minimum and maximum are set before SetValueNum, so the
                             // value is applied against the new limits.
-                            bThresholdEdit.MinValue = blackmarkData.TemplateData[selected].BThreshold.ValMin.Value;
-                            bThresholdEdit.MaxValue = blackmarkData.TemplateData[selected].BThreshold.ValMax.Value;
-                            bThresholdEdit.SetValueNum(blackmarkData.TemplateData[selected].BThreshold.Value.Value);
+                            blackmarkLeftEdit.MinValue = blackmarkData.TemplateData[selected].BThreshold.ValMin.Value;
+                            blackmarkLeftEdit.MaxValue = blackmarkData.TemplateData[selected].BThreshold.ValMax.Value;
+                            blackmarkLeftEdit.SetValueNum(blackmarkData.TemplateData[selected].BThreshold.Value.Value);
                         }
                         else
                         {
-                            bThresholdPanel.Visibility = Visibility.Collapsed;
+                            blackmarkLeftPanel.Visibility = Visibility.Collapsed;
                         }
 
                         // The top margin comes from the shared black-mark data, not from the
@@ -1132,79 +1132,79 @@ namespace TelveBex
                             // as enabled, and collapses three and four.
                             if ((printerData.OptFeatData.OptFeat1 & 1u) != 0)
                             {
-                                optFeatOneButton.IsEnabled = true;
-                                optFeatOneActiveMark.Visibility = Visibility.Collapsed;
-                                optFeatOnePanel.Visibility = Visibility.Visible;
+                                operationRow1ButtonA.IsEnabled = true;
+                                operationRow1Value.Visibility = Visibility.Collapsed;
+                                operationRow1Panel.Visibility = Visibility.Visible;
                                 if ((printerData.OptFeatStatus.OptFeatStatus1 & 1u) != 0)
                                 {
-                                    optFeatOneButton.IsEnabled = false;
-                                    optFeatOneActiveMark.Visibility = Visibility.Visible;
+                                    operationRow1ButtonA.IsEnabled = false;
+                                    operationRow1Value.Visibility = Visibility.Visible;
                                 }
                             }
                             else
                             {
                                 // An unsupported feature disables its button and collapses its
                                 // panel, and the active mark is not changed.
-                                optFeatOneButton.IsEnabled = false;
-                                optFeatOnePanel.Visibility = Visibility.Collapsed;
+                                operationRow1ButtonA.IsEnabled = false;
+                                operationRow1Panel.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.OptFeatData.OptFeat1 & 4u) != 0)
                             {
-                                optFeatThreeButton.IsEnabled = true;
-                                optFeatThreeActiveMark.Visibility = Visibility.Collapsed;
-                                optFeatThreePanel.Visibility = Visibility.Visible;
+                                operationRow3ButtonA.IsEnabled = true;
+                                operationRow3Value.Visibility = Visibility.Collapsed;
+                                operationRow3Panel.Visibility = Visibility.Visible;
                                 if ((printerData.OptFeatStatus.OptFeatStatus1 & 4u) != 0)
                                 {
-                                    optFeatThreeButton.IsEnabled = false;
-                                    optFeatThreeActiveMark.Visibility = Visibility.Visible;
+                                    operationRow3ButtonA.IsEnabled = false;
+                                    operationRow3Value.Visibility = Visibility.Visible;
                                 }
                             }
                             else
                             {
-                                optFeatThreeButton.IsEnabled = false;
-                                optFeatThreePanel.Visibility = Visibility.Collapsed;
+                                operationRow3ButtonA.IsEnabled = false;
+                                operationRow3Panel.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.OptFeatData.OptFeat1 & 2u) != 0)
                             {
-                                optFeatTwoButton.IsEnabled = true;
-                                optFeatTwoActiveMark.Visibility = Visibility.Collapsed;
-                                optFeatTwoPanel.Visibility = Visibility.Visible;
+                                operationRow2ButtonA.IsEnabled = true;
+                                operationRow2Value.Visibility = Visibility.Collapsed;
+                                operationRow2Panel.Visibility = Visibility.Visible;
                                 if ((printerData.OptFeatStatus.OptFeatStatus1 & 2u) != 0)
                                 {
-                                    optFeatTwoButton.IsEnabled = false;
-                                    optFeatTwoActiveMark.Visibility = Visibility.Visible;
+                                    operationRow2ButtonA.IsEnabled = false;
+                                    operationRow2Value.Visibility = Visibility.Visible;
                                 }
                             }
                             else
                             {
-                                optFeatTwoButton.IsEnabled = false;
-                                optFeatTwoPanel.Visibility = Visibility.Collapsed;
+                                operationRow2ButtonA.IsEnabled = false;
+                                operationRow2Panel.Visibility = Visibility.Collapsed;
                             }
 
                             if ((printerData.OptFeatData.OptFeat1 & 8u) != 0)
                             {
-                                optFeatFourButton.IsEnabled = true;
-                                optFeatFourActiveMark.Visibility = Visibility.Collapsed;
-                                optFeatFourPanel.Visibility = Visibility.Visible;
+                                operationRow4ButtonA.IsEnabled = true;
+                                operationRow4Value.Visibility = Visibility.Collapsed;
+                                operationRow4Panel.Visibility = Visibility.Visible;
                                 if ((printerData.OptFeatStatus.OptFeatStatus1 & 8u) != 0)
                                 {
-                                    optFeatFourButton.IsEnabled = false;
-                                    optFeatFourActiveMark.Visibility = Visibility.Visible;
+                                    operationRow4ButtonA.IsEnabled = false;
+                                    operationRow4Value.Visibility = Visibility.Visible;
                                 }
                             }
                             else
                             {
-                                optFeatFourButton.IsEnabled = false;
-                                optFeatFourPanel.Visibility = Visibility.Collapsed;
+                                operationRow4ButtonA.IsEnabled = false;
+                                operationRow4Panel.Visibility = Visibility.Collapsed;
                             }
                         }
                         else
                         {
                             // With no OptFeatData, only feature one's panel is collapsed. The
                             // other three panels keep their previous state.
-                            optFeatOnePanel.Visibility = Visibility.Collapsed;
+                            operationRow1Panel.Visibility = Visibility.Collapsed;
                         }
 
                         TabItemFive.Visibility = Visibility.Visible;

@@ -124,14 +124,14 @@ namespace TelveBex
                 Owner.doneEvent.Reset();
                 Owner.workerThread.Start();
                 Owner.statusItemPanel.IsEnabled = true;
-                Owner.statusHeader.Content = SetDateTimeTag.DecodeNameString(5, 782115112, null, typeof(UpgradeHeader));
+                Owner.startPrintJobButton.Content = SetDateTimeTag.DecodeNameString(5, 782115112, null, typeof(UpgradeHeader));
                 // From here, tab six and the other controls are disabled, the minimize buttons are
                 // hidden, scrolling is off and the session indicator is shown.
                 Owner.UpdateTabAvailability(false, Owner.TabItemSix);
                 Owner.SetControlsEnabled(false, true);
                 Owner.SetMinimizeButtonsVisible(false);
                 Owner.ContentScroller.IsEnabled = false;
-                Owner.sessionIndicator.Visibility = Visibility.Visible;
+                Owner.printJobStatusText.Visibility = Visibility.Visible;
             }
         }
 
@@ -149,7 +149,7 @@ namespace TelveBex
 
             public void ReadRangeValue()
             {
-                ProgressValue = (int)Owner.progressRange.Value;
+                ProgressValue = (int)Owner.printJobSlider.Value;
             }
 
             public void RefreshGenStatus()
@@ -177,7 +177,7 @@ namespace TelveBex
 
             public void ReadRangeMax()
             {
-                ProgressValue = (int)Owner.progressRange.Value;
+                ProgressValue = (int)Owner.printJobSlider.Value;
             }
         }
 

@@ -64,7 +64,7 @@ namespace TelveBex
                 // Index 0 serves tags whose first field is 1 and index 1 serves all others, so the
                 // array needs two entries.
                 var bitMasks = (uint[])result;
-                foreach (var child in GenericFunctions.GetChildren(Owner.border_uiitems_act, true))
+                foreach (var child in GenericFunctions.GetChildren(Owner.operationsPanel, true))
                 {
                     if (child.GetType() != typeof(Button)) continue;
                     var button = (Button)child;
@@ -102,7 +102,7 @@ namespace TelveBex
                     // button's tag under a culture-aware comparison; if none matches, only the
                     // button changes.
                     TextBlock note = null;
-                    foreach (var item in GenericFunctions.GetChildren(Owner.border_uiitems_act, true))
+                    foreach (var item in GenericFunctions.GetChildren(Owner.operationsPanel, true))
                     {
                         if (item.GetType() != typeof(TextBlock)) continue;
                         var tag = (string)((TextBlock)item).Tag;

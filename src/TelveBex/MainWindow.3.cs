@@ -515,7 +515,7 @@ namespace TelveBex
             // The status panel is disabled because no thread feeds it any more.
             statusItemPanel.IsEnabled = false;
 
-            StartStopButton.Content = SetDateTimeTag.DecodeString(null, 4, 40860210, null);
+            startPrintJobButton.Content = SetDateTimeTag.DecodeString(null, 4, 40860210, null);
             // Every tab except TabItemSix is re-enabled; TabItemSix keeps whatever state it had.
             UpdateTabAvailability(true, TabItemSix);
 
@@ -525,7 +525,7 @@ namespace TelveBex
             ContentScroller.IsEnabled = true;
 
             // The progress area is collapsed, so it takes no layout space when idle.
-            ProgressArea.Visibility = Visibility.Collapsed;
+            printJobStatusText.Visibility = Visibility.Collapsed;
 
             // General, extended and info status are all reset, so values from the stopped session
             // are not shown.
