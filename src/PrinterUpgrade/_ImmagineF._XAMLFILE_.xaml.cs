@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Markup;
 
 namespace PrinterUpgrade {
-	internal sealed class MessageDialog : Window, IComponentConnector {
+	internal sealed partial class MessageDialog : Window, IComponentConnector {
 		internal string Caption {
 			get => this.Title;
 			set {
@@ -24,15 +24,6 @@ namespace PrinterUpgrade {
 		}
 
 		public const string BlankText = "     ";
-
-		internal System.Windows.Controls.Image IconImage;
-		internal System.Windows.Controls.TextBlock MessageTextBlock;
-		internal System.Windows.Controls.Button OkButton;
-		internal System.Windows.Controls.Button CancelButton;
-		internal System.Windows.Controls.Button YesButton;
-		internal System.Windows.Controls.Button NoButton;
-
-		private bool _contentLoaded;
 
 		private MessageBoxResult messageBoxResult;
 
@@ -245,57 +236,5 @@ namespace PrinterUpgrade {
 			this.Close();
 		}
 		#endregion
-
-		/// <summary>
-		/// InitializeComponent
-		/// </summary>
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocater = new Uri(TelveBex.App.DecryptString(8, 'S', 10, 1812921141), UriKind.Relative);
-			Application.LoadComponent(this, resourceLocater);
-		}
-
-		/// <summary>
-		/// Connect
-		/// </summary>
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				this.IconImage = (System.Windows.Controls.Image)target;
-				break;
-			case 2:
-				this.MessageTextBlock = (System.Windows.Controls.TextBlock)target;
-				break;
-			case 3:
-				this.OkButton = (System.Windows.Controls.Button)target;
-				this.OkButton.Click += new RoutedEventHandler(this.button_ok_click);
-				break;
-			case 4:
-				this.CancelButton = (System.Windows.Controls.Button)target;
-				this.CancelButton.Click += new RoutedEventHandler(this.quit_button_click);
-				break;
-			case 5:
-				this.YesButton = (System.Windows.Controls.Button)target;
-				this.YesButton.Click += new RoutedEventHandler(this.button_yes_click);
-				break;
-			case 6:
-				this.NoButton = (System.Windows.Controls.Button)target;
-				this.NoButton.Click += new RoutedEventHandler(this.button_no_click);
-				break;
-			default:
-				this._contentLoaded = true;
-				break;
-			}
-		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Windows.Media;
 
 namespace TelveBex.Views
 {
-    public class UIToolsOpButtonPlus : UserControl, System.Windows.Markup.IComponentConnector
+    public partial class UIToolsOpButtonPlus : UserControl, System.Windows.Markup.IComponentConnector
     {
         private enum PlusButtonState
         {
@@ -31,10 +31,6 @@ namespace TelveBex.Views
         public bool Clicked { get; set; }
         private PlusButtonState _nCurrentStatus;
         private PlusButtonState _nLastStatus;
-
-        internal System.Windows.Controls.Border ButtonBorder;
-        internal System.Windows.Controls.Grid ButtonGrid;
-        internal System.Windows.Shapes.Path IconPath;
 
         public UIToolsOpButtonPlus()
         {
@@ -109,49 +105,6 @@ namespace TelveBex.Views
             _nCurrentStatus = PlusButtonState.Hover;
             this.Refresh(true);
             return;
-        }
-
-        private bool _bInitialized = false;
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (_bInitialized)
-            {
-                return;
-            }
-            _bInitialized = true;
-            System.Uri resourceLocater = new System.Uri("/TelveBex;component/views/uitoolsopbuttonplus.xaml", System.UriKind.Relative);
-
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-        }
-
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.ButtonBorder = ((System.Windows.Controls.Border)(target));
-                    return;
-                case 2:
-                    this.ButtonGrid = ((System.Windows.Controls.Grid)(target));
-                    this.ButtonGrid.MouseEnter += new System.Windows.Input.MouseEventHandler(this._rootGrid_OnMouseEnter);
-
-                    this.ButtonGrid.MouseLeave += new System.Windows.Input.MouseEventHandler(this._rootGrid_OnMouseLeave);
-
-                    this.ButtonGrid.MouseDown += new System.Windows.Input.MouseButtonEventHandler(this._rootGrid_OnMouseDown);
-
-                    this.ButtonGrid.MouseUp += new System.Windows.Input.MouseButtonEventHandler(this._rootGrid_OnMouseUp);
-
-                    return;
-                case 3:
-                    this.IconPath = ((System.Windows.Shapes.Path)(target));
-                    return;
-                default:
-                    this._bInitialized = true;
-                    return;
-            }
         }
     }
 }

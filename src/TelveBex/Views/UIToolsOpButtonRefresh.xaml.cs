@@ -23,7 +23,7 @@ namespace TelveBex.Views
         /// </summary>
         public event EventHandler UiClick;
 
-        enum RefreshButtonState
+        internal enum RefreshButtonState
         {
             Normal,
             Hover,

@@ -16,16 +16,8 @@ namespace TelveBex.Views {
     /// <summary>
     ///  UserControlCharToPrintBox
     /// </summary>
-    public class UserControlCharToPrintBox : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+    public partial class UserControlCharToPrintBox : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
         
-        
-        #line 10 "..\..\UserControlCharToPrintBox.xaml"
-        internal System.Windows.Controls.TextBlock BoxTextBlock;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         
         public UserControlCharToPrintBox(string strBoxText) {
             InitializeComponent();
@@ -36,36 +28,6 @@ namespace TelveBex.Views {
             }
             this.Width = 30d;
             this.Height = 30d;
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/TelveBex;component/views/usercontrolchartoprintbox.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\UserControlCharToPrintBox.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.BoxTextBlock = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

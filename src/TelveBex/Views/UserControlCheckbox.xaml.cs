@@ -22,13 +22,8 @@ namespace TelveBex.Views
     }
     
 
-    public class UserControlCheckbox : UserControl, IComponentConnector
+    public partial class UserControlCheckbox : UserControl, IComponentConnector
     {
-        internal Border CheckboxBorder;
-        internal TextBlock CheckboxText;
-        internal CheckBox MainCheckBox;
-        private bool _contentLoaded;
-
         public UserControlCheckbox()
         {
             this.InitializeComponent();
@@ -55,42 +50,6 @@ namespace TelveBex.Views
                 CheckboxText.SetValue(TextBlock.FontWeightProperty, FontWeights.UltraBold);
             else
                 CheckboxText.SetValue(TextBlock.FontWeightProperty, FontWeights.Normal);
-        }
-
-        /// <summary>
-		/// InitializeComponent
-		/// </summary>
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocator = new Uri(TelveBex.Models.ToolsItems.SetDateTimeTag.DecodeNameString(1, 782116107, null, typeof(global::PrinterUpgrade.PswUpgrader2.ConfirmDialogState)), UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.CheckboxBorder = (Border)target;
-                    return;
-                case 2:
-                    this.CheckboxText = (TextBlock)target;
-                    return;
-                case 3:
-                    this.MainCheckBox = ((CheckBox)(target));
-                    this.MainCheckBox.Checked += new RoutedEventHandler(this.CheckboxChecbox_Changed);
-                    this.MainCheckBox.Unchecked += new RoutedEventHandler(this.CheckboxChecbox_Changed);
-                    return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace TelveBex.Windows {
     /// <summary>
     /// SetAFontInformationsWindow
     /// </summary>
-    public class SetAFontInformationsWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
+    public partial class SetAFontInformationsWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector {
         
         private bool supportLongFileName;
         private bool showFilename;
@@ -36,56 +36,6 @@ namespace TelveBex.Windows {
         private ulong fontId;
         private AFontsItem.AFontsStorage fontStorage;
         
-        
-        #line 40 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.Grid mainGrid;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 47 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.Label fontLabel;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 49 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.TextBox filenameTextBox;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 67 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.TextBox idTextBox;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 92 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.ComboBox storageComboBox;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 100 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.Button okButton;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 101 "..\..\SetAFontInformationsWindow.xaml"
-        internal System.Windows.Controls.Button cancelButton;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
         
         public string FontFilename {
             get {
@@ -236,90 +186,6 @@ namespace TelveBex.Windows {
         
         private void TBchangeFontID_TextChanged(object sender, TextChangedEventArgs e) {
             ValidateData(true);
-        }
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/TelveBex;component/windows/setafontinformationswindow.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\SetAFontInformationsWindow.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.Loaded += new System.Windows.RoutedEventHandler(this.Window_Loaded);
-            
-            #line default
-            #line hidden
-            return;
-            case 2:
-            this.mainGrid = ((System.Windows.Controls.Grid)(target));
-            return;
-            case 3:
-            this.fontLabel = ((System.Windows.Controls.Label)(target));
-            return;
-            case 4:
-            this.filenameTextBox = ((System.Windows.Controls.TextBox)(target));
-            
-            #line 49 "..\..\SetAFontInformationsWindow.xaml"
-            this.filenameTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.TBchangeFileName_PreviewTextInput);
-            
-            #line default
-            #line hidden
-            
-            #line 50 "..\..\SetAFontInformationsWindow.xaml"
-            this.filenameTextBox.TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.TBchangeFileName_TextChanged);
-            
-            #line default
-            #line hidden
-            return;
-            case 5:
-            this.idTextBox = ((System.Windows.Controls.TextBox)(target));
-            
-            #line 67 "..\..\SetAFontInformationsWindow.xaml"
-            this.idTextBox.PreviewTextInput += new System.Windows.Input.TextCompositionEventHandler(this.TBchangeFontID_PreviewTextInput);
-            
-            #line default
-            #line hidden
-            
-            #line 68 "..\..\SetAFontInformationsWindow.xaml"
-            this.idTextBox.TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.TBchangeFontID_TextChanged);
-            
-            #line default
-            #line hidden
-            return;
-            case 6:
-            this.storageComboBox = ((System.Windows.Controls.ComboBox)(target));
-            return;
-            case 7:
-            this.okButton = ((System.Windows.Controls.Button)(target));
-            
-            #line 100 "..\..\SetAFontInformationsWindow.xaml"
-            this.okButton.Click += new System.Windows.RoutedEventHandler(this.SetButton_Click);
-            
-            #line default
-            #line hidden
-            return;
-            case 8:
-            this.cancelButton = ((System.Windows.Controls.Button)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }
