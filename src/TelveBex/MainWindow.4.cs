@@ -214,13 +214,13 @@ namespace TelveBex
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689608282, 7, 3L));
 
 				//show error label
-				CustomMessageBox.ShowOK(TelveBex.Localization.Resources.PrinterNotAvailable,
-					Localization.Resources.Error, MessageBoxImage.Exclamation);
+				CustomMessageBox.ShowOK(Properties.Resources.PrinterNotAvailable,
+					Properties.Resources.Error, MessageBoxImage.Exclamation);
 				return;
 			}
 
 			//create a new window and fill it with data, then show it
-			ComboElementsWindow window = new ComboElementsWindow(TelveBex.Localization.Resources.BlackmarkScanDistancesHeader,
+			ComboElementsWindow window = new ComboElementsWindow(Properties.Resources.BlackmarkScanDistancesHeader,
 				GenericConst.Blackmark_ScanDistances, GenericConst.Blackmark_ScanDistances_def);
 			window.ShowDialog();
 
@@ -257,7 +257,7 @@ namespace TelveBex
 		/// </summary>
 		private object ReadBlackmarkPicture(CommLayer comm, ref CommPortSettings commSettings, int index, int ddd, WaitingWindow win)
 		{
-			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, TelveBex.Localization.Resources.BlackmarkReadTemplate);
+			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, Properties.Resources.BlackmarkReadTemplate);
 			// Becomes true on success, or the PrinterSetException itself for parameter or command
 			// errors, so a caller can tell a rejected request from other failures, which leave it
 			// false.
@@ -266,13 +266,13 @@ namespace TelveBex
 			
 			try
 			{
-				WaitingWindow.SetWaitingWindowText(win, TelveBex.Localization.Resources.BlackmarkReadTemplate +"\n" + "test_1", "test_2", "test3");
+				WaitingWindow.SetWaitingWindowText(win, Properties.Resources.BlackmarkReadTemplate +"\n" + "test_1", "test_2", "test3");
 
 				// The comm layer is initialised before every read.
 				printerComm.PrnCom_Init(comm, ref printerData, ref commSettings);
 
 				//load template file
-				WaitingWindow.SetWaitingWindowText(win, Localization.Resources.BlackmarkLoadingFile, UiHelpers.DecodeString(null, 2, 1108681800), "");
+				WaitingWindow.SetWaitingWindowText(win, Properties.Resources.BlackmarkLoadingFile, UiHelpers.DecodeString(null, 2, 1108681800), "");
 
 				printerComm.PrnCom_ReadBlackmarkIntPicture(comm, ref printerData, ref commSettings, index, ddd);
 
@@ -295,7 +295,7 @@ namespace TelveBex
 			}
 
 			// The log shows True, False or the exception text, depending on the outcome.
-			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, Localization.Resources.BlackmarkReadingFile + result.ToString() + Localization.Resources.File);
+			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, Properties.Resources.BlackmarkReadingFile + result.ToString() + Properties.Resources.File);
 
 			return result;
 		}

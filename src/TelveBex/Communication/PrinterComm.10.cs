@@ -16,6 +16,7 @@ using TelveBex.Models;
 using TelveBex.Models.UpgradeItems;
 using System.Text;
 using TelveBex.Tools;
+using TelveBex.Properties;
 using Custom.Tools;
 using PrinterUpgrade;
 

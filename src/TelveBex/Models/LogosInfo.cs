@@ -52,10 +52,10 @@ namespace TelveBex.Models
         }
 
         /// <summary>
-        /// NoUpgrade is the only value, so UpgradeType stays NoUpgrade whether it is left at its
-        /// default or loaded.
+        /// NoUpgrade is the default value; SetupFields sets M1 when the logo's upgrade field
+        /// names it.
         /// </summary>
-        public enum LogoUpgradetype { NoUpgrade, }
+        public enum LogoUpgradetype { NoUpgrade, M1, }
         LogoUpgradetype _upgradeType;
         public LogoUpgradetype UpgradeType
         {

@@ -21,6 +21,11 @@ namespace TelveBex.Tools
             return string.Empty;
         }
 
+        internal static string LoadString(string resourceId)
+        {
+            return string.Empty; // hidden text, not in the source
+        }
+
         internal static string ThreadDecrypt(string fallback, object textId, params object[] args)
         {
             return string.Empty;

@@ -33,7 +33,7 @@ namespace TelveBex.Windows
             // Null or empty arguments keep the text set in the XAML.
             if(strTabString != null && strTabString != "")
             {
-                TabRadioButton.Content = EnumHelper.GetEnumText<SetupItemTypeString>(SetupItemTypeString.TAB) + strTabString + EnumHelper.GetEnumText<NullEnumTypeString>(NullEnumTypeString.EmptyString);
+                TabRadioButton.Content = EnumHelper.GetEnumText<FillParamtype>(FillParamtype.TAB) + strTabString + EnumHelper.GetEnumText<NullEnumTypeString>(NullEnumTypeString.EmptyString);
             }
             
 
