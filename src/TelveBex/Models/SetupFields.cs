@@ -1852,6 +1852,151 @@ namespace TelveBex.Models
         }
 
         /// <summary>
+        /// Create the setup item described by an ID info answer (protocoll 100). Same walk as
+        /// ProtocollFields.CreateSetupItemType: STX, command id, setup id, link count, three
+        /// fields per link, type code, the type's own fields, then the checksum of the low byte
+        /// of the sum of every field checksum after STX.
+        /// </summary>
+        /// <param name="numErrors">Number of errors found, passed to the type parser</param>
+        /// <returns>SetupItemType, null on error</returns>
+        public object CreateSetupItemType_Prot100(ref ulong numErrors)
+        {
+            int iIndexField = 0;
+            ulong lCalcCheckSum = 0;
+            ulong lType;
+            ulong lNumLinks;
+            ulong lSetupId;
+            object item = null;
+            ProtocollFieldInfo pf;
+            List<SetupItemLink> listLinks = new List<SetupItemLink>();
+
+            // STX
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_STX)
+                return null;
+
+            // Command id
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VCMDID_VALUE)
+                return null;
+            lCalcCheckSum += pf.FieldCksum;
+
+            // Setup id
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                return null;
+            lSetupId = (ulong)pf.FieldValueInt;
+            lCalcCheckSum += pf.FieldCksum;
+
+            // Number of links
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                return null;
+            lNumLinks = (ulong)pf.FieldValueInt;
+            lCalcCheckSum += pf.FieldCksum;
+
+            for (int i = 0; i < (int)lNumLinks; i++)
+            {
+                SetupItemLink link = new SetupItemLink();
+                link.IdDst = lSetupId;
+
+                // Comparison: a found tag, optionally followed by a not-found tag after a comma
+                pf = ListFields[iIndexField++];
+                string tagFound;
+                string tagNotFound = null;
+                if (pf.FieldValueStr.IndexOf(TelveBex.Models.ToolsItems.BlackmarkAutosetTag.DecryptString(6L, 1070619586, 8, 3)) != -1)
+                {
+                    string[] vCompareTypes = pf.FieldValueStr.Split(new char[] { ',' });
+                    if (vCompareTypes.Length != 2)
+                        return null;
+                    tagFound = vCompareTypes[0];
+                    tagNotFound = vCompareTypes[1];
+                }
+                else
+                    tagFound = pf.FieldValueStr;
+
+                if (tagFound.IndexOf(SetDateTimeTag.DecodeLiteral(null, 4, 1553389044)) != -1)
+                {
+                    link.ViewFoundOp = MainWindow.ViewOperation.HIDE;
+                    link.ViewFailOp = MainWindow.ViewOperation.SHOW;
+                }
+                else if (tagFound.IndexOf(SetDateTimeTag.DecodeNameString(4, 782118243, null, typeof(PrinterUpgrade.BitSourceType.PrinterTypeMarker))) != -1)
+                {
+                    link.ViewFoundOp = MainWindow.ViewOperation.DISABLE;
+                    link.ViewFailOp = MainWindow.ViewOperation.SHOW;
+                }
+                else
+                {
+                    link.ViewFoundOp = MainWindow.ViewOperation.SHOW;
+                    link.ViewFailOp = MainWindow.ViewOperation.HIDE;
+                }
+
+                if (tagNotFound == null)
+                    link.ViewFailOp = MainWindow.ViewOperation.SHOW;
+                else if (tagNotFound.IndexOf(SetDateTimeTag.DecodeLiteral(null, 1, 1553389041)) != -1)
+                    link.ViewFailOp = MainWindow.ViewOperation.HIDE;
+                else if (tagNotFound.IndexOf(SetDateTimeTag.DecodeNameString(2, 782118245, null, typeof(PrinterUpgrade.PrinterUpgrader2.FirmwareVersionInfo))) != -1)
+                    link.ViewFailOp = MainWindow.ViewOperation.SHOW;
+                else
+                    link.ViewFailOp = MainWindow.ViewOperation.DISABLE;
+                lCalcCheckSum += pf.FieldCksum;
+
+                // Source id
+                pf = ListFields[iIndexField++];
+                if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                    return null;
+                link.IdSrc = (ulong)pf.FieldValueInt;
+                lCalcCheckSum += pf.FieldCksum;
+
+                // Value to compare
+                pf = ListFields[iIndexField++];
+                if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                    return null;
+                link.ValueToCheck = pf.FieldValueInt;
+                listLinks.Add(link);
+                lCalcCheckSum += pf.FieldCksum;
+            }
+
+            // Setup type
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                return null;
+            lType = (ulong)pf.FieldValueInt;
+            lCalcCheckSum += pf.FieldCksum;
+
+            switch (lType)
+            {
+                case 1:
+                    item = ExtractIDInfo_TypeList_Prot100(ref iIndexField, ref lCalcCheckSum, ref numErrors);
+                    break;
+                case 2:
+                    item = ExtractIDInfo_TypeNumeric_Prot100(ref iIndexField, ref lCalcCheckSum, ref numErrors);
+                    break;
+                case 3:
+                    item = ExtractIDInfo_TypeDateTime_Prot100(ref iIndexField, ref lCalcCheckSum, ref numErrors);
+                    break;
+                case 4:
+                    item = ExtractIDInfo_TypeString_Prot100(ref iIndexField, ref lCalcCheckSum, ref numErrors);
+                    break;
+            }
+            if (item == null)
+                return null;
+
+            (item as SetupItemType).Type = (byte)lType;
+            (item as SetupItemType).Id = lSetupId;
+            if (listLinks.Count > 0)
+                (item as SetupItemType).ListLinks = new List<SetupItemLink>(listLinks);
+
+            // Checksum
+            pf = ListFields[iIndexField++];
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+                return null;
+            if (pf.FieldValueInt != (long)(lCalcCheckSum & 0xff))
+                return null;
+            return item;
+        }
+
+        /// <summary>
         /// Create a logo item from the fields list (protocoll 100)
         /// </summary>
         /// <param name="numErrors">Number of errors found</param>

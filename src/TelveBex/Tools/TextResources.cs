@@ -97,6 +97,12 @@ namespace TelveBex
         internal static readonly string Print_SetupItems = string.Empty;
     }
 
+    internal static class LanguageResources
+    {
+        internal static readonly string sending_data = string.Empty;
+        internal static readonly string writing_printer_memory = string.Empty;
+    }
+
     internal static class DT
     {
         internal static string GetValue(string key)
