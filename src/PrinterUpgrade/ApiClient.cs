@@ -334,7 +334,7 @@ namespace PrinterUpgrade
             // encoding and then Base64-encoded for the authorization header.
             string credentials = Convert.ToBase64String(
                                     Encoding.GetEncoding( ConsoleManager.DecodeTextWide( 689603273, 7, 10L ) ).GetBytes(
-                                        user + SetDateTimeTag.DecodeNameString( 1, 782118862, null, typeof( OS ) ) + password ) );
+                                        user + SetDateTimeTag.DecodeNameString( 1, 782118862, null, typeof( OSManager.OS ) ) + password ) );
 
             // The header is added before the null check below, while payload may still be null.
             request.Headers.Add( SetDateTimeTag.DecodeString( null, 6, 40854201, payload ), BlackmarkAutosetTag.DecryptString( 10L, 1070615809, 1, 9 ) + credentials );
@@ -433,5 +433,7 @@ namespace PrinterUpgrade
         public ApiClient()
         {
         }
+
+        private class ConfigRecord { }
     }
 }

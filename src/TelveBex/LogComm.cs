@@ -160,7 +160,7 @@ namespace TelveBex
             }
 
             // Set log file path
-            LogFilePath = LogFolder + Hdrs.LOGFILE;
+            LogFilePath = LogFolder + FILENAME_LSTATUS;
 
             // m_bInited is set only after LogFilePath is assigned, so WriteLog never sees an
             // initialised state with an empty path.

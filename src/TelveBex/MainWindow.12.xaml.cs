@@ -45,7 +45,7 @@ namespace TelveBex
             loadWorker.waitingWindow = new WaitingWindow();
 
             loadWorker.waitingWindow.Owner = Application.Current.MainWindow;
-            loadWorker.waitingWindow.SetWaitingWindowText(SetDateTimeTag.DecodeLiteral(null, 0, 1553387631), SetDateTimeTag.DecodeString(null, 4, 40860452, null), ConsoleManager.DecodeText(1057311293, 4, null));
+            WaitingWindow.SetWaitingWindowText(loadWorker.waitingWindow, SetDateTimeTag.DecodeLiteral(null, 0, 1553387631), SetDateTimeTag.DecodeString(null, 4, 40860452, null), ConsoleManager.DecodeText(1057311293, 4, null));
 
             loadWorker.fileList = new List<string>();
 
@@ -106,7 +106,7 @@ namespace TelveBex
             loadContext.WaitDialog.Owner = Application.Current.MainWindow;
             // The chosen filename is passed into the second text call, so the waiting window's
             // text depends on the file being loaded.
-            loadContext.WaitDialog.SetWaitingWindowText(SetDateTimeTag.DecodeNameString(8, 782116309, null, typeof(BitSourceType.YesNoButtonKey)), SetDateTimeTag.DecodeString(null, 1, 40860449, filename), ConsoleManager.DecodeText(1057311294, 7, null));
+            WaitingWindow.SetWaitingWindowText(loadContext.WaitDialog, SetDateTimeTag.DecodeNameString(8, 782116309, null, typeof(BitSourceType.YesNoButtonKey)), SetDateTimeTag.DecodeString(null, 1, 40860449, filename), ConsoleManager.DecodeText(1057311294, 7, null));
 
             loadContext.ItemNames = new List<string>();
             bgWorker.DoWork += new DoWorkEventHandler(loadContext.LoadModuleAndUpgrade);
@@ -312,11 +312,11 @@ namespace TelveBex
             bool bRes = false;
             try
             {
-                frmWriteProgress.SetWaitingWindowText(SetDateTimeTag.DecodeLiteral(null, 7, 1553387520), ConsoleManager.DecodeText(1057311290, 3, null), ConsoleManager.DecodeText(1057311290, 3, null));
+                WaitingWindow.SetWaitingWindowText(frmWriteProgress, SetDateTimeTag.DecodeLiteral(null, 7, 1553387520), ConsoleManager.DecodeText(1057311290, 3, null), ConsoleManager.DecodeText(1057311290, 3, null));
                 // portSettings is passed by ref, so PrnCom_Init may change it; whatever it holds
                 // afterwards is what the module write uses.
                 printerComm.PrnCom_Init(prnCom, ref printerData, ref portSettings);
-                frmWriteProgress.SetWaitingWindowText(ConsoleManager.DecodeTextWide(689608275, 0, 2L), ConsoleManager.DecodeTextWide(689608249, 5, 1L), ConsoleManager.DecodeText(1057311289, 0, null));
+                WaitingWindow.SetWaitingWindowText(frmWriteProgress, ConsoleManager.DecodeTextWide(689608275, 0, 2L), ConsoleManager.DecodeTextWide(689608249, 5, 1L), ConsoleManager.DecodeText(1057311289, 0, null));
                 printerComm.PrnCom_WriteModule(prnCom, modData, portSettings, frmWriteProgress, this);
                 bRes = true;
             }

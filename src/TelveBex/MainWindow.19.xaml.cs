@@ -69,7 +69,7 @@ namespace TelveBex
             // so each canvas holds exactly one row.
             iCharsOnPage = 0;
             desCanvas = new Canvas();
-            desCanvas.Background = new SolidColorBrush(WpfSupport.RGBColor(255, 255, 255));
+            desCanvas.Background = new SolidColorBrush(SetDateTimeTag.CreateColorFromRgb(255, 255, 255, '\0', 0));
             desCanvas.Width = 0;
             desCanvas.Height = 0;
 
@@ -119,7 +119,7 @@ namespace TelveBex
 
             using (graph = Graphics.FromImage(b))
             {
-                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(WpfSupport.GdiColor(255, 255, 255)))
+                using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(SetDateTimeTag.CreateColorFromArgb(255, 255, 255, '\0', 0)))
                 {
                     graph.FillRectangle(brush, 0, 0, fontData.SizeX, fontData.SizeY);
                 }
@@ -141,7 +141,7 @@ namespace TelveBex
                 if (iCharsOnPage == 0)
                 {
                     desCanvas = new Canvas();
-                    desCanvas.Background = new SolidColorBrush(WpfSupport.RGBColor(255, 255, 255));
+                    desCanvas.Background = new SolidColorBrush(SetDateTimeTag.CreateColorFromRgb(255, 255, 255, '\0', 0));
                     desCanvas.Width = 0;
                     desCanvas.Height = 0;
                 }

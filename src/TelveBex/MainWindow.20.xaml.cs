@@ -305,5 +305,7 @@ namespace TelveBex
 			// item under the pointer.
 			DragDrop.DoDragDrop(listBox, item, DragDropEffects.Move);
 		}
+
+		private class SourceInfo { }
 	}
 }

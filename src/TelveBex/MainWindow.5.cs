@@ -136,9 +136,9 @@ namespace TelveBex
                     Owner.PositionWindow();
 
                     // The waiter is closed before the optional confirmation, which appears only
-                    // while FeatureFlags.Enabled is true.
+                    // while FeatureFlags.FlagEleven is true.
                     Waiter.Close();
-                    if (FeatureFlags.Enabled)
+                    if (FeatureFlags.FlagEleven)
                     {
                         CustomMessageBox.ShowOK(SetDateTimeTag.DecodeLiteral(null, 1, 1553390925), GeneratedInternalTypeHelper.DecodeString(7, 1734059856, null), MessageBoxImage.Asterisk);
                     }
@@ -208,7 +208,7 @@ namespace TelveBex
                     Owner.PositionWindow();
 
                     Waiter.Close();
-                    if (FeatureFlags.Enabled)
+                    if (FeatureFlags.FlagEleven)
                     {
                         CustomMessageBox.ShowOK(SetDateTimeTag.DecodeLiteral(null, 8, 1553390916), GeneratedInternalTypeHelper.DecodeString(7, 1734059856, null), MessageBoxImage.Asterisk);
                     }
@@ -265,7 +265,7 @@ namespace TelveBex
                     Owner.PositionWindow();
 
                     Waiter.Close();
-                    if (FeatureFlags.Enabled)
+                    if (FeatureFlags.FlagEleven)
                     {
                         CustomMessageBox.ShowOK(SetDateTimeTag.DecodeLiteral(null, 3, 1553390927), GeneratedInternalTypeHelper.DecodeString(7, 1734059856, null), MessageBoxImage.Asterisk);
                     }
@@ -349,7 +349,7 @@ namespace TelveBex
                 {
                     Owner.PositionWindow();
                     Waiter.Close();
-                    if (FeatureFlags.Enabled)
+                    if (FeatureFlags.FlagEleven)
                     {
                         CustomMessageBox.ShowOK(SetDateTimeTag.DecodeLiteral(null, 1, 1553390925), GeneratedInternalTypeHelper.DecodeString(2, 1734059861, null), MessageBoxImage.Asterisk);
                     }

@@ -2,7 +2,7 @@
  * Reads every data section of a connected printer into one shared PrinterData object, always in
  * the same order: open communication, read setup data, then logos, tools, printer status,
  * black-mark interactive settings, advanced fonts and optional features. Each step first updates
- * the waiting window through the object w. It then calls one PrinterCommands method, passing the
+ * the waiting window through the object w. It then calls one printerComm method, passing the
  * same commLayer, pdl and pcom by reference, so whatever one call leaves in pdl or pcom is what
  * the next call sees. A failure to open communication always ends the load. A failure in a later
  * step ends it only when FeatureFlags.FlagFive is off; otherwise that section's tab is marked
@@ -20,6 +20,7 @@ using TelveBex.Views;
 using TelveBex.Windows;
 using XamlGeneratedNamespace;
 using System;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -68,7 +69,7 @@ namespace TelveBex
                 WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeLiteral(null, 5, 1553387522), ConsoleManager.DecodeText(1057311289, 0, null), ConsoleManager.DecodeText(1057311291, 2, null));
                 // Any state this call puts into pdl or pcom is what all later PrnCom_ calls in
                 // this method receive.
-                PrinterCommands.PrnCom_Init(commLayer, ref pdl, ref pcom);
+                printerComm.PrnCom_Init(commLayer, ref pdl, ref pcom);
                 flag = true;
             }
             catch (BribeVio ex)
@@ -117,7 +118,7 @@ namespace TelveBex
                 // The final argument is true here, while the logo read passes false. The returned
                 // array is read only at index 1, so an array shorter than two elements throws
                 // IndexOutOfRangeException, which lands in the general Exception handler below.
-                ulong[] setupResult = PrinterCommands.PrnCom_ReadSetupData(commLayer, ref pdl, ref pcom, true);
+                ulong[] setupResult = printerComm.PrnCom_ReadSetupData(commLayer, ref pdl, ref pcom, true);
                 // Any nonzero count at index 1 counts as changed. For example, {0, 0} leaves
                 // setupDataChanged false, while {0, 3} sets it true. The value at index 0 is never
                 // used.
@@ -205,7 +206,7 @@ namespace TelveBex
                 {
                     WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeNameString(8, 782115573, null, typeof(UserControlDataTypeString)), ConsoleManager.DecodeTextObject(1145121766, w, 7), ConsoleManager.DecodeText(1057311295, 6, null));
                     // The last argument is false, unlike the true passed to the setup read.
-                    PrinterCommands.PrnCom_ReadLogos(commLayer, ref pdl, ref pcom, false);
+                    printerComm.PrnCom_ReadLogos(commLayer, ref pdl, ref pcom, false);
                     flag = true;
                 }
                 catch (BribeVio ex)
@@ -281,7 +282,7 @@ namespace TelveBex
                     WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeNameString(7, 782115578, null, typeof(PrinterData)), SetDateTimeTag.DecodeString(null, 5, 40860732, null), ConsoleManager.DecodeText(1057311289, 0, null));
                     // This call is made only after the logo step has finished or was skipped, so
                     // pdl already holds any logo data read in this call.
-                    PrinterCommands.PrnCom_ReadTools(commLayer, ref pdl, ref pcom);
+                    printerComm.PrnCom_ReadTools(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
                 catch (BribeVio ex)
@@ -356,7 +357,7 @@ namespace TelveBex
                     // Uses the same commLayer and pcom as every earlier step. The earlier steps in
                     // this method do not reopen or close the connection, so this read relies on
                     // the channel that initialization left in place.
-                    PrinterCommands.PrnCom_ReadStatusInfo(commLayer, ref pdl, ref pcom);
+                    printerComm.PrnCom_ReadStatusInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
                 catch (BribeVio ex)
@@ -428,7 +429,7 @@ namespace TelveBex
                 {
                     WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeNameString(1, 782115580, null, typeof(UpgElementsWindow)), SetDateTimeTag.DecodeNameString(5, 782116123, null, typeof(LogosInfo.LogoUpgradetype)), ConsoleManager.DecodeText(1057311281, 8, null));
                     // Runs after the status step, so any status data read above is already in pdl.
-                    PrinterCommands.PrnCom_ReadBlackmarkIntInfo(commLayer, ref pdl, ref pcom);
+                    printerComm.PrnCom_ReadBlackmarkIntInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
                 catch (BribeVio ex)
@@ -501,7 +502,7 @@ namespace TelveBex
                     WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeNameString(7, 782115578, null, typeof(PrinterUpgrader.UsbResetWorker)), SetDateTimeTag.DecodeLiteral(null, 6, 1553387592), ConsoleManager.DecodeText(1057311295, 6, null));
                     // Reads font information into pdl using the connection state set up by the
                     // earlier steps.
-                    PrinterCommands.PrnCom_ReadAdvancedFontsInfo(commLayer, ref pdl, ref pcom);
+                    printerComm.PrnCom_ReadAdvancedFontsInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
                 catch (BribeVio ex)
@@ -573,7 +574,7 @@ namespace TelveBex
                     WaitingWindow.SetWaitingWindowText(w, SetDateTimeTag.DecodeNameString(4, 782115577, null, typeof(PswUpgrader.UpgradeStrings)), ConsoleManager.DecodeText(1057310135, 3, null), ConsoleManager.DecodeText(1057311290, 3, null));
                     // The last PrinterCommands call in the method. After it returns, only the
                     // choice of the final message remains.
-                    PrinterCommands.PrnCom_ReadOptionalFeature(commLayer, ref pdl, ref pcom);
+                    printerComm.PrnCom_ReadOptionalFeature(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
                 catch (BribeVio ex)

@@ -234,7 +234,7 @@ namespace TelveBex
 			context.waitingWindow = new WaitingWindow();
 			
 			context.waitingWindow.Owner = App.Current.MainWindow;
-			context.waitingWindow.SetWaitingWindowText( "Saving module", "Please, wait, this operation could take some time...", "This window will close when the operation finishes." );
+			WaitingWindow.SetWaitingWindowText(context.waitingWindow, "Saving module", "Please, wait, this operation could take some time...", "This window will close when the operation finishes." );
 			
 			bw.DoWork		+= new DoWorkEventHandler( context.OnWriteDoWork );
 			bw.RunWorkerCompleted	+= new RunWorkerCompletedEventHandler( context.OnWriteCompleted );

@@ -1642,5 +1642,7 @@ namespace TelveBex.Communication
             return oRet as byte[];
         }
         #endregion Private Functions
+
+        public class PacketInfo { }
     }
 }

@@ -72,7 +72,7 @@ namespace TelveBex.Communication
             // This is the only read that passes an explicit wait, GETPROTOCOLVERSION_TIMEOUT;
             // later reads use ReadProtocollData's own default, and a null result from any of them
             // means no usable reply.
-            byte[] command = Models.Commands.GetCommand_GetProtocolVersion();
+            byte[] command = Commands.GetCommand_GetProtocolVersion();
             ccomLayer.Write(command);
             data = ccomLayer.ReadProtocollData(GenericConst.GETPROTOCOLVERSION_TIMEOUT);
             if (data == null) 
@@ -118,7 +118,7 @@ namespace TelveBex.Communication
 			// simply skips the block.
 			printerData.ProtDataAvailable.Init();
 
-            command = Models.Commands.GetCommand_GetDataAvailable();
+            command = Commands.GetCommand_GetDataAvailable();
             ccomLayer.Write(command);
             data = ccomLayer.ReadProtocollData(); 
             if (data != null) 
@@ -166,7 +166,7 @@ namespace TelveBex.Communication
                 // version request.
                 ccomLayer.Write(Commands.Cmd_CommandCAN);
 			    
-				command = Models.Commands.GetCommand_GetAdvancedFontsSupported();
+				command = Commands.GetCommand_GetAdvancedFontsSupported();
                 ccomLayer.Write(command);
                 data = ccomLayer.ReadProtocollData();
                 if(data == null) 
@@ -209,7 +209,7 @@ namespace TelveBex.Communication
 
 					// The list request for file-name fonts must decode to string[]; each entry is
 					// later sent back as the key of a single-font request.
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -249,7 +249,7 @@ namespace TelveBex.Communication
 					// list runs no requests.
 					for(int i=0;i<fontNames.Length;i++)
 					{
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontNames[i]);
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontNames[i]);
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 
@@ -304,7 +304,7 @@ namespace TelveBex.Communication
 					// own id array.
 					int[] fontIDs = null;
 
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -341,7 +341,7 @@ namespace TelveBex.Communication
 					{
 						// The number is sent as its decimal text, so id 3 is requested as "3", and
 						// the same text becomes the descriptor key below.
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 
@@ -393,7 +393,7 @@ namespace TelveBex.Communication
 				
 					int[] fontIDs = null;
 				
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -430,7 +430,7 @@ namespace TelveBex.Communication
 
 					for(int i=0;i<fontIDs.Length;i++)
 					{
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 

@@ -105,6 +105,15 @@ namespace TelveBex.Models
         }
 
         /// <summary>
+        /// Key format of one numeric field, e.g. "min" gives "min_{0:D4}"; the item id fills the
+        /// placeholder. The same keys are used for every file version.
+        /// </summary>
+        private string GetSerializationStrFormat(string strField, string strFileVersion)
+        {
+            return strField + "_{0:D4}";
+        }
+
+        /// <summary>
         /// Only the range and step are compared, not the description or either current value. Two
         /// items with min 0, max 10 and step 1 are equal even if their current values differ. All
         /// comparisons are exact float tests.

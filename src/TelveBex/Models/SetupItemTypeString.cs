@@ -171,6 +171,9 @@ namespace TelveBex.Models
             info.AddValue(string.Format("UiValStr_{0:D4}", iID) , strTempCurUIValue    , typeof(string));
         }
 
+        // Key under which EnumHelper finds the text in front of the tab choice.
+        public static readonly SetupItemTypeString TAB = null;
+
         /// <summary>
         /// Builds a new item from the keys written by Serialize_Save. The DataMask must be read
         /// before the decryption step below, because that step decides from the mask.

@@ -57,7 +57,7 @@ namespace TelveBex.Upgrade
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                 // Any read failure leaves _b null, which sends control to the registry fallbacks
                 // below.
-                _b = App.ReadFileBytes(strPath + SubPathName);
+                _b = App.ReadFileBytes(strPath + SubPathName, 3, 11);
             }
             catch (Exception)
             {
@@ -74,7 +74,7 @@ namespace TelveBex.Upgrade
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                     try
                     {
-                        _b = App.ReadFileBytes(strPath + SubPathName);
+                        _b = App.ReadFileBytes(strPath + SubPathName, 3, 11);
                     }
                     catch (Exception)
                     {
@@ -93,7 +93,7 @@ namespace TelveBex.Upgrade
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                     try
                     {
-                        _b = App.ReadFileBytes(strPath + SubPathName);
+                        _b = App.ReadFileBytes(strPath + SubPathName, 3, 11);
                     }
                     catch (Exception)
                     {

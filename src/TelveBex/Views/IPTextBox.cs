@@ -449,5 +449,7 @@ namespace TelveBex.Views
                 c.CancelCommand();
             }
         }
+
+        public class TextBoxMatcher { }
     }
 }

@@ -6,6 +6,7 @@
  * DrawEverything so the screen matches the cells. Null cells are never changed and are never
  * copied.
  */
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

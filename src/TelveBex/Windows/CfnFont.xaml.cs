@@ -205,7 +205,7 @@ namespace TelveBex.Windows
 						tips = string.Format("ASCII {0} (0x{1:X2})", i, i);
 
 					item.FontBuffer = fontData.charData[(i - start)].GetFontMask();
-					item.ToolTipsObj = new UICharTooltip(item.Image.Source, tips);
+					item.ToolTipsObj = new UICharTooltip((BitmapSource)item.Image.Source, tips);
 					item.Tag = (i - start).ToString();
 					item.ichar = i - start;
 				}

@@ -55,8 +55,8 @@ namespace TelveBex.Windows
         /// Text restored when an edit makes the name invalid; it is replaced by every name that
         /// passes the check in nameofprinter_TextChanged.
         /// </summary>
-        private string previousName = Latin1.EthLocatorMaxChars;
-        string AllowedChars = Latin1.CharSetName;
+        private string previousName = string.Empty;
+        string AllowedChars = Numbers + LowerChars + UpperChars + CommentChars;
 
         public string IPSelected { get; set; }
 
@@ -131,7 +131,7 @@ namespace TelveBex.Windows
             }
             else
             {
-                this.PrinterNameBox.Text = Latin1.EthLocatorMaxChars;
+                this.PrinterNameBox.Text = string.Empty;
             }
             bool? eddy = this.DhcpCheckBox.IsChecked;
             this.StaticSetting_ON(eddy.Value);
@@ -543,5 +543,8 @@ namespace TelveBex.Windows
                 WaitWindow.ShowDialog();
             }
         }
+
+        public class ScanContext { }
+        public class SaveContext { }
     }
 }

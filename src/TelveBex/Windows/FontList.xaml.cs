@@ -62,6 +62,7 @@ namespace TelveBex.Windows
         /// 已選取的下載字型.
         /// </summary>
         private FontData _fntData;
+        public FontData font { get { return _fntData; } }
 
         /// <summary>
         /// 已選取字元時會被框起來的實體.

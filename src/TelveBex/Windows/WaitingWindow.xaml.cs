@@ -6,6 +6,7 @@
 using TelveBex.Tools;
 using TelveBex.Views;
 using System;
+using System.ComponentModel;
 using System.Windows;
 
 namespace TelveBex.Windows
@@ -23,6 +24,23 @@ namespace TelveBex.Windows
 
      Icon = IconManager.GetIcon();
      Owner = MainWindow.currentIstance;
+    }
+
+    // Texts of the waiting window's first line.
+    public static class WaitingTextLANG
+    {
+      public static string verify_paper_data_to_printer { get { return string.Empty; } } // hidden text, not in the source
+      public static string reading_printer_memory { get { return string.Empty; } } // hidden text, not in the source
+      public static string formating_logo { get { return string.Empty; } } // hidden text, not in the source
+    }
+
+    public class WaitingTextState { }
+    public class TextUpdateContext { }
+
+    // Completion handler of a background worker shown with this window: closes the window.
+    public void CloseAfterWait(object sender, RunWorkerCompletedEventArgs e)
+    {
+      Close();
     }
 
     private void Image_Loaded(object sender, RoutedEventArgs e)

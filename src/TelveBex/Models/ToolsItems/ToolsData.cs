@@ -61,6 +61,13 @@ namespace TelveBex.Models.ToolsItems
             DEFAULT = 0x0000,
         }
 
+        // Keys of the two masks in a setup file.
+        const string STR_TOOLS1 = "Tools1";
+        const string STR_TOOLS2 = "Tools2";
+        const string STR_TOOL_DESCRIPTION = ""; // hidden text, not in the source
+        const string STR_TOOL_DESCRIPTION_FORMAT1 = ""; // hidden text, not in the source
+        const string STR_TOOL_DESCRIPTION_FORMAT2 = ""; // hidden text, not in the source
+
         uint _tools1;
         uint _tools2;
         public uint Tools1

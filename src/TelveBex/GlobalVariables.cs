@@ -1,0 +1,11 @@
+/*
+ * Program-wide references that model code reaches without a window of its own.
+ */
+namespace TelveBex
+{
+    public static class GlobalVariables
+    {
+        // The main window currently shown.
+        public static MainWindow mainWindow { get { return MainWindow.currentIstance; } }
+    }
+}
