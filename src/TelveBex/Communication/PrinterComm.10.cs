@@ -73,7 +73,7 @@ namespace TelveBex.Communication
             // This is the only read that passes an explicit wait, GETPROTOCOLVERSION_TIMEOUT;
             // later reads use ReadProtocollData's own default, and a null result from any of them
             // means no usable reply.
-            byte[] command = Models.Commands.GetCommand_GetProtocolVersion();
+            byte[] command = Commands.GetCommand_GetProtocolVersion();
             ccomLayer.Write(command);
             data = ccomLayer.ReadProtocollData(GenericConst.GETPROTOCOLVERSION_TIMEOUT);
             if (data == null) 
@@ -119,7 +119,7 @@ namespace TelveBex.Communication
 			// simply skips the block.
 			printerData.ProtDataAvailable.Init();
 
-            command = Models.Commands.GetCommand_GetDataAvailable();
+            command = Commands.GetCommand_GetDataAvailable();
             ccomLayer.Write(command);
             data = ccomLayer.ReadProtocollData(); 
             if (data != null) 
@@ -167,7 +167,7 @@ namespace TelveBex.Communication
                 // version request.
                 ccomLayer.Write(Commands.Cmd_CommandCAN);
 			    
-				command = Models.Commands.GetCommand_GetAdvancedFontsSupported();
+				command = Commands.GetCommand_GetAdvancedFontsSupported();
                 ccomLayer.Write(command);
                 data = ccomLayer.ReadProtocollData();
                 if(data == null) 
@@ -210,7 +210,7 @@ namespace TelveBex.Communication
 
 					// The list request for file-name fonts must decode to string[]; each entry is
 					// later sent back as the key of a single-font request.
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -250,7 +250,7 @@ namespace TelveBex.Communication
 					// list runs no requests.
 					for(int i=0;i<fontNames.Length;i++)
 					{
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontNames[i]);
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontNames[i]);
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 
@@ -305,7 +305,7 @@ namespace TelveBex.Communication
 					// own id array.
 					int[] fontIDs = null;
 
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -342,7 +342,7 @@ namespace TelveBex.Communication
 					{
 						// The number is sent as its decimal text, so id 3 is requested as "3", and
 						// the same text becomes the descriptor key below.
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 
@@ -394,7 +394,7 @@ namespace TelveBex.Communication
 				
 					int[] fontIDs = null;
 				
-					command = Models.Commands.GetCommand_GetAdvancedFontsList(fontType);
+					command = Commands.GetCommand_GetAdvancedFontsList(fontType);
                     ccomLayer.Write(command);
                     data = ccomLayer.ReadProtocollData();
                     if (data == null) 
@@ -431,7 +431,7 @@ namespace TelveBex.Communication
 
 					for(int i=0;i<fontIDs.Length;i++)
 					{
-						command = Models.Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
+						command = Commands.GetCommand_GetAdvancedFont(fontType, fontIDs[i].ToString());
                         ccomLayer.Write(command);
                         data = ccomLayer.ReadProtocollData();
                         if (data == null) 
