@@ -42,7 +42,7 @@ namespace PrinterUpgrade {
 				return tmp_11;
 			}
 			set {
-				this.NoButton.Content = TelveBex.GenericFunctions.Ⴀ(value);
+				this.NoButton.Content = TelveBex.GenericFunctions.CreateButtonContent(value);
 			}
 		}
 		internal String OkButtonText {
@@ -51,7 +51,7 @@ namespace PrinterUpgrade {
 				return tmp_1;
 			}
 			set {
-				this.OkButton.Content = TelveBex.GenericFunctions.Ⴀ(value);
+				this.OkButton.Content = TelveBex.GenericFunctions.CreateButtonContent(value);
 			}
 		}
 		internal String CancelButtonText {
@@ -60,7 +60,7 @@ namespace PrinterUpgrade {
 				return tmp_0;
 			}
 			set {
-				this.CancelButton.Content = TelveBex.GenericFunctions.Ⴀ(value);
+				this.CancelButton.Content = TelveBex.GenericFunctions.CreateButtonContent(value);
 			}
 		}
 		internal String YesButtonText {
@@ -69,7 +69,7 @@ namespace PrinterUpgrade {
 				return tmp_4;
 			}
 			set {
-				this.YesButton.Content = TelveBex.GenericFunctions.Ⴀ(value);
+				this.YesButton.Content = TelveBex.GenericFunctions.CreateButtonContent(value);
 			}
 		}
 

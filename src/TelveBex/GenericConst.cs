@@ -307,7 +307,38 @@ namespace TelveBex
         /// </summary>
         public static readonly int[] USbDevice_IncludeEnum = new int[] { 12156, 24581 };
         
+        /// <summary>
+        /// Shared texts. The text members are hidden behind decoder calls in this program and
+        /// their keys are not in the source.
+        /// </summary>
+        public static readonly String EMPTY_STRING = String.Empty;
+        public static readonly String PLEASE_WAIT = String.Empty;       // hidden text, not in the source
+        public static readonly String APPNAME = String.Empty;           // hidden text, not in the source
+        public static readonly String OLD_SOFTWARE_NAME = String.Empty; // hidden text, not in the source
+        public static readonly String FALSE_CONST = String.Empty;       // hidden text, not in the source
+        public static readonly String PRINT_TEXT_MAXSIZE = String.Empty; // hidden text, not in the source
+
         #region ENUMS
+
+        /// <summary>
+        /// Setup item kinds as saved to file; the values follow the PROT_TYPE_* codes.
+        /// </summary>
+        public enum SetupItem_Type : Int32
+        {
+            LIST = PROT_TYPE_LIST,
+            NUMERIC = PROT_TYPE_NUMERIC,
+            DATATIME = PROT_TYPE_DATETIME,
+            STRING = PROT_TYPE_STRING,
+            CHECKBOXES = PROT_TYPE_CHECKBOXES
+        }
+
+        /// <summary>
+        /// Tool identifiers; callers cast them to the tool type to read its description.
+        /// </summary>
+        public enum ToolId : Int32
+        {
+            ReadNumItem
+        }
 
         /// <summary>
         /// The codes fall into bands that can be told apart by bits. The control codes 0x11 to 0x14
@@ -338,6 +369,13 @@ namespace TelveBex
             FTYPE_VINT_VALUE = 0x1200,
             FTYPE_VCMDID_VALUE = 0x1400,
             FTYPE_STRING_VALUE = 0x1800,
+            /// <summary>
+            /// Further value kinds; their codes are not in the source, so they take free values
+            /// inside the FTYPE_VALUE band.
+            /// </summary>
+            FTYPE_VFLOAT_VALUE = 0x1300,
+            FTYPE_PARAMID_VALUE = 0x1500,
+            FTYPE_NAME_VALUE = 0x1600,
             FTYPE_EMPTY = 0x2000,
             /// <summary>
             /// 0x3000 is FTYPE_VALUE | FTYPE_EMPTY. A test for the 0x1000 bit, or for the 0x2000
