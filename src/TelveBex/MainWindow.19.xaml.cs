@@ -277,11 +277,11 @@ namespace TelveBex
                 {          
                     // The waiting window shows the initialise message before the connection is set
                     // up, then switches to the load-fonts message for the read.
-                    fmWaitDesign.SetWaitingWindowText("", string.Empty, LocalizationTools.GetString(LocalizationTools.Tag_CommonInitialize));
+                    WaitingWindow.SetWaitingWindowText(fmWaitDesign, "", string.Empty, LocalizationTools.GetString(LocalizationTools.Tag_CommonInitialize));
                     // Initialize communication and printerdata
                     printerComm.PrnCom_Init(commLayer, ref printerData, ref commportsettings);
 
-                    fmWaitDesign.SetWaitingWindowText("", LocalizationTools.GetString(LocalizationTools.Tag_CommonLoadFonts), string.Empty);
+                    WaitingWindow.SetWaitingWindowText(fmWaitDesign, "", LocalizationTools.GetString(LocalizationTools.Tag_CommonLoadFonts), string.Empty);
                     // Load fonts into FontData
                     printerComm.PrnCom_ReadModuleFont(commLayer, ref printerData, ref recdata, ref commportsettings);
 

@@ -432,7 +432,7 @@ namespace TelveBex
                 // Print it
 
                 // Is it a description with its text?
-                if (objtoprt.Type == ObjectToPrint.ObjectToPrintType.PRNOBJ_TEXT)
+                if (objtoprt.Type == ObjectToPrint.ObjectToPrintType.PRNOBJ_SETUPITEM)
                 {
                     // Are we at the end of the page for this line, then prepare other page
                     if (lineHeight + PrnFnt_Title.GetHeight(e.Graphics) >= docHeight)

@@ -98,7 +98,7 @@ namespace TelveBex.Windows {
                 this.Height -= storageRowHeight.Value;
                 return;
             }
-            if (initialStorage == AFontsItem.AFontsStorage.Internal) {
+            if (initialStorage == AFontsItem.AFontsStorage.INTERNAL) {
                 storageComboBox.SelectedIndex = 0;
                 return;
             }

@@ -90,7 +90,7 @@ namespace TelveBex.Windows {
         this.Height = (this.Height - gl.Value);
       }
       else {
-        if ((nStorageOrigin == TelveBex.Models.LogoItem.LogoStorage.lsFlash)) {
+        if ((nStorageOrigin == TelveBex.Models.LogoItem.LogoStorage.INTERNAL)) {
           this.storageComboBox.SelectedIndex = 0;
         }
         else {
