@@ -50,6 +50,11 @@ namespace TelveBex.Views
             LEFT = 3
         }
 
+        // The grid is built in code by InitializeComponent, so no markup ever calls Connect.
+        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
+        {
+        }
+
         /// <summary>
         /// The isInitialized guard makes this run at most once, so repeated calls add no duplicate
         /// handlers or menu items; the canvas becomes the control's whole content.
