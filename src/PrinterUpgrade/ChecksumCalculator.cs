@@ -36,7 +36,7 @@ namespace PrinterUpgrade{
             {
                 text = text.Remove(64);
             }
-            byte[] bytes = TelveBex.Views.Cell.ႠႨ(923, 971).GetBytes(text.PadLeft(64, '0'));
+            byte[] bytes = TelveBex.App.ResolveEncoding(923, 971).GetBytes(text.PadLeft(64, '0'));
             // The 64-character cap bounds the byte count, so the int sum stays far below overflow.
             for (int index = 0; index < bytes.Length; index++)
             {

@@ -19,7 +19,7 @@ namespace PrinterUpgrade {
 				return tmp;
 			}
 			set {
-				this.MessageTextBlock.Text = TelveBex.Views.Cell.Ⴈ<string, string>(value, TelveBex.Models.ToolsItems.BlackmarkAutosetTag.DecryptString(2L, 1070618336, 8, 5), 251, 246);
+				this.MessageTextBlock.Text = TelveBex.Views.Cell.Concat<string, string>(value, TelveBex.Models.ToolsItems.BlackmarkAutosetTag.DecryptString(2L, 1070618336, 8, 5), 251, 246);
 			}
 		}
 

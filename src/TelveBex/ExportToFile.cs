@@ -294,7 +294,7 @@ namespace TelveBex
                         string exportValue = stringValue;
 
                         if ( mainPData.SetupItems[i].IsReadOnlyParam() == false ) {
-                            if ( mainPData.SetupItems[i].Type == SetupItemType.SetupSelectType.ST_STRING ) {
+                            if ( mainPData.SetupItems[i].Type == GenericConst.PROT_TYPE_STRING ) {
                                 SetupItemTypeString item = (SetupItemTypeString)mainPData.SetupItems[i];
                                 // Either bit masks the shown value. For example, DataMask 2049 or
                                 // 1 shows TxtExportHiddenValue, while 4 shows the real value.

@@ -87,7 +87,7 @@ namespace TelveBex.Models
 
             // This is a substring match, so any command value that contains the ReadNumItem
             // description is accepted.
-            if (cmd.IndexOf(((ToolType)GenericConst.ToolId.ReadNumItem).GetDescription()) == -1)
+            if (cmd.IndexOf(GenericConst.ToolId.ReadNumItem.ToDescription()) == -1)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Команда " + cmd + " не обрабатывается");
                 return null;
