@@ -37,7 +37,7 @@ namespace PrinterUpgrade
         public PrinterUpgrader2() 
             : base()
         {
-            this.UpgradeMode = UpgradePrinter.UPGRADEMODE.U3;
+            this.UpgradeMode = UpgradePrinter.UPGRADEMODE.ModeThree;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace PrinterUpgrade
         /// Returns true when the banks were sent or when no upgrade is needed, false on any
         /// failure, and null when the user declines the confirmation dialog.
         /// </summary>
-        private bool? StartCommunicationUpgrade(UpgradeDataInfo upgradeInfoData, CommLayer commLayer, PSWFile fileData, CommPortSettings commPortSettings, System.Windows.Window mainWindow, object formWaiting, bool isForceUpgrade)
+        internal bool? StartCommunicationUpgrade(UpgradeDataInfo upgradeInfoData, CommLayer commLayer, PSWFile fileData, CommPortSettings commPortSettings, System.Windows.Window mainWindow, object formWaiting, bool isForceUpgrade)
         {
             FirmwareVersionInfo versionInfo = new FirmwareVersionInfo();
             UTF8Encoding encoding = new UTF8Encoding();
@@ -132,7 +132,7 @@ namespace PrinterUpgrade
 
             // Bank count, bank size and image buffer come from the binary header for HEADER_BIN
             // packages and from the software module header for every other type.
-            if (fileData.PswType == PSWModuleType.HEADER_BIN)
+            if (fileData.PswType == PSWFile.PSWTYPE.TYPE1)
             {
                 numBanks = fileData.GetHeaderBin().iNumBanks;
                 sizeBank = (int)fileData.GetHeaderBin().uiBinSize;

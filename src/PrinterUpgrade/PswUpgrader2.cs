@@ -185,7 +185,7 @@ namespace PrinterUpgrade
 				{
 					PSWHeaderModule objPSWHeaderModule = (PSWHeaderModule) objArrPSWHeadersModule[x];
 					
-					if (objPSWHeaderModule.modModuleID == PSWHeaderModule.MODULEID.PrinterFlash)
+					if (objPSWHeaderModule.modModuleID == PSWHeaderModule.PSWMODULEID.SOFTWARE)
 					{
 						// The module bytes are copied, so UpgradeFW never receives the header's
 						// own buffer.

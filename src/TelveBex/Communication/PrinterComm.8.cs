@@ -97,7 +97,7 @@ namespace TelveBex.Communication
             // In bootloader mode no printer query is made. The upgrade mode comes from the command
             // line, and DefaultSupplier and IgnoreCustomization keep their initial values (true
             // and false).
-            if (CommandLineVars.BootloaderMode == CommandLineVars.BootloaderModeType.BOOTLOADER)
+            if (CommandLineVars.BootloaderMode != UpgradePrinter.BOOTLOADERMODE.NONE)
             {
                 upInfo = new UpgradeDataInfo();
                 upInfo.UpgradeMode = CommandLineVars.UpgradeMode;
@@ -498,7 +498,7 @@ namespace TelveBex.Communication
             // PSW1 packages use the first-generation routine; every other package type goes to
             // StartUpgrade_PSW2. Both receive the same arguments and report a sub-error through
             // Esub.
-            if (pFile.PswType == PSWFile.PSWGENERATIONTYPE.PSW1)
+            if (pFile.PswType == PSWFile.PSWTYPE.TYPE1)
             {
                 upgradeOk = UPx.StartUpgrade_PSW1(upInfo, comHolder.ComLayer, pFile, commPortSettings, mainw, ww, pswc, DefaultSupplier, IgnoreCustomization, ref Esub);
             }

@@ -57,7 +57,7 @@ namespace TelveBex.Upgrade
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                 // Any read failure leaves _b null, which sends control to the registry fallbacks
                 // below.
-                _b = App.ReadFileBytes(strPath + SubPathName);
+                _b = File.ReadAllBytes(strPath + SubPathName);
             }
             catch (Exception)
             {
@@ -74,7 +74,7 @@ namespace TelveBex.Upgrade
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                     try
                     {
-                        _b = App.ReadFileBytes(strPath + SubPathName);
+                        _b = File.ReadAllBytes(strPath + SubPathName);
                     }
                     catch (Exception)
                     {
@@ -93,7 +93,7 @@ namespace TelveBex.Upgrade
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Family table folder: " + strPath + ".");
                     try
                     {
-                        _b = App.ReadFileBytes(strPath + SubPathName);
+                        _b = File.ReadAllBytes(strPath + SubPathName);
                     }
                     catch (Exception)
                     {

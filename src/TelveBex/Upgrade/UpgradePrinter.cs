@@ -320,7 +320,7 @@ namespace TelveBex.Upgrade
                             hmodule = (PSWHeaderModule)pheader[j];
                             // Fixed and proportional font modules are both sent under the FONTS
                             // type.
-                            if (hmodule.modModuleID == PSWHeaderModule.PSWMODULEID.FONT_FIXED ||
+                            if (hmodule.modModuleID == PSWHeaderModule.PSWMODULEID.FONT ||
                                 hmodule.modModuleID == PSWHeaderModule.PSWMODULEID.FONT_PROP)
                             {
                                 try
