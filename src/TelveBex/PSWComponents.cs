@@ -31,6 +31,15 @@ namespace TelveBex
             MOD_ALOGOS = 0x3008,
             MOD_AUNKNOWN = 0x3010,
 
+            // Hash entries of the modules: the module value with 0x4000 set; they are never
+            // sent to the printer.
+            MOD_BFLASHDISK_HASH = 0x6004,
+            MOD_BLOGOS_HASH = 0x6008,
+            MOD_BUNKNOWN_HASH = 0x6010,
+            MOD_AFLASHDISK_HASH = 0x7004,
+            MOD_ALOGOS_HASH = 0x7008,
+            MOD_AUNKNOWN_HASH = 0x7010,
+
             FLAG_AFTER = 0x1000,
             FLAG_MODULE = 0x2000
         }
