@@ -18,11 +18,11 @@ namespace TelveBex.Views
             set 
             { 
                 m_Function = value;
-                // Application-type functions and null both collapse the button, since only setup
+                // Functions of type None and null both collapse the button, since only setup
                 // functions are shown.
-                if (value != null && value.Type != MainWindowFunctionType.Application)
+                if (value != null && value.Type != MainWindowFunctionType.None)
                 {
-                    TextBlock_Description.Text = value.Description;
+                    TextBlock_Description.Text = value.DescriptionRow1;
                     this.Visibility = Visibility.Visible;
                 }
                 else
