@@ -69,7 +69,7 @@ namespace PrinterUpgrade
 		/// first. Then it reads for up to 30 s until an answer byte comes: 0xAA is success, any
 		/// other answer or none is a failure. bIsEquals and bTwoUpgrades are not read here.
 		/// </summary>
-		private bool BurnModuleSoftware(ref CommLayer comm, List<byte[]> lstBanks, ulong uiCheckSum, ulong uiCheckSumNot, bool bIsEquals, bool bTwoUpgrades, object windowWaiting)
+		internal bool BurnModuleSoftware(ref CommLayer comm, List<byte[]> lstBanks, ulong uiCheckSum, ulong uiCheckSumNot, bool bIsEquals, bool bTwoUpgrades, object windowWaiting)
 		{
 			byte[] bResponses = new byte[] { 0x33, 0x44, 0x66, 0x99, 0x88, 0x77, 0xAA, 0x98 };
 			byte bLast = (byte)(lstBanks.Count - 1);
