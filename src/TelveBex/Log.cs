@@ -84,9 +84,7 @@ namespace TelveBex
                 LogFolder = Environment.GetFolderPath(m_DesktopFolder) + PATHCUSTOM + PATHAPP + PATHLOG;
                 Directory.CreateDirectory(LogFolder);
             }
-            // LogFolder ends in "\Log" with no trailing separator, so this yields a file named
-            // "Logstatus.log" beside the Log folder, not inside it.
-            LogFilePath = LogFolder + FILENAME_LSTATUS;
+            LogFilePath = Path.Combine(LogFolder, FILENAME_LSTATUS);
             m_bInitialized = true;
         }
         /// <summary>
