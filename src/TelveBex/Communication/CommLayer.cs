@@ -717,7 +717,7 @@ namespace TelveBex.Communication
                 }
                 else
                 {
-                    iGSI = (ulong)((((byte[])bGsiInfo)[0] << 8) | ((byte[])bGsiInfo)[1]);
+                    iGSI = (ulong)((byte[])bGsiInfo)[0];
                 }
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(GeneratedInternalTypeHelper.DecodeString(1, 1734059298, null), iGSI));
 

@@ -312,8 +312,8 @@ namespace TelveBex.Communication
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Connect to printer on ethernet port");
 
                 // The Ethernet target is passed to Open as one string. For address A and port P,
-                // it becomes ":A/P".
-                sTemp = string.Format(":{0}/{1}", commPortSettings.EthPortIPAddress, commPortSettings.EthPortIPPort);
+                // it becomes "A:P", the form CommLayer splits.
+                sTemp = string.Format("{0}:{1}", commPortSettings.EthPortIPAddress, commPortSettings.EthPortIPPort);
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "ETHPort : " + sTemp);
 
                 try

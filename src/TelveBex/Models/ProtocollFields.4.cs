@@ -1775,7 +1775,7 @@ namespace TelveBex.Models
                 return genStatus;
             }
 
-            if (localInfo.FieldValueStr == GenericConst.CMDTYPE_GETGENSTATUS)
+            if (localInfo.FieldValueStr == GenericConst.CMDTYPE_GETEXTSTATUS)
             {
                 BufferHolder statusData = new BufferHolder();
 
