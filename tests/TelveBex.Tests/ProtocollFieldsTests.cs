@@ -39,5 +39,33 @@ namespace TelveBex.Tests
 
             Assert.Equal(0, fields.CreateFields(Encoding.ASCII.GetBytes("<C1><abc>")));
         }
+        static ProtocollFieldInfo Field(GenericConst.FieldDataType type, string text = null, int value = 0)
+        {
+            return new ProtocollFieldInfo { FieldType = type, FieldValueStr = text, FieldValueInt = value, FieldCksum = 1 };
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ListItemParsesWithOrWithoutAdditionalDescription(bool withAdditional)
+        {
+            var S = GenericConst.FieldDataType.FTYPE_STRING_VALUE;
+            var I = GenericConst.FieldDataType.FTYPE_VINT_VALUE;
+            var fields = new ProtocollFields();
+            fields.ListFields.Add(Field(S, "Speed"));
+            fields.ListFields.Add(Field(I, value: withAdditional ? 1 : 0));
+            if (withAdditional)
+                fields.ListFields.Add(Field(S, "mm/s"));
+            fields.ListFields.AddRange(new[] { Field(I, value: 3), Field(I, value: 4), Field(I, value: 5), Field(I, value: 2), Field(S, "slow"), Field(S, "fast") });
+            int index = 0;
+            ulong checksum = 0, systemErrors = 0, valueErrors = 0;
+
+            var item = (SetupItemTypeList)fields.ExtractIDInfo_TypeList(ref index, ref checksum, ref systemErrors, ref valueErrors, null);
+
+            Assert.Equal("Speed", item.Description);
+            Assert.Equal(fields.ListFields.Count, index);
+            Assert.Equal((ulong)fields.ListFields.Count, checksum);
+            Assert.Equal(4, item.CurrentValue);
+        }
     }
 }

@@ -22,8 +22,7 @@ namespace TelveBex.Models
         /// </summary>
         public object ExtractIDInfo_TypeList(ref int iIndexField, ref ulong lCalcCkeckSum, ref ulong numSystemErrors, ref ulong numValueErrors, ProtocollVersion protVersion)
         {
-            // The loop repeats only when an item announces zero values; every other path returns,
-            // either null on a wrong field type or the built item.
+            // Every path returns, either null on a wrong field type or the built item.
             while (true)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, "Extracting IDInfo_TypeList protocol field");
@@ -52,14 +51,9 @@ namespace TelveBex.Models
                 // read comes from the later count field.
                 ulong lValuesCount = (ulong)protocollFieldInfo.FieldValueInt;
                 lCalcCkeckSum += protocollFieldInfo.FieldCksum;
-                if (lValuesCount == 0)
+                // A zero count means the item has no additional description field.
+                if (lValuesCount != 0)
                 {
-                    // A zero count means the item has no further fields. Its description and count
-                    // stay in the checksum, the item built so far is dropped, and the next two
-                    // fields are read as a new item.
-                    continue;
-                }
-
                 protocollFieldInfo = ListFields[iIndexField++];
                 if (protocollFieldInfo.FieldType != GenericConst.FieldDataType.FTYPE_STRING_VALUE)
                 {
@@ -69,6 +63,7 @@ namespace TelveBex.Models
                 setupItemTypeList.AddDescription = protocollFieldInfo.FieldValueStr;
                 lCalcCkeckSum += protocollFieldInfo.FieldCksum;
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format("The addDescription is :{0}", setupItemTypeList.AddDescription));
+                }
 
                 protocollFieldInfo = ListFields[iIndexField++];
                 if (protocollFieldInfo.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
