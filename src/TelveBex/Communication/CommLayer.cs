@@ -928,13 +928,13 @@ namespace TelveBex.Communication
                             {
                                 break;
                             }
-                            // When begin and end are found but no ETX yet, the pass goes back to
-                            // reading without using up a retry. Only passes that get past this
-                            // point count toward the limit.
-                            continue;
                         }
+                        // While a data block is open (begin marker seen, no end and ETX yet), the
+                        // pass goes back to reading without using up a retry, and its bytes are
+                        // not searched for ETX_WAY markers.
+                        continue;
                     }
-                    // With no begin marker, or a begin marker but no end, any of the four ETX_WAY
+                    // With no begin marker, any of the four ETX_WAY
                     // markers ends the read. They are tried in order from WAY1 to WAY4, and only
                     // the first one found matters.
                     posWay4 = ManageBuffers.GetBufferPosition(listData.ToArray(), 0, Commands.Cmd_ETX_WAY1);

@@ -253,16 +253,10 @@ namespace TelveBex.Models
                                 protField.FieldValueFloat = 0f;
                             }
 
-                            // A span is a command id only when it is the first field after a
-                            // single STX (the list holds exactly one entry) and is 2 to 4
-                            // characters long, starting with 'C' and a digit. For example, "C12"
-                            // qualifies, while "C" or "CA1" becomes plain text.
-                            if (ListFields.Count == 1 &&
-                                strFieldValue.Length >= 2 &&
-                                strFieldValue.Length <= 4 &&
-                                strFieldValue[0] == 'C' &&
-                                strFieldValue[1] >= '0' &&
-                                strFieldValue[1] <= '9')
+                            // A text span is the command id (the reply name, such as "ProtVer")
+                            // when it is the first field after a single STX (the list holds
+                            // exactly one entry).
+                            if (ListFields.Count == 1)
                             {
                                 protField.FieldType = GenericConst.FieldDataType.FTYPE_VCMDID_VALUE;
                                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState,

@@ -2,8 +2,8 @@
  * Decodes one numeric setup item from a flat, ordered list of protocol fields. A caller fills
  * ListFields and then calls ExtractIDInfo_TypeNumeric with a shared cursor, a running checksum and
  * two error counters, all passed by reference so they carry over from one item to the next. The
- * method consumes thirteen fields in a fixed order, checks each field's type, and copies the text
- * and float values into a SetupItemTypeNumeric. It then tests the numeric range for consistency. A
+ * method consumes the description, the additional descriptions and five values in a fixed order,
+ * checks each field's type, and copies the text and float values into a SetupItemTypeNumeric. It then tests the numeric range for consistency. A
  * wrong field type ends the read with null, while inconsistent numbers are only counted and, when
  * FeatureFlags.FlagFive is set, marked on the item.
  */
@@ -38,35 +38,19 @@ namespace TelveBex.Models
         /// Returns a SetupItemTypeNumeric on success or null on a format error, so callers must
         /// test for null before casting. On every path iIndexField has already moved past each
         /// field read, including the one that failed, and lCalcCkeckSum keeps whatever was added so
-        /// far. For example, an item that starts at index 20 leaves the cursor at 33 on success.
         /// Indexing past the end of ListFields throws ArgumentOutOfRangeException rather than
         /// returning null.
         /// </summary>
         public object ExtractIDInfo_TypeNumeric(ref int iIndexField, ref UInt64 lCalcCkeckSum, ref UInt64 numSystemErrors, ref UInt64 numValueErrors, ProtocollVersion protVersion)
         {
             ProtocollFieldInfo protocollField;
-            UInt64 lSetupItemID;
+            UInt64 lNumDescriptions;
             SetupItemTypeNumeric typeNumeric;
 
             // Post-increment reads the current field and moves the cursor in one step; the same
             // pattern repeats for every field below.
             protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_PARAMID_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The FieldID is missing");
-                return null;
-            }
-            lCalcCkeckSum += protocollField.FieldCksum;
-            lSetupItemID = (UInt64)protocollField.FieldValueInt;
-            // A zero ID is treated as a broken stream and ends the read.
-            if (0 == lSetupItemID)
-            {
-                ConsoleManager.WriteLineError("Protocoll corrupted!");
-                return null;
-            }
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_NAME_VALUE)
+            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_STRING_VALUE)
             {
                 ConsoleManager.WriteLineError("The protocoll has the wrong format. The SetupItemName is missing");
                 return null;
@@ -79,118 +63,56 @@ namespace TelveBex.Models
                 typeNumeric.Description = protocollField.FieldValueStr;
                 ConsoleManager.WriteLineFormatted("Found SetupItem tagged: {0}", typeNumeric.Description);
             }
-
-            // This field is taken without a type check and only its checksum is used; its value is
-            // skipped.
-            protocollField = ListFields[iIndexField++];
             lCalcCkeckSum += protocollField.FieldCksum;
 
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_STRING_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The STRING_TYPE is missing");
-                return null;
-            }
-            else
-                typeNumeric.AddDescription = protocollField.FieldValueStr;
-            lCalcCkeckSum += protocollField.FieldCksum;
-            ConsoleManager.WriteLineFormatted("Found SetupItem extended description: {0}", typeNumeric.AddDescription);
-
-
-            // The next four fields must alternate VSTRING, VINT, VSTRING, VINT. Their values are
-            // not stored; the read only confirms their types and moves the cursor past them.
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VSTRING_TYPE is missing");
-                return null;
-            }
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
+            // Number of additional descriptions: with zero the item has no such field.
             protocollField = ListFields[iIndexField++];
             if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
             {
                 ConsoleManager.WriteLineError("The protocoll has the wrong format. The VINT_TYPE is missing");
                 return null;
             }
+            lNumDescriptions = (UInt64)protocollField.FieldValueInt;
             lCalcCkeckSum += protocollField.FieldCksum;
 
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE)
+            if (lNumDescriptions != 0)
             {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VSTRING_TYPE is missing");
-                return null;
+                protocollField = ListFields[iIndexField++];
+                if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_STRING_VALUE)
+                {
+                    ConsoleManager.WriteLineError("The protocoll has the wrong format. The STRING_TYPE is missing");
+                    return null;
+                }
+                else
+                    typeNumeric.AddDescription = protocollField.FieldValueStr;
+                lCalcCkeckSum += protocollField.FieldCksum;
+                ConsoleManager.WriteLineFormatted("Found SetupItem extended description: {0}", typeNumeric.AddDescription);
             }
 
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
+            // The five values arrive in the fixed order min, max, step, default, current, each as
+            // a non-empty VINT or VSTRING field whose float value is used.
+            float[] values = new float[5];
+            for (int i = 0; i < values.Length; i++)
             {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VINT_TYPE is missing");
-                return null;
+                protocollField = ListFields[iIndexField++];
+                if (protocollField.FieldValueStr.Length == 0 ||
+                    (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE &&
+                     protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE))
+                {
+                    ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
+                    return null;
+                }
+                values[i] = protocollField.FieldValueFloat;
+                lCalcCkeckSum += protocollField.FieldCksum;
             }
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
-            // The five float fields arrive in the fixed order min, max, step, default, current.
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
-                return null;
-            }
-            typeNumeric.MinValue = protocollField.FieldValueFloat;
-            ConsoleManager.WriteLineFormatted("Found minValue: {0}", protocollField.FieldValueFloat);
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
-                return null;
-            }
-            typeNumeric.MaxValue = protocollField.FieldValueFloat;
-            ConsoleManager.WriteLineFormatted("Found maxValue: {0}", protocollField.FieldValueFloat);
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
-                return null;
-            }
-            typeNumeric.StepValue = protocollField.FieldValueFloat;
-            ConsoleManager.WriteLineFormatted("Found stepValue: {0}", protocollField.FieldValueFloat);
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
-                return null;
-            }
-            typeNumeric.DefValue = protocollField.FieldValueFloat;
-            ConsoleManager.WriteLineFormatted("Found defValue: {0}", protocollField.FieldValueFloat);
-            lCalcCkeckSum += protocollField.FieldCksum;
-
-
-            protocollField = ListFields[iIndexField++];
-            if (protocollField.FieldType != GenericConst.FieldDataType.FTYPE_VFLOAT_VALUE)
-            {
-                ConsoleManager.WriteLineError("The protocoll has the wrong format. The VFLOAT_TYPE is missing");
-                return null;
-            }
+            typeNumeric.MinValue = values[0];
+            typeNumeric.MaxValue = values[1];
+            typeNumeric.StepValue = values[2];
+            typeNumeric.DefValue = values[3];
             // CurUIValue keeps the value as read, even if CurValue is later reset below.
-            typeNumeric.CurValue = protocollField.FieldValueFloat;
-            typeNumeric.CurUIValue = protocollField.FieldValueFloat;
-            ConsoleManager.WriteLineFormatted("Found curValue: {0}", protocollField.FieldValueFloat);
-            lCalcCkeckSum += protocollField.FieldCksum;
+            typeNumeric.CurValue = values[4];
+            typeNumeric.CurUIValue = values[4];
+            ConsoleManager.WriteLineFormatted("Found curValue: {0}", typeNumeric.CurValue);
 
             //Check item values
             if (typeNumeric.MinValue >= typeNumeric.MaxValue)
@@ -253,8 +175,7 @@ namespace TelveBex.Models
                     typeNumeric.CurValue = typeNumeric.DefValue;
                 }
             }
-            // Returned even when errors were counted; only a wrong field type or a zero ID yields
-            // null.
+            // Returned even when errors were counted; only a wrong field type yields null.
             return typeNumeric;
         }
     }

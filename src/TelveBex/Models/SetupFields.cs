@@ -342,8 +342,8 @@ namespace TelveBex.Models
                                 pfi.FieldValueFloat = 0.0f;
                             }
 
-                            // First field after STX in the form Cn..Cnnn is the command id
-                            if (ListFields.Count() == 1 && s[0] == 'C' && s.Count() >= 2 && s[1] >= '0' && s[1] <= '9' && s.Count() <= 4)
+                            // First text field after STX is the command id
+                            if (ListFields.Count() == 1)
                             {
                                 pfi.FieldType = GenericConst.FieldDataType.FTYPE_VCMDID_VALUE;
                                 Log.Write(Log.MFNAMECLASS(), Log.LOGCOMM, string.Format("Command id: {0}", pfi.FieldValueStr));
