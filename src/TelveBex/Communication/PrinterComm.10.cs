@@ -147,10 +147,7 @@ namespace TelveBex.Communication
 			#endregion
 
 			#region Omit Read Setup Data
-			// Init runs again here, which replaces the values stored from the data-available reply
-			// above; afterwards only the two setup flags are set, and the font check below reads
-			// the record as this block leaves it.
-			printerData.ProtDataAvailable.Init();
+			// Only the two setup flags are set; the font check below reads the printer's answer.
 			printerData.ProtDataAvailable.SetupDataAvailable = true;
 			printerData.ProtDataAvailable.SetupDataToSave = true;
 			#endregion

@@ -412,6 +412,12 @@ namespace TelveBex.Communication
                             }
                         }
 
+                        if (iCntPrinter == psprinterData.SetupItems.Length)
+                        {
+                            resultWriteDataToPrinter.ItemsSetup.Add(new ResultWriteDataToPrinter.ResultItemSetup(sit.Description, sit.Id, ResultWriteDataToPrinter.ResultType.ID_NOT_FOUND));
+                            continue;
+                        }
+
                         ulong lId = sit.Id;
                         // When FeatureFlags.FlagEight is set, items with a communication ID skip
                         // the same-value check: they are logged and then always written.
