@@ -79,7 +79,7 @@ namespace PrinterUpgrade
             string marker = Encoding.ASCII.GetString(buffer, offset, 1);
             offset++;
 
-            if (marker == "")
+            if (marker == "1")
                 FileType = PSWFile.PSWTYPE.TYPE2;
             else
                 FileType = PSWFile.PSWTYPE.TYPE1;

@@ -11,7 +11,7 @@ namespace TelveBex
 	public class PSWHeaderBin : PSWHeader
     {
         public static String[] HeaderMarker = new
-            String[2] { "PSWBIN", ";" };
+            String[2] { "B", "2" };
 
         public PSWFile.PSWTYPE iPswType { get; set;}
         public UInt64 uiBinSize { get; set; }

@@ -14,9 +14,9 @@ namespace TelveBex
     public class PSWHeaderSoftware : PSWHeader
     {
         /// <summary>
-        /// The first marker carries a trailing NUL character, so it is four characters long.
+        /// One character each, as PSWFile reads it: the second is the TYPE2 version digit.
         /// </summary>
-        public static string[] HeaderMarker = new string[] { "PSW\x0000", "ALLServices" };
+        public static string[] HeaderMarker = new string[] { "P", "1" };
 
         PSWFile.PSWTYPE _pswType;
         private int _numBank;

@@ -183,7 +183,7 @@ namespace TelveBex
     [Serializable()]
     public class PSWHeaderPrinter : PSWHeader
     {
-        public static string[] HeaderMarker = new string[] {"cc"};
+        public static string[] HeaderMarker = new string[] {"c"};
 
         /// <summary>
         /// ExtractHeaderInfo picks one of these values from a single ASCII letter in the buffer.
