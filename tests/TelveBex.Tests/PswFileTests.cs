@@ -33,8 +33,10 @@ namespace TelveBex.Tests
         [Fact]
         public void PackageLoadsAndListsItsComponents()
         {
+            string path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(path, Package(false, 5, Plain));
             PSWFile psw = new PSWFile();
-            Assert.Equal(true, psw.LoadPSWFromMemory(Package(false, 5, Plain), true));
+            try { Assert.Equal(true, psw.LoadPSWFromFile(path, true)); } finally { System.IO.File.Delete(path); }
             Assert.Equal(new[] { PSWComponents.PSWCOMPONENTS.FW }, psw.Components.GetList());
             Assert.Equal(Plain, psw.GetHeaderBin().bBinBuffer);
             Assert.Equal(2, psw.GetHeaderBin().iNumBanks);
