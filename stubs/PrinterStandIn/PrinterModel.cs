@@ -1,0 +1,104 @@
+/*
+ * Stand-in for the printer (a device that can't be had here): the state the stand-in printer answers
+ * from. Identity (GSI, firmware text, protocol version, data-available mask), setup header and
+ * life/device/head information lines, setup items (1 list, 2 numeric, 3 date/time, 4 string) with
+ * links and pending values, the printer clock, tool masks and the tools run, status descriptors and
+ * status bytes. No serial number by default (the host's reading of one turns on hidden text).
+ */
+using System;
+using System.Collections.Generic;
+
+namespace PrinterStandIn
+{
+    public class SetupItem
+    {
+        public int Id, Type;
+        public string Description, AddDescription;
+        public List<string[]> Links = new List<string[]>();   // comparison text, source id, value
+        public int Min, Max, Step = 1, DataMask = 0xFF;        // list: Min = first value, Max = last
+        public string[] Choices = new string[0];              // list texts, values Min, Min+1 ...
+        public string Default, Value;                          // date/time items show the clock
+    }
+
+    public class StatusBit
+    {
+        public int Byte, Bit, Id, Signal;
+        public string Description;
+    }
+
+    public class PrinterModel
+    {
+        public int Gsi = 0x1A7;                                // above 0xFF: answered as FF, then the low byte
+        public string Firmware = "SI-PRN 1.04", Protocol = "1.00.00", SerialNumber;
+        public int DataAvailable = 0x91;                       // SETUP | TOOLS | STATUS
+        public List<string> Header = new List<string> { "Stand-in printer", "Setup 1.0" };
+        public List<string> LifeInfo = new List<string> { "Printed paper = 12 m", "Cuts = 340" };
+        public List<string> DeviceInfo = new List<string> { "Model = SI-PRN", "Interface = serial/TCP" };
+        public List<string> HeadInfo = new List<string> { "Head dots = 576", "Head temperature = 31 C" };
+        public List<SetupItem> Items = new List<SetupItem>();
+        public Dictionary<int, string> Pending = new Dictionary<int, string>();
+        public DateTime Clock = new DateTime(2024, 6, 15, 10, 30, 0);
+        public int Tools1 = 0x7F, Tools2 = 0;                  // all seven tools of mask 1
+        public List<int[]> ToolRuns = new List<int[]>();       // tool number, tool id
+        public byte[] SptFile;
+        public int StatusPorts = 1;                            // standard port
+        public List<StatusBit> GeneralBits = new List<StatusBit>(), ExtendedBits = new List<StatusBit>();
+        public byte[] GeneralStatus = { 0, 0, 0, 0 }, ExtendedStatus = { 0, 0 };
+
+        public PrinterModel()
+        {
+            var speed = new SetupItem { Id = 0x10, Type = 1, Description = "Print speed", Min = 0, Max = 2, Default = "1", Value = "1", Choices = new[] { "Low", "Normal", "High" } };
+            var density = new SetupItem { Id = 0x11, Type = 2, Description = "Print density", AddDescription = "Level", Min = 50, Max = 150, Step = 5, Default = "100", Value = "100" };
+            density.Links.Add(new[] { "EQ,NE", "16", "2" });
+            Items.Add(speed);
+            Items.Add(density);
+            Items.Add(new SetupItem { Id = 0x12, Type = 3, Description = "Printer clock" });
+            Items.Add(new SetupItem { Id = 0x13, Type = 4, Description = "Receipt header", Min = 0, Max = 24, Default = "WELCOME", Value = "WELCOME" });
+            GeneralBits.Add(new StatusBit { Byte = 0, Bit = 0, Id = 1, Signal = 1, Description = "Paper end" });
+            GeneralBits.Add(new StatusBit { Byte = 0, Bit = 2, Id = 2, Signal = 2, Description = "Cover open" });
+            ExtendedBits.Add(new StatusBit { Byte = 1, Bit = 3, Id = 10, Signal = 1, Description = "Paper near end" });
+        }
+
+        public SetupItem Item(int id)
+        {
+            return Items.Find(i => i.Id == id);
+        }
+
+        /// <summary>Checks a value as the host sends it (UIValue text) against the item's limits.</summary>
+        public bool ValueFits(SetupItem item, string value)
+        {
+            double number;
+            switch (item.Type)
+            {
+                case 1:
+                case 2:
+                    return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number)
+                        && number >= item.Min && number <= item.Max;
+                case 4:
+                    return value.Length >= item.Min && value.Length <= item.Max;
+                default:
+                    return false;                                  // the date/time format is hidden text
+            }
+        }
+
+        public void Commit()
+        {
+            foreach (var pending in Pending)
+                Item(pending.Key).Value = pending.Value;
+            Pending.Clear();
+        }
+
+        /// <summary>Tool run: tool 8 sets the clock (yyyyMMddHHmm), 32 keeps the SPT file, 64 restores the defaults.</summary>
+        public void RunTool(int number, int id, string clock, byte[] spt)
+        {
+            ToolRuns.Add(new[] { number, id });
+            if (id == 8)
+                Clock = DateTime.ParseExact(clock, "yyyyMMddHHmm", null);
+            else if (id == 32)
+                SptFile = spt;
+            else if (id == 64)
+                foreach (var item in Items)
+                    item.Value = item.Default;
+        }
+    }
+}

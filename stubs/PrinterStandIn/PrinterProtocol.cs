@@ -1,0 +1,262 @@
+/*
+ * Stand-in for the printer (a device that can't be had here): the protocol side. A Session takes the
+ * bytes a host writes (CAN, FS<EPOS>, GS I n, 1F FF op + the op's fields), splits them into requests
+ * and computes each reply from the request and the PrinterModel: one reply per request, none for
+ * CAN, FS<EPOS>, 06 and 07. Frame builds a reply: 02 <Name> fields 03, with the optional trailing
+ * checksum = low byte of the sum of the field checksums (value field with its brackets, string with
+ * its NUL, data block from the second byte of its begin marker). Writes with a wrong checksum get
+ * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace PrinterStandIn
+{
+    public class Frame
+    {
+        public static readonly byte[] DataBegin = Encoding.UTF8.GetBytes("%%缓存%B"), DataEnd = Encoding.UTF8.GetBytes("%%缓存%E");
+        readonly List<byte> bytes = new List<byte> { 0x02 };
+        long sum;
+
+        public Frame(string name) { V(name); }
+
+        Frame Add(byte[] field, long checksum) { bytes.AddRange(field); sum += checksum; return this; }
+
+        public Frame V(object value)
+        {
+            byte[] field = Encoding.UTF8.GetBytes("<" + Convert.ToString(value, CultureInfo.InvariantCulture) + ">");
+            return Add(field, field.Sum(b => (long)b));
+        }
+
+        public Frame S(string text)
+        {
+            byte[] field = Encoding.UTF8.GetBytes(text + "\0");
+            return Add(field, field.Sum(b => (long)b));
+        }
+
+        public Frame D(byte[] data)
+        {
+            byte[] field = new[] { (byte)'<' }.Concat(DataBegin).Concat(new[] { (byte)'>' }).Concat(data).Concat(DataEnd).ToArray();
+            return Add(field, field.Skip(2).Sum(b => (long)b));
+        }
+
+        public Frame Control(byte b) { bytes.Add(b); return this; }
+
+        public byte[] End(bool checksum = false)
+        {
+            if (checksum)
+                V(sum & 0xFF);
+            bytes.Add(0x03);
+            return bytes.ToArray();
+        }
+
+        public static byte[] Ack(string name) { return new Frame(name).Control(0x06).End(); }
+
+        /// <summary>Codes: 1 id, 2 parameter, 3 checksum, 5 command. The code is text ('%' reads as a space).</summary>
+        public static byte[] Nack(string name, int code) { return new Frame(name).Control(0x15).V("%" + code).End(); }
+    }
+
+    public class Request
+    {
+        public byte Op;
+        public List<string> Fields = new List<string>();
+        public int ChecksumStart;          // offset of the last field (the checksum of a write)
+        public byte[] Raw, Data;
+    }
+
+    public class Session
+    {
+        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x51, 2 } };
+        readonly PrinterModel model;
+        readonly List<byte> input = new List<byte>();
+
+        public Session(PrinterModel model) { this.model = model; }
+
+        /// <summary>Takes received bytes; returns the replies to every request now complete.</summary>
+        public List<byte[]> Feed(byte[] data, int count)
+        {
+            var replies = new List<byte[]>();
+            input.AddRange(data.Take(count));
+            int used;
+            while (input.Count > 0 && (used = Next(replies)) > 0)
+                input.RemoveRange(0, used);
+            return replies;
+        }
+
+        int Next(List<byte[]> replies)
+        {
+            byte c = input[0];
+            if (c == 0x1C)
+                return input.Count < 7 ? 0 : 7;
+            if (c == 0x1D)
+            {
+                if (input.Count < 3) return 0;
+                if (input[1] == 0x49) replies.Add(Identity(input[2]));
+                return 3;
+            }
+            if (c != 0x1F)
+                return 1;
+            if (input.Count < 3) return 0;
+            if (input[1] != 0xFF) return 1;
+            var request = new Request { Op = input[2] };
+            int pos = 3, n;
+            ParamFields.TryGetValue(request.Op, out n);
+            for (int i = 0; i < n; i++)
+            {
+                request.ChecksumStart = pos;
+                if ((pos = Field(pos, request.Fields)) < 0) return 0;
+            }
+            if (request.Op == 0x51 && (Hex(request.Fields[1]) == 8 || Hex(request.Fields[1]) == 32))
+            {
+                if ((pos = Field(pos, request.Fields)) < 0) return 0;
+                if (Hex(request.Fields[1]) == 32)
+                {
+                    int length = Hex(request.Fields[2]);
+                    if (input.Count < pos + length) return 0;
+                    request.Data = input.Skip(pos).Take(length).ToArray();
+                    pos += length;
+                }
+            }
+            request.Raw = input.Take(pos).ToArray();
+            byte[] reply;
+            lock (model)
+                reply = Answer(request);
+            if (reply != null)
+                replies.Add(reply);
+            return pos;
+        }
+
+        /// <summary>Reads one &lt;field&gt; (tool 8's clock comes as &lt;&lt;...&gt;&gt;); -1 while incomplete.</summary>
+        int Field(int pos, List<string> fields)
+        {
+            if (input.Count <= pos + 1) return -1;
+            bool nested = input[pos + 1] == '<';
+            int end = pos + 1;
+            while (end < input.Count && !(input[end] == '>' && (!nested || (end + 1 < input.Count && input[end + 1] == '>'))))
+                end++;
+            if (end >= input.Count) return -1;
+            int skip = nested ? 2 : 1;
+            fields.Add(Encoding.UTF8.GetString(input.Skip(pos + skip).Take(end - pos - skip).ToArray()));
+            return end + skip;
+        }
+
+        static int Hex(string text) { return int.Parse(text, NumberStyles.HexNumber); }
+
+        byte[] Identity(byte query)
+        {
+            if (query == 0x01) return new[] { model.Gsi > 0xFF ? (byte)0xFF : (byte)model.Gsi };
+            if (query == 0xFF) return new[] { (byte)model.Gsi };
+            if (query == 0x03) return Encoding.UTF8.GetBytes(model.Firmware);
+            return null;
+        }
+
+        byte[] Answer(Request r)
+        {
+            switch (r.Op)
+            {
+                case 0x01: return new Frame("ProtVer").V(model.Protocol).End();
+                case 0x02: return Lines("HeaderSetup", model.Header);
+                case 0x03:
+                    var ids = new Frame("IdList").V(model.Items.Count);
+                    model.Items.ForEach(i => ids.V(i.Id));
+                    return ids.End(true);
+                case 0x04:
+                    var item = model.Item(Hex(r.Fields[0]));
+                    return item == null ? Frame.Nack("IdInfo", 1) : ItemInfo(item);
+                case 0x05: return SetValue(r);
+                case 0x06: model.Commit(); return null;
+                case 0x07: model.Pending.Clear(); return null;
+                case 0x20: return Lines("GetPrnLifeInfo", model.LifeInfo);
+                case 0x21: return Lines("GetPrnDeviceInfo", model.DeviceInfo);
+                case 0x23: return Lines("GetPrnHeadInfo", model.HeadInfo);
+                case 0x24: return model.SerialNumber == null ? null : new Frame("GetDeviceSN").V(model.SerialNumber).End();
+                case 0x28: return new Frame("DataAvailable").V(model.DataAvailable).End();
+                case 0x50: return new Frame("GetToolsSupported").V(model.Tools1).V(model.Tools2).End();
+                case 0x51: return Tool(r);
+                case 0x80: return StatusInfo(new Frame("GetGeneralStatusInfo").V(model.StatusPorts).D(Mask(model.GeneralBits)), model.GeneralBits);
+                case 0x81: return StatusInfo(new Frame("GetExtendedStatusInfo").V(model.StatusPorts).V(model.ExtendedStatus.Length), model.ExtendedBits);
+                case 0x8A: return new Frame("GetGeneralStatus").D(model.GeneralStatus).End();
+                case 0x8B: return new Frame("GetExtendedStatus").D(model.ExtendedStatus).End();
+                default: return Frame.Nack("Command", 5);
+            }
+        }
+
+        static byte[] Lines(string name, List<string> lines)
+        {
+            var frame = new Frame(name).V(lines.Count);
+            lines.ForEach(l => frame.S(l));
+            return frame.End();
+        }
+
+        byte[] ItemInfo(SetupItem item)
+        {
+            var f = new Frame("IdInfo").V(item.Id).V(item.Links.Count);
+            foreach (var link in item.Links)
+                f.V(link[0]).V(link[1]).V(link[2]);
+            f.V(item.Type).S(item.Description).V(item.AddDescription == null ? 0 : 1);
+            if (item.AddDescription != null)
+                f.S(item.AddDescription);
+            if (item.Type == 1)
+            {
+                f.V(item.Min).V(item.Default).V(item.Value).V(item.Choices.Length);
+                foreach (var choice in item.Choices)
+                    f.S(choice);
+            }
+            else if (item.Type == 2)
+                f.V(item.Min).V(item.Max).V(item.Step).V(item.Default).V(item.Value);
+            else if (item.Type == 3)
+            {
+                var c = model.Clock;   // struct-tm style: years since 1900, months from 0
+                f.V(string.Format("{0:D4}-{1:D2}-{2:D2}-{3:D2}-{4:D2}-{5:D2}", c.Year - 1900, c.Month - 1, c.Day, c.Hour, c.Minute, c.Second));
+            }
+            else
+                f.V(item.Min).V(item.Max).V(item.DataMask).S(item.Default).S(item.Value);
+            return f.End(true);
+        }
+
+        byte[] SetValue(Request r)
+        {
+            if ((r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) != Hex(r.Fields[2]))
+                return Frame.Nack("SetIdValue", 3);
+            var item = model.Item(Hex(r.Fields[0]));
+            if (item == null)
+                return Frame.Nack("SetIdValue", 1);
+            if (!model.ValueFits(item, r.Fields[1]))
+                return Frame.Nack("SetIdValue", 2);
+            model.Pending[item.Id] = r.Fields[1];
+            return Frame.Ack("SetIdValue");
+        }
+
+        byte[] Tool(Request r)
+        {
+            int number = Hex(r.Fields[0]), id = Hex(r.Fields[1]);
+            if (((number == 1 ? model.Tools1 : number == 2 ? model.Tools2 : 0) & id) == 0 || (id & (id - 1)) != 0)
+                return Frame.Nack("ExecTool", 2);
+            model.RunTool(number, id, id == 8 ? r.Fields[2] : null, r.Data);
+            if (id != 16)
+                return Frame.Ack("ExecTool");
+            var result = new Frame("GetToolResult").V("HeadTest").V(model.HeadInfo.Count);   // head test: the head's state
+            model.HeadInfo.ForEach(l => result.S(l));
+            return result.End();
+        }
+
+        static byte[] Mask(List<StatusBit> bits)
+        {
+            var mask = new byte[4];
+            bits.ForEach(b => mask[b.Byte] |= (byte)(1 << b.Bit));
+            return mask;
+        }
+
+        /// <summary>Descriptor records; id and signal are text that reads as a number ('%' pad).</summary>
+        static byte[] StatusInfo(Frame f, List<StatusBit> bits)
+        {
+            f.V(bits.Count);
+            foreach (var b in bits)
+                f.V(b.Byte + "|" + b.Bit).V("%" + b.Id).S(b.Description).V(0).V("%" + b.Signal);
+            return f.End();
+        }
+    }
+}
