@@ -115,7 +115,7 @@ namespace TelveBex.Tests
         }
 
         [Fact]
-        public void ToolTheDoesNotOfferIsRefused()
+        public void ToolThePrinterDoesNotOfferIsRefused()
         {
             printer.Model.Tools1 = 0x08;
             comm.PrnCom_Init(layer, ref data, ref settings);
@@ -155,6 +155,28 @@ namespace TelveBex.Tests
 
             WaitFor(() => printer.Model.Item(0x13).Value == "HELLO");
             Assert.Equal("HELLO", printer.Model.Item(0x13).Value);
+        }
+
+        [Fact]
+        public void ItemValueOutsideItsListIsCountedAsValueError()
+        {
+            printer.Model.Item(0x10).Value = "7";
+            comm.PrnCom_Init(layer, ref data, ref settings);
+
+            ulong[] errors = comm.PrnCom_ReadSetupData(layer, ref data, ref settings, false);
+
+            Assert.Equal(new ulong[] { 0, 1 }, errors);
+        }
+
+        [Fact]
+        public void NoPrinterAtTheEthernetAddress()
+        {
+            var tcp = new CommPortSettings { CommPortType = ComPort.COMMPORTTYPE.ETHERNET, EthPortIPAddress = "127.0.0.1", EthPortIPPort = 1 };
+
+            var e = Assert.Throws<PrinterSetException>(() => comm.PrnCom_Init(layer, ref data, ref tcp));
+
+            Assert.Equal(PrinterSetException.PrinterSetError.ERR_PRNNOTFOUND, e.CErrorCode);
+            Assert.False(data.PrinterAlreadyInit);
         }
 
         [Fact]
