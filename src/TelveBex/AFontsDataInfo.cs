@@ -501,7 +501,7 @@ namespace TelveBex
         {
             bool bFilenameExist = false;
 
-            var strSearchFilename = Path.GetFileNameWithoutExtension(strCurrentFilename) + "." + ".";
+            var strSearchFilename = Path.GetFileNameWithoutExtension(strCurrentFilename) + Path.GetExtension(strCurrentFilename);
 
             // First check filename
             for (var i = 0; i < afArray.Length; i++)
@@ -526,7 +526,7 @@ namespace TelveBex
             while (true)
             {
                 var iNumberedExtension = iNumberExtension++.ToString();
-                var strToFindExtension = Path.GetFileNameWithoutExtension(strCurrentFilename) + iNumberedExtension + ".";
+                var strToFindExtension = Path.GetFileNameWithoutExtension(strCurrentFilename) + iNumberedExtension + Path.GetExtension(strCurrentFilename);
 
                 // First check filename
                 bFilenameExist = false;

@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using TelveBex.Models;
+using Xunit;
+
+namespace TelveBex.Tests
+{
+    public class PrinterDataJobsTests
+    {
+        // The section keys of the device and life info and the file-version strings are hidden
+        // text (all ""), so a file here holds the header and printer identity only.
+        static PrinterData Sample()
+        {
+            PrinterData pd = new PrinterData { PrinterGSI = 0x1234, PrinterFWRel = "1.02", ProtVersion = new ProtocollVersion { Version = 100 } };
+            return pd;
+        }
+
+        [Fact]
+        public void SavedFileOpensAgain()
+        {
+            string path = Path.GetTempFileName();
+            using (FileStream fs = File.Create(path)) new BinaryFormatter().Serialize(fs, Sample());
+            PrinterData bin;
+            using (FileStream fs = File.OpenRead(path)) bin = (PrinterData)new BinaryFormatter().Deserialize(fs);
+            Assert.Equal(0x1234UL, bin.PrinterGSI);
+            Assert.Equal("1.02", bin.PrinterFWRel);
+        }
+    
+        [Fact]
+        public void ExportedReportsHoldTheSetupItems()
+        {
+            PrinterData pd = Sample();
+            pd.ProtDataAvailable.SetupDataToSave = true;
+            pd.SetupHeader = new SetupItemHeader { ListHeaderTextLines = new List<string> { "HDR" } };
+            pd.SetupItems = new SetupItemType[] { new SetupItemTypeNumeric { Id = 7, Description = "Speed", MaxValue = 9, CurValue = 4, CurUIValue = 4 } };
+            string txt = Path.GetTempFileName(), zpd = Path.GetTempFileName();
+            Assert.True(new ExportToFile().ExportToExternalFile(ExportToFile.ExportToFileType.EXPORTFILE_TXT, txt, pd, pd.ProtDataAvailable));
+            Assert.Equal(new[] { "HDR", "Speed", "4" }, File.ReadAllLines(txt).Where(l => l != ""));
+            Assert.True(new ExportToFile().ExportToExternalFile(ExportToFile.ExportToFileType.EXPORTFILE_ZPD, zpd, pd, pd.ProtDataAvailable));
+            List<string> lines = File.ReadAllLines(zpd).ToList();
+            Assert.Contains("Speed4", lines);   // item comment line; the command bytes' format is hidden text
+        }
+
+        [Fact]
+        public void LogoEditsChangeTheImage()
+        {
+            Bitmap bmp = new Bitmap(4, 2, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+            bmp.SetPixel(0, 0, Color.White);
+            PrinterData pd = Sample();
+            pd.LogoItems = new[] { new LogoItem { LogoImage = bmp, Filename = "A.BMP" } };
+            LogoItem.ModifyGrElement(3, ref pd, 0);     // rotate 90
+            Assert.Equal(2, pd.LogoItems[0].LogoSizeX);
+            Assert.Equal(4, pd.LogoItems[0].LogoSizeY);
+            LogoItem.ModifyGrElement(0, ref pd, 0);     // negative
+            Assert.Equal(new[] { 0, 255 }, new[] { pd.LogoItems[0].LogoImage.GetPixel(1, 0).R, pd.LogoItems[0].LogoImage.GetPixel(0, 1).R }.Select(b => (int)b));
+            Assert.Equal("a1.BMP", LogoItem.GetFirstAvailableFilename("x/a.png", pd.LogoItems));
+        }
+
+        [Fact]
+        public void SoftFontIsImportedMovedAndRemoved()
+        {
+            byte[] font = new byte[64];
+            font[1] = 64; font[9] = 8; font[11] = 8;
+            "SOFTONE        ".Select((c, i) => font[48 + i] = (byte)c).ToArray();
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.WriteAllBytes(Path.Combine(dir, "one.sft"), font);
+            File.WriteAllBytes(Path.Combine(dir, "two.sft"), font);
+            PrinterData pd = Sample();
+            pd.AFontsData = new AFontsDataInfo { SupportedSoftFontID = true };
+            var aft = AFontsDataInfo.AFontsType.SOFTFONTS_ID;
+            AFontsDataInfo.AddListElement(ref pd, new[] { Path.Combine(dir, "one.sft"), Path.Combine(dir, "two.sft") }, -1, aft);
+            AFontsDataInfo.MoveListElement(ref pd, 0, -1, aft);
+            AFontsItem[] items = pd.AFontsData.GetFontsItemArray(aft);
+            Assert.Equal(new[] { "two.sft", "one.sft" }, items.Select(f => f.Filename));
+            Assert.Equal("SOFTONE", items[0].FontName);
+            AFontsDataInfo.RemoveListElement(ref pd, 0, aft);
+            Assert.Equal(1UL, Assert.Single(pd.AFontsData.GetFontsItemArray(aft)).FontId);
+        }
+
+        [Fact]
+        public void EditedGlyphIsWrittenBackToTheFontBuffer()
+        {
+            FontData font = new FontData { FontType = (byte)FontData.FONTTYPE_NORMAL, SizeX = 10, SizeY = 2 };
+            CharData ch = new CharData(FontData.FONTTYPE_NORMAL) { parent = font, SizeX = 10, SizeY = 2, NumBytesX = 2, FontBuffer = new byte[4] };
+            font.charData = new List<CharData> { ch };
+            bool[,] mask = ch.GetFontMask();
+            mask[9, 1] = true;
+            ch.SetFontMask(mask);
+            Assert.Equal(new byte[] { 0, 0, 0, 0x40 }, font.GetFontsBuffer());
+            Assert.True(ch.GetFontMask()[9, 1]);
+        }
+    }
+}
