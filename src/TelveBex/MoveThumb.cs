@@ -20,8 +20,8 @@ namespace TelveBex
         /// </summary>
         static MoveThumb()
         {
-            ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(MoveThumb), new UIPropertyMetadata(null));
-            ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(MoveThumb), new UIPropertyMetadata(null));
+            ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(MoveThumb), new UIPropertyMetadata(0));
+            ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(MoveThumb), new UIPropertyMetadata(0));
         }
 
         /// <summary>

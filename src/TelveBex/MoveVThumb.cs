@@ -75,8 +75,8 @@ namespace TelveBex
         /// </summary>
         static MoveVThumb()
         {
-            ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(MoveVThumb), new UIPropertyMetadata(null));
-            ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(MoveVThumb), new UIPropertyMetadata(null));
+            ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(MoveVThumb), new UIPropertyMetadata(0));
+            ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(MoveVThumb), new UIPropertyMetadata(0));
         }
     }
 }

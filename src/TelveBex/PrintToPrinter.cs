@@ -397,7 +397,7 @@ namespace TelveBex
             float lineLeft = e.MarginBounds.Left + GenericConst.PRINT_LEFTMARGIN_DESCR;
             // The value column starts after the description column, plus the width
             // PRINT_TEXT_MAXSIZE takes in the description font, plus a gap. This lines up the
-            // values of all PRNOBJ_TEXT entries in one column.
+            // values of all PRNOBJ_SETUPITEM entries in one column.
             float textLeft = lineLeft + Generic.GetStringSizeInPixel(e.Graphics, PrnFnt_Descr, GenericConst.PRINT_TEXT_MAXSIZE).Width
                             + GenericConst.PRINT_LEFTMARGIN_TEXT;
 

@@ -16,7 +16,7 @@ namespace TelveBex
         /// <summary>
         /// Bounds the right edge: Canvas.Left plus Width may not exceed this value.
         /// </summary>
-        public static readonly DependencyProperty ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(ResizeThumb), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ImageWidthProperty = DependencyProperty.Register("ImageWidth", typeof(int), typeof(ResizeThumb), new UIPropertyMetadata(0));
         public int ImageWidth
         {
             get
@@ -31,7 +31,7 @@ namespace TelveBex
         /// <summary>
         /// Bounds the bottom edge: Canvas.Top plus Height may not exceed this value.
         /// </summary>
-        public static readonly DependencyProperty ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(ResizeThumb), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ImageHeightProperty = DependencyProperty.Register("ImageHeight", typeof(int), typeof(ResizeThumb), new UIPropertyMetadata(0));
         public int ImageHeight
         {
             get

@@ -93,5 +93,21 @@ namespace TelveBex.Tests
             Assert.Equal(new byte[] { 0, 0, 0, 0x40 }, font.GetFontsBuffer());
             Assert.True(ch.GetFontMask()[9, 1]);
         }
+    
+        [Fact]
+        public void ModuleFileWithLeadingBytesIsCheckedFromItsHeader()
+        {
+            byte[] module = new byte[4200];
+            "BREL:".Select((c, i) => module[10 + i] = (byte)c).ToArray();
+            int sum = 0, xor = 0;
+            for (int i = 0; i < module.Length - 12; i++) { sum += module[i + 6]; xor += (ushort)(i ^ module[i + 6]); }
+            module[4196] = (byte)(sum >> 8); module[4197] = (byte)sum; module[4198] = (byte)(xor >> 8); module[4199] = (byte)xor;
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[16].Concat(module).ToArray());
+            ModuleData md = new ModuleData();
+            md.LoadModuleFromFile(path);   // stops at the header fields, whose tags are hidden text
+            Assert.Equal(module, md.DataBufferFromFile);
+            Assert.True(md.CheckSumOk());
+        }
     }
 }

@@ -228,6 +228,11 @@ namespace TelveBex.Models
                             break;
                         }
                     }
+                    // The checksum, the size check and decoding read the module from its header
+                    // on, so whatever precedes the header is cut off both buffers.
+                    this.DataBufferFromFile = this.DataBufferFromFile.Skip(headerOffset).ToArray();
+                    this.DataBufferDecrypted = this.DataBufferDecrypted.Skip(headerOffset).ToArray();
+                    headerOffset = 0;
                 }
 
                 this.HeaderBuffer = new byte[ModuleData.MODULE_HEADERSIZE];
@@ -259,8 +264,6 @@ namespace TelveBex.Models
                                  GeneratedInternalTypeHelper.DecodeString(2, 1734061574, null));
                 return false;
             }
-            // The checksum, the size check and decoding all work on DataBufferFromFile from index
-            // 0, while only HeaderBuffer is taken from headerOffset.
             if (!this.CheckSumOk())
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState,
