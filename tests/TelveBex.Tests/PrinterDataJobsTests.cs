@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using TelveBex.Models.BlackmarkIntItems;
+using TelveBex.Models.ToolsItems;
 using TelveBex.Models;
 using Xunit;
 
@@ -29,6 +32,27 @@ namespace TelveBex.Tests
             Assert.Equal("1.02", bin.PrinterFWRel);
         }
     
+        // The sections GetObjectData writes under plain keys read back through their own loaders.
+        [Fact]
+        public void SectionsWithPlainKeysReadBack()
+        {
+            SerializationInfo info = new SerializationInfo(typeof(PrinterData), new FormatterConverter());
+            StreamingContext c = new StreamingContext();
+            BlackmarkValInfo v = new BlackmarkValInfo(0, 9, 4, 2);
+            new BlackmarkIntDataInfo { DpiH = 203, TemplateData = new[] { new BlackmarkData { BWThreshold = v, BThreshold = v, BlackmarkRightPos = v,
+                BlackmarkWidth = v, BlackmarkHeight = v, BlackmarkCutPos = v, SControlCutPos = v, SControlHeight = v } } }.Serialize_Save(ref info, ref c, "");
+            new AFontsDataInfo { SupportedTTFID = true, AFontsTTFID = new[] { new AFontsItem { FontId = 3, Filename = "a.ttf", FontName = "A",
+                FontFileBuffer = new byte[] { 1 }, FontPreview = new Bitmap(2, 2) } } }.Serialize_Save(ref info, ref c, "");
+            new ToolsData { Tools1 = 6 }.Serialize_Save(ref info, ref c, "");
+            new LogoItem { LogoImage = new Bitmap(3, 2), Filename = "L.BMP", LogoId = 5 }.Serialize_Save(ref info, ref c, "", 0);
+            new TabsStatus { TabStatus_PrinterLogos = 9 }.Serialize_Save(ref info, ref c, "");
+            Assert.Equal(4, BlackmarkIntDataInfo.Serialize_Load(info, c, "").TemplateData[0].SControlHeight.Value);
+            Assert.Equal("a.ttf", AFontsDataInfo.Serialize_Load(info, c, "").AFontsTTFID[0].Filename);
+            Assert.Equal(6u, ToolsData.Serialize_Load(info, c, "").Tools1);
+            Assert.Equal(3, LogoItem.Serialize_Load(info, c, "", 0).LogoImage.Width);
+            Assert.True(TabsStatus.Serialize_Load(info, c, "").IsSomethingDisabled());
+        }
+
         [Fact]
         public void ExportedReportsHoldTheSetupItems()
         {
