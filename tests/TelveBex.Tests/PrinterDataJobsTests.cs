@@ -69,7 +69,7 @@ namespace TelveBex.Tests
         }
 
         [Fact]
-        public void LogoEditsChangeTheImage()
+        public void LogosAreEditedMovedAndRemoved()
         {
             Bitmap bmp = new Bitmap(4, 2, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             bmp.SetPixel(0, 0, Color.White);
@@ -81,6 +81,12 @@ namespace TelveBex.Tests
             LogoItem.ModifyGrElement(0, ref pd, 0);     // negative
             Assert.Equal(new[] { 0, 255 }, new[] { pd.LogoItems[0].LogoImage.GetPixel(1, 0).R, pd.LogoItems[0].LogoImage.GetPixel(0, 1).R }.Select(b => (int)b));
             Assert.Equal("a1.BMP", LogoItem.GetFirstAvailableFilename("x/a.png", pd.LogoItems));
+            pd.LogoItems = pd.LogoItems.Concat(new[] { new LogoItem { LogoImage = bmp, Filename = "B.BMP" } }).ToArray();
+            LogoItem.MoveListElement(ref pd, 0, -1);
+            Assert.Equal("LOGO2.BMP", pd.LogoItems[1].Filename);
+            LogoItem.RemoveListElement(ref pd, 0);
+            Assert.Equal(1UL, Assert.Single(pd.LogoItems).LogoId);
+            Assert.Equal(4, pd.LogoItems[0].LogoSizeY);
         }
 
         [Fact]
