@@ -60,12 +60,16 @@ namespace TelveBex.Tests
             pd.ProtDataAvailable.SetupDataToSave = true;
             pd.SetupHeader = new SetupItemHeader { ListHeaderTextLines = new List<string> { "HDR" } };
             pd.SetupItems = new SetupItemType[] { new SetupItemTypeNumeric { Id = 7, Description = "Speed", MaxValue = 9, CurValue = 4, CurUIValue = 4 } };
+            pd.LogoItems = new[] { new LogoItem { LogoImage = new Bitmap(16, 4, System.Drawing.Imaging.PixelFormat.Format24bppRgb), LogoId = 5, Filename = "LOGO1.BMP" } };
+            pd.LogosType = new LogosType { ListInfo = new[] { new LogosInfo { LogoNumBegin = 1, NumBitColorSupported = 1, MaxImageSizeX = 8, MaxImageSizeY = 8 } } };
             string txt = Path.GetTempFileName(), zpd = Path.GetTempFileName();
             Assert.True(new ExportToFile().ExportToExternalFile(ExportToFile.ExportToFileType.EXPORTFILE_TXT, txt, pd, pd.ProtDataAvailable));
             Assert.Equal(new[] { "HDR", "Speed", "4" }, File.ReadAllLines(txt).Where(l => l != ""));
+            pd.ProtDataAvailable.LogoDataToSave = true;
             Assert.True(new ExportToFile().ExportToExternalFile(ExportToFile.ExportToFileType.EXPORTFILE_ZPD, zpd, pd, pd.ProtDataAvailable));
-            List<string> lines = File.ReadAllLines(zpd).ToList();
-            Assert.Contains("Speed4", lines);   // item comment line; the command bytes' format is hidden text
+            // Comment lines of the item and the logo; the command bytes' format is hidden text.
+            Assert.Equal(new[] { "PDumpProt", "Speed4", "5" }, File.ReadAllLines(zpd).Where(l => l != "").Select(l => l.StartsWith("PDumpProt") ? "PDumpProt" : l));
+            Assert.Equal(8, pd.LogoItems[0].LogoSizeX);   // cropped to the printer's logo size
         }
 
         [Fact]
