@@ -15,11 +15,8 @@ namespace TelveBex.Tests
     {
         // The section keys of the device and life info and the file-version strings are hidden
         // text (all ""), so a file here holds the header and printer identity only.
-        static PrinterData Sample()
-        {
-            PrinterData pd = new PrinterData { PrinterGSI = 0x1234, PrinterFWRel = "1.02", ProtVersion = new ProtocollVersion { Version = 100 } };
-            return pd;
-        }
+        static PrinterData Sample() =>
+            new PrinterData { PrinterGSI = 0x1234, PrinterFWRel = "1.02", ProtVersion = new ProtocollVersion { Version = 100 } };
 
         [Fact]
         public void SavedFileOpensAgain()
@@ -31,7 +28,7 @@ namespace TelveBex.Tests
             Assert.Equal(0x1234UL, bin.PrinterGSI);
             Assert.Equal("1.02", bin.PrinterFWRel);
         }
-    
+
         // The sections GetObjectData writes under plain keys read back through their own loaders.
         [Fact]
         public void SectionsWithPlainKeysReadBack()
@@ -127,7 +124,7 @@ namespace TelveBex.Tests
             Assert.Equal(new byte[] { 0, 0, 0, 0x40 }, font.GetFontsBuffer());
             Assert.True(ch.GetFontMask()[9, 1]);
         }
-    
+
         [Fact]
         public void ModuleFileWithLeadingBytesIsCheckedFromItsHeader()
         {
