@@ -156,10 +156,7 @@ namespace TelveBex
             backgroundWorker.DoWork += new DoWorkEventHandler(LoadFontFileInBackground);
             // The BackgroundWorker was created on the UI thread, so this completion handler runs
             // there and can close the window. Closing it returns control from ShowDialog.
-            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate (object sender2, RunWorkerCompletedEventArgs e2)
-            {
-                waitingWindow.Close();
-            });
+            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(new FontSetupHandler { Waiter = waitingWindow, Owner = this }.CompleteFontSetup);
             OpenFileDialog ofd = new OpenFileDialog();
             ofd.Filter = GenericConst.FILE_DESCRIPTION_PFW_AND_MODULE;
             ofd.RestoreDirectory = true;
@@ -201,13 +198,9 @@ namespace TelveBex
             waitingWindow.Owner = Application.Current.MainWindow;
             WaitingWindow.SetWaitingWindowText(waitingWindow, XamlGeneratedNamespace.GeneratedInternalTypeHelper.DecodeString(3, 1734061131, null), SetDateTimeTag.DecodeString(null, 4, 40860452, null), ConsoleManager.DecodeText(1057311290, 3, null));
             backgroundWorker.DoWork += new DoWorkEventHandler(LoadCfnFontInBackground);
-            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate (object sender2, RunWorkerCompletedEventArgs e2)
-            {
-                waitingWindow.Close();
-                // Runs on the UI thread after the worker completes, so assigning the grid property
-                // here does not cross threads.
-                editableGridSetup.DrawType = drawTypeTemp;
-            });
+            // Runs on the UI thread after the worker completes, so assigning the grid property
+            // there does not cross threads.
+            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(new CellSetupHandler { DrawMode = drawTypeTemp, Waiter = waitingWindow, Owner = this }.CompleteCellSetup);
             OpenFileDialog ofd = new OpenFileDialog();
             ofd.DefaultExt = GenericConst.FILE_EXTENSION_CFN;
             ofd.Filter = GenericConst.FILE_DESCRIPTION_CFN;
@@ -253,10 +246,7 @@ namespace TelveBex
                 }
                 waitingWindow.Owner = Application.Current.MainWindow;
                 backgroundWorker.DoWork += new DoWorkEventHandler(LoadModuleFromMemoryInBackground);
-                backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate (object sender2, RunWorkerCompletedEventArgs e2)
-                {
-                    waitingWindow.Close();
-                });
+                backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(new DeviceSetupHandler { Waiter = waitingWindow, Owner = this }.CompleteDeviceSetup);
                 // Here the worker receives the waiting window itself rather than a file name, and
                 // no text is set on it beforehand.
                 backgroundWorker.RunWorkerAsync(waitingWindow);

@@ -216,7 +216,7 @@ namespace TelveBex
         }
 
         /// <summary>
-        /// Only reacts to the "Print" menu item; every other string does nothing. It prints the
+        /// Only reacts to FontList's "upload" menu item; every other string does nothing. It prints the
         /// font at selectedFontIndex under that font's name.
         /// </summary>
         public void PrintFontDelegateCallbackfn(string strMenuItem)
@@ -224,7 +224,7 @@ namespace TelveBex
             String FontPreviewName = null;
             Bitmap[] bmppage = null;
 
-            if (strMenuItem == "Print")
+            if (strMenuItem == "upload")
             {
                 FontPreviewName = moduleFontData.moduleData.fontData[selectedFontIndex].Name;
 

@@ -5,6 +5,7 @@
  * the source, so no key starts a job); and the refresh and message-box captions that LogoItem uses
  * before it reports a refused import.
  */
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
@@ -43,6 +44,57 @@ namespace TelveBex
             calibrationMenuItem = new MenuItem();
             exitMenuItem = new MenuItem();
             blackmarkMenuItem = new MenuItem();
+
+            // The tool buttons raise UiClick with the mouse arguments of the press.
+            EventHandler imageOp = (s, e) => OnImageSizeClick(s, (MouseButtonEventArgs)e);
+            OpButton.UiClick += imageOp;
+            OpButton2.UiClick += imageOp;
+            OpButton3.UiClick += imageOp;
+            OpButton4.UiClick += imageOp;
+            OpButton5.UiClick += imageOp;
+            OpButton6.UiClick += imageOp;
+            OpButtonPlus.UiClick += imageOp;
+            OpButtonMinus.UiClick += imageOp;
+            OpButtonPlus2.UiClick += imageOp;
+            MoveUpButton.UiClick += imageOp;
+            GridToggleButton.UiClick += (s, e) => OnPreviewToggleClick(s, (MouseButtonEventArgs)e);
+            FitToggleButton.UiClick += (s, e) => FitPreviewImage(s, (MouseButtonEventArgs)e);
+            EventHandler drawType = (s, e) => OnDrawTypeButtonClick(s, (MouseButtonEventArgs)e);
+            importToolsButton.UiClick += drawType;
+            toolsButton2.UiClick += drawType;
+            toolsButton3.UiClick += drawType;
+            toolsButton4.UiClick += drawType;
+            toolsButton5.UiClick += drawType;
+            EventHandler colorType = (s, e) => OnColorTypeButtonClick(s, (MouseButtonEventArgs)e);
+            exportToolsButton.UiClick += colorType;
+            toolsButton6.UiClick += colorType;
+            toolsButton7.UiClick += colorType;
+            EventHandler invertMirror = (s, e) => OnInvertMirrorButtonClick(s, (MouseButtonEventArgs)e);
+            setupOpButton1.UiClick += invertMirror;
+            setupOpButton2.UiClick += invertMirror;
+            setupOpButton3.UiClick += invertMirror;
+            EventHandler moveArrow = (s, e) => OnMoveArrowClick(s, (MouseButtonEventArgs)e);
+            ToolsArrowButton.UiClick += moveArrow;
+            MoveDownButton.UiClick += moveArrow;
+            ArrowButton3.UiClick += moveArrow;
+            ArrowButton4.UiClick += moveArrow;
+            editableGridSetup.SelectDrawTypeDelegateCallback = SelecDrawTypeDelegateCallbackfn;
+            EventHandler fontTab = (s, e) => OnToolsButtonMouseDown(s, (MouseButtonEventArgs)e);
+            PrintDeviceButton.UiClick += fontTab;
+            HeadTestButton.UiClick += fontTab;
+            FlashResetButton.UiClick += fontTab;
+            EventHandler scanMode = (s, e) => OnToolsButtonClick(s, (MouseButtonEventArgs)e);
+            stockControlModeButton.UiClick += scanMode;
+            cutModeButton.UiClick += scanMode;
+            blackmarkModeButton.UiClick += scanMode;
+            ToolsButton.UiClick += (s, e) => OnScanPreviewMouseUp(s, (MouseButtonEventArgs)e);
+            // The scan view reports a marker moved by the mouse; its answer is not used.
+            ScanView.PositionChangedCutDelegateCallback = m => { PositionChangedCutDelegateCallbackfn(m); return true; };
+            ScanView.PositionChangedStockControlDelegateCallback = m => { PositionChangedStockControlDelegateCallbackfn(m); return true; };
+            ScanView.PositionChangedStockControlHeightDelegateCallback = m => { PositionChangedStockControlHeightDelegateCallbackfn(m); return true; };
+            ScanView.PositionChangedBMRightDelegateCallback = m => { PositionChangedBMRightDelegateCallbackfn(m); return true; };
+            ScanView.PositionChangedBMWidthDelegateCallback = m => { PositionChangedBMWidthDelegateCallbackfn(m); return true; };
+            ScanView.PositionChangedBMHeightDelegateCallback = m => { PositionChangedBMHeightDelegateCallbackfn(m); return true; };
         }
 
         // hidden text, not in the source

@@ -179,6 +179,10 @@ namespace TelveBex
 
             tab.Visibility = Visibility.Visible;
             tab.SetItems(items.ToArray());
+            // A list item's change can show, hide or disable linked items.
+            foreach (SetupItemType item in items)
+                if (item.Ui is UserControlDataTypeList)
+                    ((UserControlDataTypeList)item.Ui).EventItemChangedValue += ViewElementChangesValueEvent;
         }
 
         /// <summary>

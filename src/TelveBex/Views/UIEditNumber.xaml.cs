@@ -84,7 +84,7 @@ namespace TelveBex.Views
             set { SetValue(DecimalProperty, value); }
         }
         public static readonly DependencyProperty DecimalProperty =
-            DependencyProperty.Register(App.DecryptString(1, 'Y', 5, 1812915167), typeof(Boolean), typeof(UIEditNumber), new UIPropertyMetadata(null));
+            DependencyProperty.Register(App.DecryptString(1, 'Y', 5, 1812915167), typeof(Boolean), typeof(UIEditNumber), new UIPropertyMetadata(false));
 
         /// <summary>
         /// The bounds are ints even though the value is a double, so a range such as 0.5 to 1.5
@@ -96,7 +96,7 @@ namespace TelveBex.Views
             set { SetValue(MinProperty, value); }
         }
         public static readonly DependencyProperty MinProperty =
-            DependencyProperty.Register("MinValue", typeof(int), typeof(UIEditNumber), new UIPropertyMetadata(null));
+            DependencyProperty.Register("MinValue", typeof(int), typeof(UIEditNumber), new UIPropertyMetadata(0));
 
         public int MaxValue
         {
@@ -104,7 +104,7 @@ namespace TelveBex.Views
             set { SetValue(MaxProperty, value); }
         }
         public static readonly DependencyProperty MaxProperty =
-            DependencyProperty.Register("MaxValue", typeof(int), typeof(UIEditNumber), new UIPropertyMetadata(null));
+            DependencyProperty.Register("MaxValue", typeof(int), typeof(UIEditNumber), new UIPropertyMetadata(0));
 
         // Create a custom routed event by first registering a RoutedEventID
         // This event uses the bubbling routing strategy

@@ -744,7 +744,7 @@ namespace TelveBex.Views
                 imageScrollViewer.ScrollToHome();
                 imageScrollViewer.ScrollToLeftEnd();
                 Canvas.SetTop(blackmarkLeftControl, -2);
-                blackmarkLeftControl.Opacity = bmp.Height + 2;
+                blackmarkLeftControl.Height = bmp.Height + 2;
                 previewImage.Visibility = Visibility.Visible;
                 contentGrid.Visibility = Visibility.Collapsed;
             }
