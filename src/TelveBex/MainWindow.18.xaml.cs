@@ -30,7 +30,7 @@ namespace TelveBex {
 public partial class MainWindow : Window {
 
     /// <summary>
-    /// Finds the tool radio button whose numeric Tag equals the DrawTypes value and runs the same
+    /// Finds the tool button whose numeric Tag equals the DrawTypes value and runs the same
     /// handler as a click, passing null event args. It stops at the first match. If no child of
     /// blackmarkGrid matches, nothing happens. A Tag that is not numeric makes Convert.ToInt32
     /// throw.
@@ -47,11 +47,7 @@ public partial class MainWindow : Window {
         for(int i = 0; i < childCount; i++) {
             uiElementItem = (Visual)VisualTreeHelper.GetChild(blackmarkGrid, i);
 
-            //Is it a RadioButton?
-            if(uiElementItem is RadioButton == false)
-                continue;
-
-            // Plain RadioButtons that are not UIToolsButton are skipped here.
+            // Children that are not UIToolsButton are skipped here.
             button = uiElementItem as UIToolsButton;
             if(button == null)
                 continue;

@@ -57,7 +57,9 @@ namespace TelveBex.Views
 
         /// <summary>
         /// The isInitialized guard makes this run at most once, so repeated calls add no duplicate
-        /// handlers or menu items; the canvas becomes the control's whole content.
+        /// handlers or menu items; the canvas becomes the control's whole content. Each menu item's
+        /// Tag is the action OnMenuItemClick runs: 1 undo, 2 redo, 3 cut, 4 copy, 5 paste, 6 delete,
+        /// 7 select all, 8 select none, in the order UpdateMenuState enables them.
         /// </summary>
         public void InitializeComponent()
         {
@@ -73,35 +75,35 @@ namespace TelveBex.Views
             var contextMenu = new ContextMenu();
             contextMenu.Loaded += UpdateMenuState;
 
-            ContextMenuItem1 = new MenuItem();
+            ContextMenuItem1 = new MenuItem { Tag = 1 };
             ContextMenuItem1.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuItem1);
 
-            ContextMenuItem2 = new MenuItem();
+            ContextMenuItem2 = new MenuItem { Tag = 2 };
             ContextMenuItem2.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuItem2);
 
-            ContextMenuItem3 = new MenuItem();
+            ContextMenuItem3 = new MenuItem { Tag = 3 };
             ContextMenuItem3.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuItem3);
 
-            ContextMenuCopy = new MenuItem();
+            ContextMenuCopy = new MenuItem { Tag = 4 };
             ContextMenuCopy.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuCopy);
 
-            ClearMenuItem = new MenuItem();
+            ClearMenuItem = new MenuItem { Tag = 5 };
             ClearMenuItem.Click += OnMenuItemClick;
             contextMenu.Items.Add(ClearMenuItem);
 
-            ContextMenuItem6 = new MenuItem();
+            ContextMenuItem6 = new MenuItem { Tag = 6 };
             ContextMenuItem6.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuItem6);
 
-            ContextMenuItem7 = new MenuItem();
+            ContextMenuItem7 = new MenuItem { Tag = 7 };
             ContextMenuItem7.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuItem7);
 
-            ContextMenuClear = new MenuItem();
+            ContextMenuClear = new MenuItem { Tag = 8 };
             ContextMenuClear.Click += OnMenuItemClick;
             contextMenu.Items.Add(ContextMenuClear);
 
