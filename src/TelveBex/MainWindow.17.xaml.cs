@@ -266,10 +266,7 @@ namespace TelveBex
             waitingWindow.Owner = Application.Current.MainWindow;
             WaitingWindow.SetWaitingWindowText(waitingWindow, ConsoleManager.DecodeTextWide(689608273, 2, 12L), SetDateTimeTag.DecodeString(null, 2, 40860450, null), ConsoleManager.DecodeText(1057311289, 0, null));
             backgroundWorker.DoWork += new DoWorkEventHandler(SaveModuleInBackground);
-            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(delegate (object sender2, RunWorkerCompletedEventArgs e2)
-            {
-                waitingWindow.Close();
-            });
+            backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(new CheckResultHandler { Waiter = waitingWindow, Owner = this }.CompleteCheckResult);
             SaveFileDialog sfd = new SaveFileDialog();
             // DefaultExt adds the module extension when the user types a name without one. The
             // chosen path becomes the save worker's argument.
