@@ -1,9 +1,10 @@
 /*
  * Members of the main window that other parts name but no piece holds: the constructor, which
  * makes the communication objects, the worker events, the setup lists and the menu states that
- * OpenSettingsMenu copies into the menu; the window's KeyDown handler (its key bindings are not in
- * the source, so no key starts a job); and the refresh and message-box captions that LogoItem uses
- * before it reports a refused import.
+ * OpenSettingsMenu copies into the menu, and joins the tool buttons (whose UiClick carries the
+ * mouse arguments their handlers take), the glyph grid and the scan view to their handlers; the
+ * window's KeyDown handler (its key bindings are not in the source, so no key starts a job); and
+ * the refresh and message-box captions that LogoItem uses before it reports a refused import.
  */
 using System;
 using System.Collections.Generic;
