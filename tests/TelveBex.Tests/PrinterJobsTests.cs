@@ -83,6 +83,21 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void ReadSetupItemsGoToTheTabOfTheirIdRange()
+        {
+            printer.Model.Item(0x13).Id = 150;   // a print-range id
+            ReadSetup();
+            var tabs = Enumerable.Range(0, 8).Select(_ => new System.Collections.Generic.List<SetupItemType>()).ToArray();
+
+            // as RefreshPrinterState splits printerData.SetupItems over the eight setup tabs
+            SetupItemType.DistributeSetupItemType(data.SetupItems, ref tabs[0], ref tabs[1], ref tabs[2], ref tabs[3], ref tabs[4], ref tabs[5], ref tabs[6], ref tabs[7]);
+
+            Assert.Equal(new ulong[] { 0x10, 0x11, 0x12 }, tabs[0].Select(i => i.Id));
+            Assert.Equal(150UL, tabs[1].Single().Id);
+            Assert.All(tabs.Skip(2), t => Assert.Empty(t));
+        }
+
+        [Fact]
         public void WriteSetupChangesThePrinter()
         {
             printer.Model.Items.RemoveAt(2);   // a date/time item is always written, in a hidden-text format

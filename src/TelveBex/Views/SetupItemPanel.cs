@@ -1,9 +1,9 @@
 /*
  * Code-only grid that shows a list of setup items, one auto-sized row per item, each row holding
- * the editing control for the item's kind (list, numeric or checkboxes). Every item keeps its
+ * the editing control for the item's kind (list, numeric, checkboxes or text). Every item keeps its
  * control in Ui and its row in UiRow. GetSetupItems reads each control back, which commits the
- * shown value into the item; the value setters refill every control from the item's current or
- * default value and, when asked, clear the border that marks a faulty value.
+ * shown value into the item; the value setters refill every control but a text box from the item's
+ * current or default value and, when asked, clear the border that marks a faulty value.
  */
 using System.Collections.Generic;
 using System.Windows;
@@ -29,6 +29,8 @@ namespace TelveBex.Views
                     ctrl = new UserControlDataTypeNumeric { SetupItem = (SetupItemTypeNumeric)item };
                 else if (item is SetupItemTypeCheckboxes)
                     ctrl = new UserControlDataTypeCheckboxes { SetupItem = (SetupItemTypeCheckboxes)item };
+                else if (item is SetupItemTypeString)
+                    ctrl = new UserControlDataTypeString { SetupItem = (SetupItemTypeString)item };
                 else
                     continue;
 
@@ -53,6 +55,8 @@ namespace TelveBex.Views
                     ret.Add(((UserControlDataTypeNumeric)item.Ui).SetupItem);
                 else if (item.Ui is UserControlDataTypeCheckboxes)
                     ret.Add(((UserControlDataTypeCheckboxes)item.Ui).SetupItem);
+                else if (item.Ui is UserControlDataTypeString)
+                    ret.Add(((UserControlDataTypeString)item.Ui).SetupItem);
             }
             return ret.ToArray();
         }
