@@ -4,6 +4,9 @@
  * life/device/head information lines, setup items (1 list, 2 numeric, 3 date/time, 4 string) with
  * links and pending values, the printer clock, tool masks and the tools run, status descriptors and
  * status bytes. No serial number by default (the host's reading of one turns on hidden text).
+ * Beyond the core: logo slots and stored logos (RST: rows of (width+7)/8 bytes, MSB first, 1 =
+ * black), the last print preview, the font-module bytes, black-mark dpi/templates/measures (min,
+ * max, value, pending writes), feeder sensors, optional-feature masks.
  */
 using System;
 using System.Collections.Generic;
@@ -26,6 +29,18 @@ namespace PrinterStandIn
         public string Description;
     }
 
+    public class LogoSlot
+    {
+        public int Begin, End, ColourBits = 1, MaxX, MaxY, MaxSingleKB = 64, MaxTotalKB = 256;
+    }
+
+    public class StoredLogo
+    {
+        public int Id;
+        public string Type, Name, Size;                        // Size: "WxH"
+        public byte[] Data;
+    }
+
     public class PrinterModel
     {
         public int Gsi = 0x1A7;                                // above 0xFF: answered as FF, then the low byte
@@ -44,6 +59,15 @@ namespace PrinterStandIn
         public int StatusPorts = 1;                            // standard port
         public List<StatusBit> GeneralBits = new List<StatusBit>(), ExtendedBits = new List<StatusBit>();
         public byte[] GeneralStatus = { 0, 0, 0, 0 }, ExtendedStatus = { 0, 0 };
+        public List<LogoSlot> LogoSlots = new List<LogoSlot> { new LogoSlot { Begin = 1, End = 2, MaxX = 64, MaxY = 32 } };
+        public List<StoredLogo> Logos = new List<StoredLogo> { new StoredLogo { Id = 1, Type = "RST", Name = "logo1.rst", Size = "16x2", Data = new byte[] { 0xFF, 0x00, 0x0F, 0xF0 } } };
+        public StoredLogo Preview;
+        public byte[] ModuleFont = { 0x4D, 0x46, 0x00, 0x01, 0x3C, 0x3E, 0x02, 0x03 };
+        public int DpiH = 203, DpiV = 203, MaxMarkHeight = 100, Measures = 0x0B;   // right margin, height, BW threshold
+        public Dictionary<int, int[]> MarkValues = new Dictionary<int, int[]>();   // key template*256+bit: min, max, value
+        public Dictionary<int, int> MarkPending = new Dictionary<int, int>();
+        public int[] Feeders = { 0, -1 };
+        public int OptFeat1 = 0x05, OptFeat2 = 0, Burned1 = 0x01, Burned2 = 0;
 
         public PrinterModel()
         {
@@ -57,6 +81,12 @@ namespace PrinterStandIn
             GeneralBits.Add(new StatusBit { Byte = 0, Bit = 0, Id = 1, Signal = 1, Description = "Paper end" });
             GeneralBits.Add(new StatusBit { Byte = 0, Bit = 2, Id = 2, Signal = 2, Description = "Cover open" });
             ExtendedBits.Add(new StatusBit { Byte = 1, Bit = 3, Id = 10, Signal = 1, Description = "Paper near end" });
+            for (int t = 0; t < 2; t++)
+            {
+                MarkValues[t * 256 + 1] = new[] { 0, 500, 120 + t };
+                MarkValues[t * 256 + 2] = new[] { 10, 80, 30 };
+                MarkValues[t * 256 + 8] = new[] { 0, 255, 128 };
+            }
         }
 
         public SetupItem Item(int id)

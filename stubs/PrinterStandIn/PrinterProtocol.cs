@@ -69,7 +69,7 @@ namespace PrinterStandIn
 
     public class Session
     {
-        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x51, 2 } };
+        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x32, 1 }, { 0x51, 2 }, { 0x91, 2 }, { 0x92, 4 } };
         readonly PrinterModel model;
         readonly List<byte> input = new List<byte>();
 
@@ -120,6 +120,7 @@ namespace PrinterStandIn
                     pos += length;
                 }
             }
+            if ((request.Op == 0x33 || request.Op == 0x34) && (pos = LogoFields(request, pos)) < 0) return 0;
             request.Raw = input.Take(pos).ToArray();
             byte[] reply;
             lock (model)
@@ -142,6 +143,24 @@ namespace PrinterStandIn
             fields.Add(Encoding.UTF8.GetString(input.Skip(pos + skip).Take(end - pos - skip).ToArray()));
             return end + skip;
         }
+
+        /// <summary>Logo write/preview: [&lt;id&gt;]&lt;type&gt;name\0&lt;WxH&gt;&lt;len&gt;raw&lt;ck&gt;; -1 while incomplete.</summary>
+        int LogoFields(Request r, int pos)
+        {
+            if (r.Op == 0x33 && (pos = Field(pos, r.Fields)) < 0) return -1;
+            if ((pos = Field(pos, r.Fields)) < 0) return -1;
+            int nul = input.IndexOf(0, pos);
+            if (nul < 0) return -1;
+            r.Fields.Add(Encoding.UTF8.GetString(input.Skip(pos).Take(nul - pos).ToArray()));
+            if ((pos = Field(nul + 1, r.Fields)) < 0 || (pos = Field(pos, r.Fields)) < 0) return -1;
+            int length = Hex(r.Fields.Last());
+            if (input.Count < pos + length) return -1;
+            r.Data = input.Skip(pos).Take(length).ToArray();
+            r.ChecksumStart = pos + length;
+            return Field(r.ChecksumStart, r.Fields);
+        }
+
+        static bool ChecksumOk(Request r) { return (r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) == Hex(r.Fields.Last()); }
 
         static int Hex(string text) { return int.Parse(text, NumberStyles.HexNumber); }
 
@@ -174,6 +193,42 @@ namespace PrinterStandIn
                 case 0x23: return Lines("GetPrnHeadInfo", model.HeadInfo);
                 case 0x24: return model.SerialNumber == null ? null : new Frame("GetDeviceSN").V(model.SerialNumber).End();
                 case 0x28: return new Frame("DataAvailable").V(model.DataAvailable).End();
+                case 0x30:
+                    var types = new Frame("LogosType").V(model.LogoSlots.Count);
+                    foreach (var s in model.LogoSlots)
+                        types.V(s.Begin).V(s.End).V("RST").V("No").V("No").V(s.ColourBits).V(s.MaxX + "x" + s.MaxY).V(s.MaxSingleKB).V(s.MaxTotalKB);
+                    return types.V("Preview").End();
+                case 0x31:
+                    var logos = new Frame("LogosIdList").V(model.Logos.Count);
+                    model.Logos.ForEach(l => logos.V(l.Id));
+                    return logos.End(true);
+                case 0x32:
+                    var logo = model.Logos.Find(l => l.Id == Hex(r.Fields[0]));
+                    return logo == null ? Frame.Nack("GetLogo", 1) : new Frame("GetLogo").V(logo.Id).V(logo.Type).S(logo.Name).V(logo.Size).V(logo.Data.Length).D(logo.Data).End(true);
+                case 0x33:
+                case 0x34: return StoreLogo(r);
+                case 0x36: model.Logos.Clear(); return Frame.Ack("DeleteAllLogos");
+                case 0x60: return new Frame("GetModuleFont").V(model.ModuleFont.Length).D(model.ModuleFont).End(true);
+                case 0x90:
+                    return new Frame("GetBlkMarkInteractionInfo").V(model.DpiH).V(model.DpiV).V(model.MaxMarkHeight).V("RST").V("Standard")
+                        .V(model.MarkValues.Keys.Max() / 256 + 1).V(model.Measures).End();
+                case 0x91:
+                    int[] mark;
+                    if (!model.MarkValues.TryGetValue(int.Parse(r.Fields[0]) * 256 + int.Parse(r.Fields[1]), out mark))
+                        return Frame.Nack("GetBlkMarkInteractionFVal", 2);
+                    return new Frame("GetBlkMarkInteractionFVal").V(r.Fields[0]).V(r.Fields[1]).V(mark[0]).V(mark[1]).V(mark[2]).End();
+                case 0x92: return SetMark(r);
+                case 0x93:
+                    foreach (var m in model.MarkPending)
+                        model.MarkValues[m.Key][2] = m.Value;
+                    model.MarkPending.Clear();
+                    return Frame.Ack("SaveBlkMark");
+                case 0x96:
+                    var feeders = new Frame("GetFeederStatus").V(model.Feeders.Length);
+                    foreach (int f in model.Feeders) feeders.V(f);
+                    return feeders.End();
+                case 0x9A: return new Frame("GetOptionalFeaturesSupported").V(model.OptFeat1).V(model.OptFeat2).End();
+                case 0x9B: return new Frame("GetOptionalFeaturesBurned").V(model.Burned1).V(model.Burned2).End();
                 case 0x50: return new Frame("GetToolsSupported").V(model.Tools1).V(model.Tools2).End();
                 case 0x51: return Tool(r);
                 case 0x80: return StatusInfo(new Frame("GetGeneralStatusInfo").V(model.StatusPorts).D(Mask(model.GeneralBits)), model.GeneralBits);
@@ -219,7 +274,7 @@ namespace PrinterStandIn
 
         byte[] SetValue(Request r)
         {
-            if ((r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) != Hex(r.Fields[2]))
+            if (!ChecksumOk(r))
                 return Frame.Nack("SetIdValue", 3);
             var item = model.Item(Hex(r.Fields[0]));
             if (item == null)
@@ -228,6 +283,42 @@ namespace PrinterStandIn
                 return Frame.Nack("SetIdValue", 2);
             model.Pending[item.Id] = r.Fields[1];
             return Frame.Ack("SetIdValue");
+        }
+
+        /// <summary>33 stores the logo in a slot (size within the slot's), 34 keeps it as the print preview.</summary>
+        byte[] StoreLogo(Request r)
+        {
+            string name = r.Op == 0x33 ? "SetIDLogo" : "PrintPreview";
+            if (!ChecksumOk(r))
+                return Frame.Nack(name, 3);
+            int o = r.Op == 0x33 ? 1 : 0, id = o == 1 ? Hex(r.Fields[0]) : 0;
+            var size = r.Fields[o + 2].Split('x');
+            var slot = o == 0 ? model.LogoSlots[0] : model.LogoSlots.Find(s => id >= s.Begin && id <= s.End);
+            int w, h;
+            if (slot == null || size.Length != 2 || !int.TryParse(size[0], out w) || !int.TryParse(size[1], out h) || w > slot.MaxX || h > slot.MaxY
+                || (r.Fields[o] == "RST" && r.Data.Length != (w + 7) / 8 * h))
+                return Frame.Nack(name, 2);
+            var logo = new StoredLogo { Id = id, Type = r.Fields[o], Name = r.Fields[o + 1], Size = r.Fields[o + 2], Data = r.Data };
+            if (o == 0)
+                model.Preview = logo;
+            else
+            {
+                model.Logos.RemoveAll(l => l.Id == id);
+                model.Logos.Add(logo);
+            }
+            return Frame.Ack(name);
+        }
+
+        byte[] SetMark(Request r)
+        {
+            int key = int.Parse(r.Fields[0]) * 256 + int.Parse(r.Fields[1]), value = int.Parse(r.Fields[2]);
+            int[] mark;
+            if (!ChecksumOk(r))
+                return Frame.Nack("SetBlkMark", 3);
+            if (!model.MarkValues.TryGetValue(key, out mark) || value < mark[0] || value > mark[1])
+                return Frame.Nack("SetBlkMark", 2);
+            model.MarkPending[key] = value;
+            return Frame.Ack("SetBlkMark");
         }
 
         byte[] Tool(Request r)
