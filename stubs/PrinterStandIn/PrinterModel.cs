@@ -5,8 +5,8 @@
  * links and pending values, the printer clock, tool masks and the tools run, status descriptors and
  * status bytes. No serial number by default (the host's reading of one turns on hidden text).
  * Beyond the core: logo slots and stored logos (RST: rows of (width+7)/8 bytes, MSB first, 1 =
- * black), the last print preview, the font-module bytes, black-mark dpi/templates/measures (min,
- * max, value, pending writes), feeder sensors, optional-feature masks.
+ * black), the last print preview, the font-module bytes, advanced-font kinds, black-mark dpi/templates/measures (min,
+ * max, value, pending writes), feeder sensors, the scan picture, optional-feature masks.
  */
 using System;
 using System.Collections.Generic;
@@ -63,10 +63,11 @@ namespace PrinterStandIn
         public List<StoredLogo> Logos = new List<StoredLogo> { new StoredLogo { Id = 1, Type = "RST", Name = "logo1.rst", Size = "16x2", Data = new byte[] { 0xFF, 0x00, 0x0F, 0xF0 } } };
         public StoredLogo Preview;
         public byte[] ModuleFont = { 0x4D, 0x46, 0x00, 0x01, 0x3C, 0x3E, 0x02, 0x03 };
+        public string[] FontKinds = { "TTF_FILENAME" };        // advanced-font kinds (61)
         public int DpiH = 203, DpiV = 203, MaxMarkHeight = 100, Measures = 0x0B;   // right margin, height, BW threshold
         public Dictionary<int, int[]> MarkValues = new Dictionary<int, int[]>();   // key template*256+bit: min, max, value
         public Dictionary<int, int> MarkPending = new Dictionary<int, int>();
-        public int[] Feeders = { 0, -1 };
+        public int[] Feeders = { 0, -1 }, Scan = { 0, 20 };           // sensors; last scan: template, length
         public int OptFeat1 = 0x05, OptFeat2 = 0, Burned1 = 0x01, Burned2 = 0;
 
         public PrinterModel()

@@ -69,7 +69,7 @@ namespace PrinterStandIn
 
     public class Session
     {
-        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x32, 1 }, { 0x51, 2 }, { 0x91, 2 }, { 0x92, 4 } };
+        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x32, 1 }, { 0x51, 2 }, { 0x91, 2 }, { 0x92, 4 }, { 0x94, 2 } };
         readonly PrinterModel model;
         readonly List<byte> input = new List<byte>();
 
@@ -209,6 +209,10 @@ namespace PrinterStandIn
                 case 0x34: return StoreLogo(r);
                 case 0x36: model.Logos.Clear(); return Frame.Ack("DeleteAllLogos");
                 case 0x60: return new Frame("GetModuleFont").V(model.ModuleFont.Length).D(model.ModuleFont).End(true);
+                case 0x61:
+                    var kinds = new Frame("GetAFontSupported").V(model.FontKinds.Length);
+                    foreach (var k in model.FontKinds) kinds.V(k);
+                    return kinds.End();
                 case 0x90:
                     return new Frame("GetBlkMarkInteractionInfo").V(model.DpiH).V(model.DpiV).V(model.MaxMarkHeight).V("RST").V("Standard")
                         .V(model.MarkValues.Keys.Max() / 256 + 1).V(model.Measures).End();
@@ -223,6 +227,10 @@ namespace PrinterStandIn
                         model.MarkValues[m.Key][2] = m.Value;
                     model.MarkPending.Clear();
                     return Frame.Ack("SaveBlkMark");
+                case 0x94: model.Scan = new[] { int.Parse(r.Fields[0]), int.Parse(r.Fields[1]) }; return Frame.Ack("StartBlkMarkScan");
+                case 0x95:   // the scanned strip: RST, 64 dots wide, the scan length high, a mark on the right
+                    var strip = Enumerable.Range(0, 8 * model.Scan[1]).Select(i => (byte)(i % 8 == 7 && i / 8 > 4 && i / 8 < 10 ? 0xFF : 0)).ToArray();
+                    return new Frame("GetBlkMarkInteractionImg").V(model.Scan[0]).V(0).V("RST").V("64X" + model.Scan[1]).V(strip.Length).D(strip).End(true);
                 case 0x96:
                     var feeders = new Frame("GetFeederStatus").V(model.Feeders.Length);
                     foreach (int f in model.Feeders) feeders.V(f);
