@@ -6,7 +6,8 @@
  * status bytes. No serial number by default (the host's reading of one turns on hidden text).
  * Beyond the core: logo slots and stored logos (RST: rows of (width+7)/8 bytes, MSB first, 1 =
  * black), the last print preview, the font-module bytes, advanced-font kinds, black-mark dpi/templates/measures (min,
- * max, value, pending writes), feeder sensors, the scan picture, optional-feature masks.
+ * max, value, pending writes), feeder sensors, the scan picture, optional-feature masks,
+ * module codes and the supported-module mask, and the raw module stream received.
  */
 using System;
 using System.Collections.Generic;
@@ -68,6 +69,9 @@ namespace PrinterStandIn
         public Dictionary<int, int[]> MarkValues = new Dictionary<int, int[]>();   // key template*256+bit: min, max, value
         public Dictionary<int, int> MarkPending = new Dictionary<int, int>();
         public int[] Feeders = { 0, -1 }, Scan = { 0, 20 };           // sensors; last scan: template, length
+        public List<string> Modules = new List<string> { "FNT01" };   // module codes on the printer (40)
+        public int ModulesSupported = 0x03;                    // FONTS | FLASHDISK (41)
+        public List<byte> ModuleReceived = new List<byte>();   // the raw module stream last received
         public int OptFeat1 = 0x05, OptFeat2 = 0, Burned1 = 0x01, Burned2 = 0;
 
         public PrinterModel()

@@ -5,7 +5,9 @@
  * CAN, FS<EPOS>, 06 and 07. Frame builds a reply: 02 <Name> fields 03, with the optional trailing
  * checksum = low byte of the sum of the field checksums (value field with its brackets, string with
  * its NUL, data block from the second byte of its begin marker). Writes with a wrong checksum get
- * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer.
+ * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer. After 41
+ * (modules supported) the next handshake's firmware query starts a module transfer: every byte
+ * then is module data until the line is idle, when the stand-in answers 0xAA through Send.
  */
 using System;
 using System.Collections.Generic;
@@ -72,6 +74,9 @@ namespace PrinterStandIn
         static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x32, 1 }, { 0x51, 2 }, { 0x91, 2 }, { 0x92, 4 }, { 0x94, 2 } };
         readonly PrinterModel model;
         readonly List<byte> input = new List<byte>();
+        public Action<byte[]> Send;       // answers not tied to a request (the end of a module transfer)
+        bool moduleArmed, moduleReceiving;
+        System.Threading.Timer idle;
 
         public Session(PrinterModel model) { this.model = model; }
 
@@ -88,6 +93,12 @@ namespace PrinterStandIn
 
         int Next(List<byte[]> replies)
         {
+            if (moduleReceiving)
+            {
+                model.ModuleReceived.AddRange(input);
+                idle.Change(300, System.Threading.Timeout.Infinite);
+                return input.Count;
+            }
             byte c = input[0];
             if (c == 0x1C)
                 return input.Count < 7 ? 0 : 7;
@@ -168,6 +179,13 @@ namespace PrinterStandIn
         {
             if (query == 0x01) return new[] { model.Gsi > 0xFF ? (byte)0xFF : (byte)model.Gsi };
             if (query == 0xFF) return new[] { (byte)model.Gsi };
+            if (query == 0x03 && moduleArmed)
+            {
+                moduleArmed = false;
+                moduleReceiving = true;
+                model.ModuleReceived.Clear();
+                idle = new System.Threading.Timer(_ => { lock (model) { moduleReceiving = false; Send(new byte[] { 0xAA }); } });
+            }
             if (query == 0x03) return Encoding.UTF8.GetBytes(model.Firmware);
             return null;
         }
@@ -208,6 +226,11 @@ namespace PrinterStandIn
                 case 0x33:
                 case 0x34: return StoreLogo(r);
                 case 0x36: model.Logos.Clear(); return Frame.Ack("DeleteAllLogos");
+                case 0x40:
+                    var modules = new Frame("GetModulesList").V(model.Modules.Count);
+                    model.Modules.ForEach(m => modules.S(m));
+                    return modules.End();
+                case 0x41: moduleArmed = true; return new Frame("GetModulesSupported").V(model.ModulesSupported).End();
                 case 0x60: return new Frame("GetModuleFont").V(model.ModuleFont.Length).D(model.ModuleFont).End(true);
                 case 0x61:
                     var kinds = new Frame("GetAFontSupported").V(model.FontKinds.Length);

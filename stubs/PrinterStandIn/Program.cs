@@ -43,6 +43,7 @@ namespace PrinterStandIn
             using (client)
             using (var stream = client.GetStream())
             {
+                session.Send = reply => stream.Write(reply, 0, reply.Length);
                 int count;
                 try
                 {
@@ -83,7 +84,7 @@ namespace PrinterStandIn
             int fd = master;
             Start(() =>
             {
-                var session = new Session(Model);
+                var session = new Session(Model) { Send = reply => write(fd, reply, (IntPtr)reply.Length) };
                 var buffer = new byte[65536];
                 long count;
                 while ((count = (long)read(fd, buffer, (IntPtr)buffer.Length)) > 0)

@@ -22,7 +22,7 @@ namespace TelveBex.Tests
             CommandLineVars.Init();
             settings = new CommPortSettings { CommPortType = ComPort.COMMPORTTYPE.SERIAL, CommComPortName = printer.OpenPty() };
             printer.Model.Items.RemoveAt(2);   // a date/time item is written in a hidden-text format
-            printer.Model.DataAvailable |= 0x210A;   // logos, font module, black mark, optional features
+            printer.Model.DataAvailable |= 0x210E;   // logos, modules, font module, black mark, optional features
             comm.PrnCom_Init(layer, ref data, ref settings);
         }
 
@@ -132,6 +132,27 @@ namespace TelveBex.Tests
 
             Assert.Equal(PrinterSetException.PrinterSetError.ERR_PRNNOTCOMPATIBLE, e.CErrorCode);
             Assert.Equal(30, printer.Model.MarkValues[2][2]);
+        }
+
+        [Fact]
+        public void ModuleIsStreamedToThePrinter()
+        {
+            var module = new ModuleData { ModuleModID = ModulesAvailable.ModuleType.FONTS, ModuleCode = "FNT02", DataBufferFromFile = Enumerable.Range(0, 9000).Select(i => (byte)i).ToArray() };
+
+            comm.PrnCom_WriteModule(layer, module, settings, null, null);
+
+            Assert.Equal(module.DataBufferFromFile, printer.Model.ModuleReceived);
+        }
+
+        [Fact]
+        public void ModuleOfAnUnsupportedTypeIsNotSent()
+        {
+            var module = new ModuleData { ModuleModID = ModulesAvailable.ModuleType.BLUETOOTH, ModuleCode = "BT01", DataBufferFromFile = new byte[] { 1, 2 } };
+
+            var e = Assert.Throws<PrinterSetException>(() => comm.PrnCom_WriteModule(layer, module, settings, null, null));
+
+            Assert.Equal(PrinterSetException.PrinterSetError.ERR_MODULE_SUPP, e.CErrorCode);
+            Assert.Empty(printer.Model.ModuleReceived);
         }
 
         [Fact]
