@@ -122,6 +122,19 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void BlackmarkValueOutsideItsRangeIsCountedAndKept()
+        {
+            var reply = new ProtocollFields();
+            reply.CreateFields(new Frame("GetBlkMarkInteractionFVal").V(0).V(2).V(10).V(80).V(90).End());
+            ulong systemErrors = 0, valueErrors = 0;
+
+            var value = (BlackmarkValInfo)reply.CreateClassItem(ref systemErrors, ref valueErrors, null);
+
+            Assert.Equal(new ulong[] { 0, 1 }, new[] { systemErrors, valueErrors });
+            Assert.Equal(90, value.Value);   // FeatureFlags.FlagFive: keep going with the printer's value
+        }
+
+        [Fact]
         public void BlackmarkDataOfAnotherResolutionIsNotWritten()
         {
             comm.PrnCom_ReadBlackmarkIntInfo(layer, ref data, ref settings);
