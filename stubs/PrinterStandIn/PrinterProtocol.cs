@@ -5,7 +5,9 @@
  * CAN, FS<EPOS>, 06 and 07. Frame builds a reply: 02 <Name> fields 03, with the optional trailing
  * checksum = low byte of the sum of the field checksums (value field with its brackets, string with
  * its NUL, data block from the second byte of its begin marker). Writes with a wrong checksum get
- * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer.
+ * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer. After 41
+ * (modules supported) the next handshake's firmware query starts a module transfer: every byte
+ * then is module data until the line is idle, when the stand-in answers 0xAA through Send.
  */
 using System;
 using System.Collections.Generic;
@@ -69,9 +71,12 @@ namespace PrinterStandIn
 
     public class Session
     {
-        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x51, 2 } };
+        static readonly Dictionary<byte, int> ParamFields = new Dictionary<byte, int> { { 0x04, 1 }, { 0x05, 3 }, { 0x32, 1 }, { 0x51, 2 }, { 0x91, 2 }, { 0x92, 4 }, { 0x94, 2 } };
         readonly PrinterModel model;
         readonly List<byte> input = new List<byte>();
+        public Action<byte[]> Send;       // answers not tied to a request (the end of a module transfer)
+        bool moduleArmed, moduleReceiving;
+        System.Threading.Timer idle;
 
         public Session(PrinterModel model) { this.model = model; }
 
@@ -88,6 +93,12 @@ namespace PrinterStandIn
 
         int Next(List<byte[]> replies)
         {
+            if (moduleReceiving)
+            {
+                model.ModuleReceived.AddRange(input);
+                idle.Change(300, System.Threading.Timeout.Infinite);
+                return input.Count;
+            }
             byte c = input[0];
             if (c == 0x1C)
                 return input.Count < 7 ? 0 : 7;
@@ -120,6 +131,7 @@ namespace PrinterStandIn
                     pos += length;
                 }
             }
+            if ((request.Op == 0x33 || request.Op == 0x34) && (pos = LogoFields(request, pos)) < 0) return 0;
             request.Raw = input.Take(pos).ToArray();
             byte[] reply;
             lock (model)
@@ -143,12 +155,37 @@ namespace PrinterStandIn
             return end + skip;
         }
 
+        /// <summary>Logo write/preview: [&lt;id&gt;]&lt;type&gt;name\0&lt;WxH&gt;&lt;len&gt;raw&lt;ck&gt;; -1 while incomplete.</summary>
+        int LogoFields(Request r, int pos)
+        {
+            if (r.Op == 0x33 && (pos = Field(pos, r.Fields)) < 0) return -1;
+            if ((pos = Field(pos, r.Fields)) < 0) return -1;
+            int nul = input.IndexOf(0, pos);
+            if (nul < 0) return -1;
+            r.Fields.Add(Encoding.UTF8.GetString(input.Skip(pos).Take(nul - pos).ToArray()));
+            if ((pos = Field(nul + 1, r.Fields)) < 0 || (pos = Field(pos, r.Fields)) < 0) return -1;
+            int length = Hex(r.Fields.Last());
+            if (input.Count < pos + length) return -1;
+            r.Data = input.Skip(pos).Take(length).ToArray();
+            r.ChecksumStart = pos + length;
+            return Field(r.ChecksumStart, r.Fields);
+        }
+
+        static bool ChecksumOk(Request r) { return (r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) == Hex(r.Fields.Last()); }
+
         static int Hex(string text) { return int.Parse(text, NumberStyles.HexNumber); }
 
         byte[] Identity(byte query)
         {
             if (query == 0x01) return new[] { model.Gsi > 0xFF ? (byte)0xFF : (byte)model.Gsi };
             if (query == 0xFF) return new[] { (byte)model.Gsi };
+            if (query == 0x03 && moduleArmed)
+            {
+                moduleArmed = false;
+                moduleReceiving = true;
+                model.ModuleReceived.Clear();
+                idle = new System.Threading.Timer(_ => { lock (model) { moduleReceiving = false; Send(new byte[] { 0xAA }); } });
+            }
             if (query == 0x03) return Encoding.UTF8.GetBytes(model.Firmware);
             return null;
         }
@@ -174,6 +211,55 @@ namespace PrinterStandIn
                 case 0x23: return Lines("GetPrnHeadInfo", model.HeadInfo);
                 case 0x24: return model.SerialNumber == null ? null : new Frame("GetDeviceSN").V(model.SerialNumber).End();
                 case 0x28: return new Frame("DataAvailable").V(model.DataAvailable).End();
+                case 0x30:
+                    var types = new Frame("LogosType").V(model.LogoSlots.Count);
+                    foreach (var s in model.LogoSlots)
+                        types.V(s.Begin).V(s.End).V("RST").V("No").V("No").V(s.ColourBits).V(s.MaxX + "x" + s.MaxY).V(s.MaxSingleKB).V(s.MaxTotalKB);
+                    return types.V("Preview").End();
+                case 0x31:
+                    var logos = new Frame("LogosIdList").V(model.Logos.Count);
+                    model.Logos.ForEach(l => logos.V(l.Id));
+                    return logos.End(true);
+                case 0x32:
+                    var logo = model.Logos.Find(l => l.Id == Hex(r.Fields[0]));
+                    return logo == null ? Frame.Nack("GetLogo", 1) : new Frame("GetLogo").V(logo.Id).V(logo.Type).S(logo.Name).V(logo.Size).V(logo.Data.Length).D(logo.Data).End(true);
+                case 0x33:
+                case 0x34: return StoreLogo(r);
+                case 0x36: model.Logos.Clear(); return Frame.Ack("DeleteAllLogos");
+                case 0x40:
+                    var modules = new Frame("GetModulesList").V(model.Modules.Count);
+                    model.Modules.ForEach(m => modules.S(m));
+                    return modules.End();
+                case 0x41: moduleArmed = true; return new Frame("GetModulesSupported").V(model.ModulesSupported).End();
+                case 0x60: return new Frame("GetModuleFont").V(model.ModuleFont.Length).D(model.ModuleFont).End(true);
+                case 0x61:
+                    var kinds = new Frame("GetAFontSupported").V(model.FontKinds.Length);
+                    foreach (var k in model.FontKinds) kinds.V(k);
+                    return kinds.End();
+                case 0x90:
+                    return new Frame("GetBlkMarkInteractionInfo").V(model.DpiH).V(model.DpiV).V(model.MaxMarkHeight).V("RST").V("Standard")
+                        .V(model.MarkValues.Keys.Max() / 256 + 1).V(model.Measures).End();
+                case 0x91:
+                    int[] mark;
+                    if (!model.MarkValues.TryGetValue(int.Parse(r.Fields[0]) * 256 + int.Parse(r.Fields[1]), out mark))
+                        return Frame.Nack("GetBlkMarkInteractionFVal", 2);
+                    return new Frame("GetBlkMarkInteractionFVal").V(r.Fields[0]).V(r.Fields[1]).V(mark[0]).V(mark[1]).V(mark[2]).End();
+                case 0x92: return SetMark(r);
+                case 0x93:
+                    foreach (var m in model.MarkPending)
+                        model.MarkValues[m.Key][2] = m.Value;
+                    model.MarkPending.Clear();
+                    return Frame.Ack("SaveBlkMark");
+                case 0x94: model.Scan = new[] { int.Parse(r.Fields[0]), int.Parse(r.Fields[1]) }; return Frame.Ack("StartBlkMarkScan");
+                case 0x95:   // the scanned strip: RST, 64 dots wide, the scan length high, a mark on the right
+                    var strip = Enumerable.Range(0, 8 * model.Scan[1]).Select(i => (byte)(i % 8 == 7 && i / 8 > 4 && i / 8 < 10 ? 0xFF : 0)).ToArray();
+                    return new Frame("GetBlkMarkInteractionImg").V(model.Scan[0]).V(0).V("RST").V("64X" + model.Scan[1]).V(strip.Length).D(strip).End(true);
+                case 0x96:
+                    var feeders = new Frame("GetFeederStatus").V(model.Feeders.Length);
+                    foreach (int f in model.Feeders) feeders.V(f);
+                    return feeders.End();
+                case 0x9A: return new Frame("GetOptionalFeaturesSupported").V(model.OptFeat1).V(model.OptFeat2).End();
+                case 0x9B: return new Frame("GetOptionalFeaturesBurned").V(model.Burned1).V(model.Burned2).End();
                 case 0x50: return new Frame("GetToolsSupported").V(model.Tools1).V(model.Tools2).End();
                 case 0x51: return Tool(r);
                 case 0x80: return StatusInfo(new Frame("GetGeneralStatusInfo").V(model.StatusPorts).D(Mask(model.GeneralBits)), model.GeneralBits);
@@ -219,7 +305,7 @@ namespace PrinterStandIn
 
         byte[] SetValue(Request r)
         {
-            if ((r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) != Hex(r.Fields[2]))
+            if (!ChecksumOk(r))
                 return Frame.Nack("SetIdValue", 3);
             var item = model.Item(Hex(r.Fields[0]));
             if (item == null)
@@ -228,6 +314,42 @@ namespace PrinterStandIn
                 return Frame.Nack("SetIdValue", 2);
             model.Pending[item.Id] = r.Fields[1];
             return Frame.Ack("SetIdValue");
+        }
+
+        /// <summary>33 stores the logo in a slot (size within the slot's), 34 keeps it as the print preview.</summary>
+        byte[] StoreLogo(Request r)
+        {
+            string name = r.Op == 0x33 ? "SetIDLogo" : "PrintPreview";
+            if (!ChecksumOk(r))
+                return Frame.Nack(name, 3);
+            int o = r.Op == 0x33 ? 1 : 0, id = o == 1 ? Hex(r.Fields[0]) : 0;
+            var size = r.Fields[o + 2].Split('x');
+            var slot = o == 0 ? model.LogoSlots[0] : model.LogoSlots.Find(s => id >= s.Begin && id <= s.End);
+            int w, h;
+            if (slot == null || size.Length != 2 || !int.TryParse(size[0], out w) || !int.TryParse(size[1], out h) || w > slot.MaxX || h > slot.MaxY
+                || (r.Fields[o] == "RST" && r.Data.Length != (w + 7) / 8 * h))
+                return Frame.Nack(name, 2);
+            var logo = new StoredLogo { Id = id, Type = r.Fields[o], Name = r.Fields[o + 1], Size = r.Fields[o + 2], Data = r.Data };
+            if (o == 0)
+                model.Preview = logo;
+            else
+            {
+                model.Logos.RemoveAll(l => l.Id == id);
+                model.Logos.Add(logo);
+            }
+            return Frame.Ack(name);
+        }
+
+        byte[] SetMark(Request r)
+        {
+            int key = int.Parse(r.Fields[0]) * 256 + int.Parse(r.Fields[1]), value = int.Parse(r.Fields[2]);
+            int[] mark;
+            if (!ChecksumOk(r))
+                return Frame.Nack("SetBlkMark", 3);
+            if (!model.MarkValues.TryGetValue(key, out mark) || value < mark[0] || value > mark[1])
+                return Frame.Nack("SetBlkMark", 2);
+            model.MarkPending[key] = value;
+            return Frame.Ack("SetBlkMark");
         }
 
         byte[] Tool(Request r)
