@@ -19,6 +19,7 @@ namespace TelveBex.Tests
         [Theory]
         [InlineData(Code + "85", "checksum error")]
         [InlineData(Code + "8", "license UUID length not valid")]
+        [InlineData("", "license UUID is null or empty")]
         public void BadCodeIsRefusedBeforeAnyCall(string code, string why)
         {
             var ex = Assert.IsType<PrinterSetException>(Burn(code));
