@@ -90,6 +90,7 @@ namespace PrinterStandIn
                 while ((count = (long)read(fd, buffer, (IntPtr)buffer.Length)) > 0)
                     foreach (var reply in session.Feed(buffer, (int)count))
                         write(fd, reply, (IntPtr)reply.Length);
+                close(fd);   // here, not in Dispose: a number closed under a blocked read may be reused by the next pty
             });
             return path;
         }
@@ -102,8 +103,7 @@ namespace PrinterStandIn
         public void Dispose()
         {
             if (listener != null) listener.Stop();
-            if (slave >= 0) close(slave);
-            if (master >= 0) close(master);
+            if (slave >= 0) close(slave);   // the master's read then ends once the host has closed its side too
         }
 
         public static void Main(string[] args)
