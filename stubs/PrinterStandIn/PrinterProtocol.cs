@@ -141,18 +141,14 @@ namespace PrinterStandIn
             return pos;
         }
 
-        /// <summary>Reads one &lt;field&gt; (tool 8's clock comes as &lt;&lt;...&gt;&gt;); -1 while incomplete.</summary>
+        /// <summary>Reads one &lt;field&gt;; -1 while incomplete.</summary>
         int Field(int pos, List<string> fields)
         {
             if (input.Count <= pos + 1) return -1;
-            bool nested = input[pos + 1] == '<';
-            int end = pos + 1;
-            while (end < input.Count && !(input[end] == '>' && (!nested || (end + 1 < input.Count && input[end + 1] == '>'))))
-                end++;
-            if (end >= input.Count) return -1;
-            int skip = nested ? 2 : 1;
-            fields.Add(Encoding.UTF8.GetString(input.Skip(pos + skip).Take(end - pos - skip).ToArray()));
-            return end + skip;
+            int end = input.IndexOf((byte)'>', pos + 1);
+            if (end < 0) return -1;
+            fields.Add(Encoding.UTF8.GetString(input.Skip(pos + 1).Take(end - pos - 1).ToArray()));
+            return end + 1;
         }
 
         /// <summary>Logo write/preview: [&lt;id&gt;]&lt;type&gt;name\0&lt;WxH&gt;&lt;len&gt;raw&lt;ck&gt;; -1 while incomplete.</summary>

@@ -1564,12 +1564,10 @@ namespace TelveBex.Communication
                     CMD0.AddRange(Cmd_ETField);
 
                     // Tool 8 appends the current local time as twelve digits, year through minute.
-                    // The format string carries its own '<' '>' inside the field delimiters, so
-                    // the sent field is wrapped in two pairs of angle brackets.
                     if (toolID == 8)
                     {
                         CMD0.AddRange(Cmd_STField);
-                        strCellVal = string.Format("<{0:yyyyMMddHHmm}>", DateTime.Now);
+                        strCellVal = string.Format("{0:yyyyMMddHHmm}", DateTime.Now);
 
                         CMD0.AddRange(cds.GetBytes(strCellVal));
                         CMD0.AddRange(Cmd_ETField);
