@@ -115,7 +115,7 @@ namespace TelveBex.Tests
         }
 
         [Fact]
-        public void ToolsSetClockAndRunHeadTest()
+        public void ToolsSetClockRunHeadTestAndUploadSpt()
         {
             comm.PrnCom_Init(layer, ref data, ref settings);
             comm.PrnCom_ReadTools(layer, ref data, ref settings);
@@ -123,10 +123,13 @@ namespace TelveBex.Tests
 
             var none = comm.PrnComExecToolOnPrinter(layer, data, 1, 8, settings, 3000, null, true);
             var lines = (string[])comm.PrnComExecToolOnPrinter(layer, data, 1, 16, settings, 3000, null, true);
+            var spt = new byte[] { 0x53, 0x50, 0x54, 0x03, 0x00 };
+            comm.PrnComExecToolOnPrinter(layer, data, 1, 32, settings, 3000, new object[] { spt }, true);
 
             Assert.Null(none);
             Assert.True(Math.Abs((printer.Model.Clock - DateTime.Now).TotalMinutes) < 2);
             Assert.Equal(printer.Model.HeadInfo, lines);
+            Assert.Equal(spt, printer.Model.SptFile);
         }
 
         [Fact]
