@@ -125,6 +125,8 @@ namespace TelveBex
                 bool completeHelp = ManageCommandLine.IsHelpParam(args, true);
                 if (completeHelp || ManageCommandLine.IsHelpParam(args, false))
                     CmdConsole.WriteToConsoleStrings(ManageCommandLine.GetHelpMessage(completeHelp), true);
+                else
+                    ManageCommandLine.ExecuteCommandLine(args);
                 CmdConsole.EndConsole();
                 SetDateTimeTag.ExitProcess(ManageCommandLine.cmdLineRetValue, 1, 2);
                 return;

@@ -21,6 +21,7 @@ using TelveBex.Views;
 using PrinterUpgrade;
 using Custom.Tools.APIProxy.Message;
 using TelveBex.Communication;
+using TelveBex.CommunicationPorts;
 using XamlGeneratedNamespace;
 
 namespace TelveBex
@@ -375,6 +376,177 @@ namespace TelveBex
 				return toolTag.Timeout;
 			}
 			return timeout;
+		}
+
+		/// <summary>
+		/// Runs the operation the arguments name: a port switch sets the connection (serial name,
+		/// USB printer, USB HID or USB scanner name, Ethernet address and port), the log-file switch
+		/// the folder of the output file, and each operation switch takes a file path where it needs
+		/// one. The operation goes through the same PrinterComm and PSWFile calls the window uses;
+		/// its PrinterSetError is the result code, kept in cmdLineRetValue, written to the console
+		/// and to the output file.
+		/// </summary>
+		public static int ExecuteCommandLine(string[] cmdLineArgs)
+		{
+			string[] operations = { _nome_autoset, _nome_reset, _nome_flash, _nome_setpapersize, _nome_setreference,
+				_nome_setdatetime, _nome_setfeedend, _nome_sptinfo, _nome_context, _nome_pswversions };
+			string[] portSwitches = { _nome_cmdline, _nome_cmdline2, _nome_cmdline2b, _nome_cmdline3b, _nome_cmdline3 };
+			ComPort.COMMPORTTYPE[] portTypes = { ComPort.COMMPORTTYPE.SERIAL, ComPort.COMMPORTTYPE.USBPRN,
+				ComPort.COMMPORTTYPE.USBHID, ComPort.COMMPORTTYPE.USBSCANNER, ComPort.COMMPORTTYPE.ETHERNET };
+			int operation = DONOTRETURNVALUE;
+			string file = null;
+			CommPortSettings settings = new CommPortSettings();
+			PrinterSetException.PrinterSetError err = PrinterSetException.PrinterSetError.ERR_NO;
+			for (int i = 0; i < cmdLineArgs.Length && err == PrinterSetException.PrinterSetError.ERR_NO; i++)
+			{
+				int op = GenericFunctions.FindString(operations, cmdLineArgs[i], false);
+				int port = GenericFunctions.FindString(portSwitches, cmdLineArgs[i], false);
+				bool needsFile = op == FLASH || op == SPTINFO || op == PSWVERSIONS;
+				// The number of values that follow the switch; -1 marks an unknown switch.
+				int values = -1;
+				if (op != -1)
+					values = needsFile ? 1 : 0;
+				else if (port != -1)
+					values = port == 4 ? 2 : 1;
+				else if (GenericFunctions.FindString(new[] { _nome_logfile }, cmdLineArgs[i], false) != -1)
+					values = 1;
+				int ipPort = 0;
+				if (values == -1 || i + values >= cmdLineArgs.Length || (port == 4 && !int.TryParse(cmdLineArgs[i + 2], out ipPort)))
+				{
+					err = PrinterSetException.PrinterSetError.ERR_PARAMNOTOK;
+					break;
+				}
+				if (op != -1)
+				{
+					operation = op;
+					if (needsFile)
+						file = cmdLineArgs[i + 1];
+				}
+				else if (port != -1)
+				{
+					settings.CommPortType = portTypes[port];
+					if (port == 0)
+						settings.CommComPortName = cmdLineArgs[i + 1];
+					else if (port == 4)
+					{
+						settings.EthPortIPAddress = cmdLineArgs[i + 1];
+						settings.EthPortIPPort = ipPort;
+					}
+					else
+						settings.UsbPortCompleteName = cmdLineArgs[i + 1];
+				}
+				else
+					CommandLineVars.LogPath = cmdLineArgs[i + 1];
+				i += values;
+			}
+			if (err == PrinterSetException.PrinterSetError.ERR_NO && (operation == DONOTRETURNVALUE || (operation != PSWVERSIONS && !settings.IsValid)))
+				err = PrinterSetException.PrinterSetError.ERR_PARAMNOTOK;
+
+			if (err == PrinterSetException.PrinterSetError.ERR_NO)
+			{
+				try
+				{
+					err = RunOperation(operation, file, settings);
+				}
+				catch (PrinterSetException ex)
+				{
+					err = ex.CErrorCode;
+				}
+				catch (Exception ex)
+				{
+					StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
+					err = PrinterSetException.PrinterSetError.ERR_GENERIC;
+				}
+			}
+
+			string message;
+			switch (err)
+			{
+				case PrinterSetException.PrinterSetError.ERR_NO: message = OPERATIONCOMPLETED; break;
+				case PrinterSetException.PrinterSetError.ERR_LOADFILE:
+				case PrinterSetException.PrinterSetError.ERR_FILENOTEXISTS:
+				case PrinterSetException.PrinterSetError.ERR_PSWERROR:
+				case PrinterSetException.PrinterSetError.ERR_CRYPT: message = FILECORRUPTEDORNOTFOUND; break;
+				case PrinterSetException.PrinterSetError.ERR_PRNNOTCOMPATIBLE:
+				case PrinterSetException.PrinterSetError.ERR_UPGRADENOTSUPPORTED:
+				case PrinterSetException.PrinterSetError.ERR_UPGRADEMODENOTSUPPORTED:
+				case PrinterSetException.PrinterSetError.ERR_UPGRADEPORTNOTSUPPORTED:
+				case PrinterSetException.PrinterSetError.ERR_UPGRADEFAILDUETOCUSTOMIZATIONDIFF: message = PRINTERNOTCOMPATIBLE; break;
+				case PrinterSetException.PrinterSetError.ERR_PRNNOTFOUND:
+				case PrinterSetException.PrinterSetError.ERR_COMMPORTBUSY: message = PRINTERNOTFOUND; break;
+				case PrinterSetException.PrinterSetError.ERR_PARAMNOTOK: message = PARAMETERNOTOK; break;
+				case PrinterSetException.PrinterSetError.ERR_COMMUNICATION:
+				case PrinterSetException.PrinterSetError.ERR_PACKAGE:
+				case PrinterSetException.PrinterSetError.ERR_PROTNOTSUP:
+				case PrinterSetException.PrinterSetError.ERR_EXECTOOL: message = COMMUNICATIONERROR; break;
+				case PrinterSetException.PrinterSetError.ERR_NOTHINGWASWRITTEN: message = NODATASETSONTHEDEVICE; break;
+				case PrinterSetException.PrinterSetError.ERR_MODULE: message = IMPOSSIBLETOCHOOSEWHICHCOMPONENTS; break;
+				case PrinterSetException.PrinterSetError.ERR_TOOLSNOTAVAILABLE: message = TOOLSNOTAVAILABLE; break;
+				case PrinterSetException.PrinterSetError.ERR_TOOLSNOTSUPPORTED: message = REQUESTEDTOOLNOTSUPPORT; break;
+				default: message = PRINTERNOTFOUNDORGENERICERROR; break;
+			}
+			cmdLineRetValue = (int)err;
+			CmdConsole.WriteToConsoleString(cmdLineRetValue + " " + message, true);
+			WriteOutputFile(cmdLineRetValue, message, CommandLineVars.LogPath == null ? null : CommandLineVars.LogPath + OUTPUT_FILENAME);
+			return cmdLineRetValue;
+		}
+
+		/// <summary>
+		/// One operation against the printer (or, for PSWVERSIONS, the package alone). Tools run as
+		/// the window runs them: PrnCom_Init, then PrnComExecToolOnPrinter with the tool's timeout.
+		/// SETFEEDEND and CONTEXT have no tool, command or setup item in the code, so they end with
+		/// ERR_PARAMNOTOK.
+		/// </summary>
+		private static PrinterSetException.PrinterSetError RunOperation(int operation, string file, CommPortSettings settings)
+		{
+			PrinterComm printerComm = new PrinterComm();
+			CommLayer commLayer = new CommLayer();
+			PrinterData printerData = new PrinterData();
+			ToolTag tool = null;
+			object[] extraArgs = null;
+			switch (operation)
+			{
+				case AUTOSET: tool = new BlackmarkAutosetTag(); break;
+				case SETPAPERSIZE: tool = new PaperCharacterizationTag(); break;
+				case SETREFERENCE: tool = new PrintDeviceSetupTag(); break;
+				case SETDATETIME: tool = new SetDateTimeTag(); break;
+				case SPTINFO:
+					tool = new UploadSptFileTag();
+					byte[] spt = GenericFunctions.FileToByteArray(file);
+					if (spt == null)
+						return PrinterSetException.PrinterSetError.ERR_FILENOTEXISTS;
+					extraArgs = new object[] { spt };
+					break;
+				case RESET:
+					printerComm.PrnCom_Init(commLayer, ref printerData, ref settings);
+					printerComm.PrnCom_SendBufferToPrinterWithOpen(commLayer, ref settings, Commands.GetCommand_PrnReset());
+					return PrinterSetException.PrinterSetError.ERR_NO;
+				case FLASH:
+				case PSWVERSIONS:
+					PSWFile pswFile = new PSWFile();
+					object loaded = pswFile.LoadPSWFromFile(file, operation == FLASH);
+					if (loaded is PrinterSetException)
+						return ((PrinterSetException)loaded).CErrorCode;
+					if (!(loaded is bool) || !(bool)loaded)
+						return PrinterSetException.PrinterSetError.ERR_LOADFILE;
+					if (operation == PSWVERSIONS)
+					{
+						CmdConsole.WriteToConsoleStrings(pswFile.GetFileInfo());
+						return PrinterSetException.PrinterSetError.ERR_NO;
+					}
+					// The window asks which components to write; here nobody can choose.
+					if (pswFile.HasModuleToChoose())
+						return PrinterSetException.PrinterSetError.ERR_MODULE;
+					printerComm.PrnCom_Init(commLayer, ref printerData, ref settings);
+					printerComm.PrnCom_UpgradePrinter(commLayer, pswFile, settings, null, new CmdConsole(), pswFile.Components);
+					return PrinterSetException.PrinterSetError.ERR_NO;
+				default:
+					return PrinterSetException.PrinterSetError.ERR_PARAMNOTOK;
+			}
+			printerComm.PrnCom_Init(commLayer, ref printerData, ref settings);
+			printerComm.PrnComExecToolOnPrinter(commLayer, printerData, tool.ToolNumber, tool.ToolId, settings,
+				GetToolTimeout(tool.ToolNumber, tool.ToolId) * CommandLineVars.TimeM, extraArgs);
+			return PrinterSetException.PrinterSetError.ERR_NO;
 		}
 
 		/// <summary>
