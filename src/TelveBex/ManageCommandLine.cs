@@ -397,7 +397,7 @@ namespace TelveBex
 			string file = null;
 			CommPortSettings settings = new CommPortSettings();
 			PrinterSetException.PrinterSetError err = PrinterSetException.PrinterSetError.ERR_NO;
-			for (int i = 0; i < cmdLineArgs.Length && err == PrinterSetException.PrinterSetError.ERR_NO; i++)
+			for (int i = 0; i < cmdLineArgs.Length; i++)
 			{
 				int op = GenericFunctions.FindString(operations, cmdLineArgs[i], false);
 				int port = GenericFunctions.FindString(portSwitches, cmdLineArgs[i], false);
@@ -451,6 +451,11 @@ namespace TelveBex
 				catch (PrinterSetException ex)
 				{
 					err = ex.CErrorCode;
+				}
+				catch (BribeVio ex)
+				{
+					StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
+					err = PrinterSetException.PrinterSetError.ERR_COMMUNICATION;
 				}
 				catch (Exception ex)
 				{
