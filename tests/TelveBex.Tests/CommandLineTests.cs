@@ -46,6 +46,19 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void SetDateTimeRunsTheToolOnThePrinter()
+        {
+            CommandLineVars.Init();
+            using (var printer = new PrinterStandIn.StandInPrinter())
+            {
+                string pty = printer.OpenPty();
+                printer.Model.Clock = new System.DateTime(2001, 1, 1);
+                Assert.Equal(0, ManageCommandLine.ExecuteCommandLine(new[] { Switch("setdatetime"), Switch("cmdline"), pty }));
+                Assert.True(System.Math.Abs((printer.Model.Clock - System.DateTime.Now).TotalMinutes) < 2);
+            }
+        }
+
+        [Fact]
         public void PswVersionsReadsThePackageAndWritesTheOutputFile()
         {
             string dir = Path.GetTempFileName(), psw = dir + ".psw", output = dir + "\\output.txt";
