@@ -72,6 +72,7 @@ namespace PrinterStandIn
         public List<string> Modules = new List<string> { "FNT01" };   // module codes on the printer (40)
         public int ModulesSupported = 0x03;                    // FONTS | FLASHDISK (41)
         public List<byte> ModuleReceived = new List<byte>();   // the raw module stream last received
+        public List<byte[]> BanksReceived = new List<byte[]>(); // the firmware banks of the last flash (1C FD .. 1C FF)
         public int OptFeat1 = 0x05, OptFeat2 = 0, Burned1 = 0x01, Burned2 = 0;
 
         public PrinterModel()

@@ -7,7 +7,9 @@
  * its NUL, data block from the second byte of its begin marker). Writes with a wrong checksum get
  * NACK 3. To serve another op, add its field count to ParamFields and a case to Answer. After 41
  * (modules supported) the next handshake's firmware query starts a module transfer: every byte
- * then is module data until the line is idle, when the stand-in answers 0xAA through Send.
+ * then is module data until the line is idle, when the stand-in answers 0xAA through Send. A boot-mode
+ * flash (1C FD first last, the raw banks, 1C FF first last + two 16-bit sums) is taken the same way:
+ * at idle the banks are kept and the answer is 0xAA when the sums match (0x77 when not).
  */
 using System;
 using System.Collections.Generic;
@@ -75,7 +77,9 @@ namespace PrinterStandIn
         readonly PrinterModel model;
         readonly List<byte> input = new List<byte>();
         public Action<byte[]> Send;       // answers not tied to a request (the end of a module transfer)
-        bool moduleArmed, moduleReceiving;
+        bool moduleArmed, moduleReceiving, flashing;
+        readonly List<byte> flash = new List<byte>();
+        int flashBanks;
         System.Threading.Timer idle;
 
         public Session(PrinterModel model) { this.model = model; }
@@ -99,7 +103,21 @@ namespace PrinterStandIn
                 idle.Change(300, System.Threading.Timeout.Infinite);
                 return input.Count;
             }
+            if (flashing)
+            {
+                flash.AddRange(input);
+                idle.Change(300, System.Threading.Timeout.Infinite);
+                return input.Count;
+            }
             byte c = input[0];
+            if (c == 0x1C && input.Count >= 4 && input[1] == 0xFD)
+            {
+                flashBanks = input[3] - input[2] + 1;
+                flashing = true;
+                flash.Clear();
+                idle = new System.Threading.Timer(_ => { lock (model) { flashing = false; Send(new[] { Burn() }); } }, null, 300, System.Threading.Timeout.Infinite);
+                return 4;
+            }
             if (c == 0x1C)
                 return input.Count < 7 ? 0 : 7;
             if (c == 0x1D)
@@ -170,6 +188,19 @@ namespace PrinterStandIn
         static bool ChecksumOk(Request r) { return (r.Raw.Take(r.ChecksumStart).Sum(b => (long)b) & 0xFF) == Hex(r.Fields.Last()); }
 
         static int Hex(string text) { return int.Parse(text, NumberStyles.HexNumber); }
+
+        /// <summary>End of a boot-mode flash: banks, then 1C FF first last c1H c1L c2H c2L (sum, sum of index^byte); 0xAA when the sums match.</summary>
+        byte Burn()
+        {
+            byte[] banks = flash.Take(flash.Count - 8).ToArray(), end = flash.Skip(banks.Length).ToArray();
+            if (end.Length != 8 || end[0] != 0x1C || end[1] != 0xFF || banks.Length % flashBanks != 0) return 0x99;
+            int s1 = 0, s2 = 0;
+            for (int k = 0; k < banks.Length; k++) { s1 += banks[k]; s2 += k ^ banks[k]; }
+            if ((ushort)s1 != (end[4] << 8 | end[5]) || (ushort)s2 != (end[6] << 8 | end[7])) return 0x77;
+            int size = banks.Length / flashBanks;
+            model.BanksReceived = Enumerable.Range(0, flashBanks).Select(i => banks.Skip(i * size).Take(size).ToArray()).ToList();
+            return 0xAA;
+        }
 
         byte[] Identity(byte query)
         {

@@ -8,7 +8,7 @@ namespace TelveBex.Tests
     public class PswFileTests
     {
         // A package by PSWFile's rules: printer, software (+ upgrade header) and BIN records, scrambled payload.
-        static byte[] Package(bool type2, int scramble, byte[] plain)
+        internal static byte[] Package(bool type2, int scramble, byte[] plain)
         {
             byte[] bin = (byte[])plain.Clone();
             if (scramble != 0) EncryptionPSW.EncryptionBuffer(scramble, ref bin, 0, bin.Length);
