@@ -56,6 +56,7 @@ namespace PrinterStandIn
         public DateTime Clock = new DateTime(2024, 6, 15, 10, 30, 0);
         public int Tools1 = 0x7F, Tools2 = 0;                  // all seven tools of mask 1
         public List<int[]> ToolRuns = new List<int[]>();       // tool number, tool id
+        public HashSet<int> SilentOps = new HashSet<int>();    // ops left unanswered, as a printer that does not know them
         public byte[] SptFile;
         public int StatusPorts = 1;                            // standard port
         public List<StatusBit> GeneralBits = new List<StatusBit>(), ExtendedBits = new List<StatusBit>();

@@ -219,6 +219,7 @@ namespace PrinterStandIn
 
         byte[] Answer(Request r)
         {
+            if (model.SilentOps.Contains(r.Op)) return null;
             switch (r.Op)
             {
                 case 0x01: return new Frame("ProtVer").V(model.Protocol).End();

@@ -145,6 +145,17 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void ToolRunWithoutDataAvailableAnswerIsUnsupported()
+        {
+            comm.PrnCom_Init(layer, ref data, ref settings);
+            printer.Model.SilentOps.Add(0x28);
+
+            var e = Assert.Throws<PrinterSetException>(() => comm.PrnComExecToolOnPrinter(layer, data, 1, 8, settings, 3000, null, true));
+
+            Assert.Equal(PrinterSetException.PrinterSetError.ERR_PROTNOTSUP, e.CErrorCode);
+        }
+
+        [Fact]
         public void StatusDescriptorsAndLiveStatus()
         {
             printer.Model.GeneralStatus = new byte[] { 4, 0, 0, 1 };

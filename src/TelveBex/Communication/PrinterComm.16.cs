@@ -460,6 +460,12 @@ namespace TelveBex.Communication
                     case 6:
                         //call function to read byte stream
                         answerSeq = ccomLayer.ReadProtocollData();
+                        if (answerSeq == null)
+                        {
+                            StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Connected printer does not support needed commands");
+                            ccomLayer.Close();
+                            throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PROTNOTSUP);
+                        }
                         //disassemble
                         pFields.CreateFields(answerSeq);
                         //evaluate
@@ -531,6 +537,12 @@ namespace TelveBex.Communication
                         // The tools-supported query is written and read in the same step, so no
                         // other step runs between request and answer.
                         answerSeq = ccomLayer.ReadProtocollData();
+                        if (answerSeq == null)
+                        {
+                            StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Connected printer does not support needed commands");
+                            ccomLayer.Close();
+                            throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PROTNOTSUP);
+                        }
                         //disassemble
                         pFields.CreateFields(answerSeq);
                         //evaluate
