@@ -66,7 +66,9 @@ namespace TelveBex
                 return null;
             }
 
-            string strFullMutexName = "Global\\" + pstrMutexName;
+            // The names carry their (upper-cased) "Global\" prefix already; Windows takes the prefix
+            // only in this spelling and allows no other backslash, so it is put back once.
+            string strFullMutexName = "Global\\" + pstrMutexName.Substring(pstrMutexName.IndexOf('\\') + 1);
             bool bOwn = false;
             bool bMutexExists = false;
             Mutex oMutexLocal = null;
