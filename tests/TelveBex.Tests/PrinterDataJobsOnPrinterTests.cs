@@ -9,24 +9,14 @@ using Xunit;
 namespace TelveBex.Tests
 {
     /// <summary>Logos, font module, black mark and optional features as MainWindow runs them, against the stand-in printer.</summary>
-    public class PrinterDataJobsOnPrinterTests : System.IDisposable
+    public class PrinterDataJobsOnPrinterTests : PrinterOnSerial
     {
-        readonly StandInPrinter printer = new StandInPrinter();
-        readonly PrinterComm comm = new PrinterComm();
-        readonly CommLayer layer = new CommLayer();
-        PrinterData data = new PrinterData();
-        CommPortSettings settings;
-
         public PrinterDataJobsOnPrinterTests()
         {
-            CommandLineVars.Init();
-            settings = new CommPortSettings { CommPortType = ComPort.COMMPORTTYPE.SERIAL, CommComPortName = printer.OpenPty() };
             printer.Model.Items.RemoveAt(2);   // a date/time item is written in a hidden-text format
             printer.Model.DataAvailable |= 0x210E;   // logos, modules, font module, black mark, optional features
             comm.PrnCom_Init(layer, ref data, ref settings);
         }
-
-        public void Dispose() { printer.Dispose(); }
 
         ResultWriteDataToPrinter Write(ProtocollDataAvailable toSave)
         {

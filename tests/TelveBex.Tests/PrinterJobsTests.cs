@@ -10,26 +10,10 @@ using Xunit;
 namespace TelveBex.Tests
 {
     /// <summary>
-    /// The printer jobs as MainWindow runs them (PrnCom_Init, then the job) against the stand-in printer
-    /// on a pseudo-terminal; jobs after PrnCom_Init go over serial (the Ethernet address of
-    /// OpenPrinterConnection is hidden text).
+    /// The printer jobs as MainWindow runs them (PrnCom_Init, then the job) against the stand-in printer.
     /// </summary>
-    public class PrinterJobsTests : IDisposable
+    public class PrinterJobsTests : PrinterOnSerial
     {
-        readonly StandInPrinter printer = new StandInPrinter();
-        readonly PrinterComm comm = new PrinterComm();
-        readonly CommLayer layer = new CommLayer();
-        PrinterData data = new PrinterData();
-        CommPortSettings settings;
-
-        public PrinterJobsTests()
-        {
-            CommandLineVars.Init();   // as the program's startup does
-            settings = new CommPortSettings { CommPortType = ComPort.COMMPORTTYPE.SERIAL, CommComPortName = printer.OpenPty() };
-        }
-
-        public void Dispose() { printer.Dispose(); }
-
         PrinterData ReadSetup(bool readEverything = false)
         {
             comm.PrnCom_Init(layer, ref data, ref settings);
