@@ -1,12 +1,15 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using TelveBex.Models.BlackmarkIntItems;
 using TelveBex.Models.ToolsItems;
 using TelveBex.Models;
+using TelveBex.Tools;
 using Xunit;
 
 namespace TelveBex.Tests
@@ -139,6 +142,35 @@ namespace TelveBex.Tests
             md.LoadModuleFromFile(path);   // stops at the header fields, whose tags are hidden text
             Assert.Equal(module, md.DataBufferFromFile);
             Assert.True(md.CheckSumOk());
+        }
+
+        // The CFN load as the main window runs it in the background: a file with no font entry is a failure, with no font.
+        [Fact]
+        public void CfnFileWithoutFontEntryFailsToLoad()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[40]);
+            MainWindow window = (MainWindow)FormatterServices.GetUninitializedObject(typeof(MainWindow));
+            BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(MainWindow).GetField("moduleFontData", field).SetValue(window, new ModuleFontData());
+            DoWorkEventArgs e = new DoWorkEventArgs(path);
+            typeof(MainWindow).GetMethod("LoadCfnFontInBackground", field).Invoke(window, new object[] { null, e });
+            Assert.Equal(false, e.Result);
+            Assert.Null(typeof(MainWindow).GetField("fontData", field).GetValue(window));
+        }
+
+        // The help videos are found in the Videos folder beside the program.
+        [Fact]
+        public void HelpVideoBesideTheProgramIsFound()
+        {
+            string dir = Path.Combine(Path.GetDirectoryName(typeof(VideosManager).Assembly.Location), "Videos");
+            Directory.CreateDirectory(dir);
+            File.WriteAllBytes(Path.Combine(dir, VideosManager.VideoNameLogos01), new byte[1]);
+            VideosManager.Check();
+            Directory.Delete(dir, true);
+            Assert.True(VideosManager.AvailableVideoLogos01);
+            Assert.False(VideosManager.AvailableVideoSetup01);
+            Assert.Equal(Path.Combine(dir, VideosManager.VideoNameLogos01), VideosManager.GetVideoPathLogos01());
         }
     }
 }

@@ -144,16 +144,17 @@ namespace TelveBex.Models
         }
 
         /// <summary>
-        /// Reads a CFN file: one font entry (tag, header, glyphs) as in a module. Returns null
-        /// when the file holds no readable entry.
+        /// Reads a CFN file: one font entry (tag, header, glyphs) as in a module. Throws
+        /// InvalidDataException when the file holds no readable entry, as its callers expect.
         /// </summary>
         public FontData LoadCFNFromFile(string filename)
         {
             byte[] buf = File.ReadAllBytes(filename);
             List<int> found = GenericFunctions.FindString(buf, 0, ModuleData.MODULE_SUBMOD_FNT);
-            if (found.Count == 0)
-                return null;
-            return ModuleFontData.ParseFont(buf, found[0], buf.Length);
+            FontData font = found.Count == 0 ? null : ModuleFontData.ParseFont(buf, found[0], buf.Length);
+            if (font == null)
+                throw new InvalidDataException();
+            return font;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace TelveBex.Tools
 		/// <summary>
 		/// path cartella
 		/// </summary>
-		public static string VideoFolder       = "Videos";
+		public static string VideoFolder       = System.IO.Path.DirectorySeparatorChar + "Videos" + System.IO.Path.DirectorySeparatorChar;
 		/// <summary>
 		/// file video
 		/// </summary>
