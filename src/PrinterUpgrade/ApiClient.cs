@@ -367,8 +367,9 @@ namespace PrinterUpgrade
 
                 // GetResponse throws WebException for HTTP error statuses, which is what the
                 // ProtocolError branch relies on.
-                HttpWebResponse response = ( HttpWebResponse )request.GetResponse();
-                result = new StreamReader( response.GetResponseStream() ).ReadToEnd();
+                using( HttpWebResponse response = ( HttpWebResponse )request.GetResponse() )
+                using( StreamReader reader = new StreamReader( response.GetResponseStream() ) )
+                    result = reader.ReadToEnd();
             }
             #region Exception
             catch( WebException ex ) {
@@ -389,6 +390,7 @@ namespace PrinterUpgrade
                                       + ( ( int )errorResponse.StatusCode ).ToString()
                                       + ConsoleManager.DecodeText( 1057310963, 2, null )
                                       + statusText );
+                    errorResponse.Close();
                 }
                 else if( ex.Status == WebExceptionStatus.ConnectFailure ) {
                     // A refused or unreachable connection becomes code 7001.
