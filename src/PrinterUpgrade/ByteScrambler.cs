@@ -12,12 +12,17 @@ using System.Windows.Controls;
 namespace PrinterUpgrade{
     internal sealed class ByteScrambler
     {
+        private static readonly Random random = new Random();
+        private static readonly object randomLock = new object();
+
         public static byte NextRandomByte()
         {
-            Random random = new Random((int)DateTime.Now.Ticks);
             // Next yields 0 to 32766, and the modulo 254 plus one maps that into 1 to 254, so the
             // result is never 0 or 255. For example, 300 gives 46, then 47.
-            return (byte)(random.Next(0, 32767) % 254 + 1);
+            lock (randomLock)
+            {
+                return (byte)(random.Next(0, 32767) % 254 + 1);
+            }
         }
         /// <summary>
         /// A key of 0 leaves the data untouched. Only the low 8 bits of key plus index matter, so
