@@ -121,7 +121,7 @@ namespace PrinterUpgrade
             List<TitledRecord> lstItem1 = new List<TitledRecord>();
             List<BinaryRecord> lstItem2 = new List<BinaryRecord>();
 
-            while (!stopEvent.WaitOne(1))
+            while (true)
             {
                 // The count is read without holding the flag. A record added just after this check
                 // is picked up on the next pass.
@@ -166,6 +166,11 @@ namespace PrinterUpgrade
                     lstItem = new List<RecordBase>();
                 }
 
+                if (stopEvent.WaitOne(1))
+                {
+                    break;
+                }
+
                 var start = System.DateTime.Now;
 
                 // Sleeps in 25 ms steps and measures elapsed wall-clock time, so a stop request is
@@ -196,19 +201,20 @@ namespace PrinterUpgrade
         }
 
         /// <summary>
-        /// Both the type name and the method name come from frame 1 of the shared stackTrace field.
+        /// Both the type name and the method name come from frame 1 of a stack trace taken at the call.
         /// When logging is disabled, the result is only "." followed by the method name.
         /// </summary>
         public static string GetCallerMethodName()
         {
             string str = "";
+            System.Diagnostics.StackTrace trace = new System.Diagnostics.StackTrace();
             if (logLevel != FileCleaner.DisabledFlag)
             {
                 int managedThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
-                string name = stackTrace.GetFrame(1).GetMethod().ReflectedType.Name;
+                string name = trace.GetFrame(1).GetMethod().ReflectedType.Name;
                 str = str + "Th@" + managedThreadId.ToString() + " Trace: " + name;
             }
-            return string.Concat(str, ".", stackTrace.GetFrame(1).GetMethod().Name);
+            return string.Concat(str, ".", trace.GetFrame(1).GetMethod().Name);
         }
 
         /// <summary>
