@@ -371,10 +371,18 @@ namespace PrinterUpgrade {
                 for(int i = 0; i < listIpAddr.Count; i++) {
                     // Each target gets a new client bound to local port 15000, closed right after
                     // its send so the next pass can bind the same port again.
-                    udpSendClient = new UdpClient(15000, AddressFamily.InterNetwork);
-                    IPEndPoint ipEndPointSend = new IPEndPoint(listIpAddr[i], 15000);
-                    udpSendClient.Connect(ipEndPointSend);
-                    udpSendClient.Send(enc.GetBytes(requestStr), requestStr.Length);  // посылаем запрос UPnP
+                    udpSendClient = null;
+                    try {
+                        udpSendClient = new UdpClient(15000, AddressFamily.InterNetwork);
+                        IPEndPoint ipEndPointSend = new IPEndPoint(listIpAddr[i], 15000);
+                        udpSendClient.Connect(ipEndPointSend);
+                        udpSendClient.Send(enc.GetBytes(requestStr), requestStr.Length);  // посылаем запрос UPnP
+                    } catch {
+                        if(udpSendClient != null)
+                            udpSendClient.Close();
+                        udpClientTestSearch.Close();
+                        throw;
+                    }
                     udpSendClient.Close();
                 }
 
@@ -451,7 +459,7 @@ namespace PrinterUpgrade {
                 // Pauses 50 ms before the next broadcast round.
                 Thread.Sleep(50);
             }
-            // The listening socket is closed only when the loop ends normally. The list may be
+            // The listening socket is closed when the loop ends or a send fails. The list may be
             // empty if no matching answer came.
             udpClientTestSearch.Close();
             udpClientTestSearch = null;
@@ -531,10 +539,11 @@ namespace PrinterUpgrade {
             foreach (var item in listRxedAddrAndMac) {
                 foreach (var printer in listReceivedData) {
                     if (printer.IpAddress.ToString() == item.Address.ToString()) {
-                        // IPAddress.Parse throws a FormatException on text that is not an address,
-                        // including the empty value left by a failed extraction, and the exception
-                        // leaves this method.
-                        printer.SubnetMask = IPAddress.Parse(item.HostName);
+                        // Text that is not an address, including the empty value left by a failed
+                        // extraction, leaves the mask unset.
+                        IPAddress mask;
+                        if(IPAddress.TryParse(item.HostName, out mask))
+                            printer.SubnetMask = mask;
                         break;
                     }
                 }
@@ -548,8 +557,10 @@ namespace PrinterUpgrade {
                 foreach (var printer in listReceivedData) {
                     if (printer.IpAddress.ToString() == item.Address.ToString()) {
                         // The gateway is parsed in the same way as the mask, so an unreadable
-                        // value stops the whole discovery here too.
-                        printer.Gateway = IPAddress.Parse(item.HostName);
+                        // value leaves it unset too.
+                        IPAddress gateway;
+                        if(IPAddress.TryParse(item.HostName, out gateway))
+                            printer.Gateway = gateway;
                         break;
                     }
                 }
@@ -692,19 +703,25 @@ namespace PrinterUpgrade {
                 return null;
             }
 
-            if(useBroadcast) {
-                CommLogWriter.EnqueueRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "SendAndCompare|Broadcast:" + address);
-                // In broadcast mode the destination is the parsed endpoint; otherwise it is set by
-                // host name and port. Either way the client is closed right after its single send.
-                udpSendClient.Connect(ipEndPointSend);
-            } else {
-                CommLogWriter.EnqueueRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "SendAndCompare|Direct:" + address);
-                udpSendClient.Connect(address, sendPort);
+            try {
+                if(useBroadcast) {
+                    CommLogWriter.EnqueueRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "SendAndCompare|Broadcast:" + address);
+                    // In broadcast mode the destination is the parsed endpoint; otherwise it is set by
+                    // host name and port. Either way the client is closed right after its single send.
+                    udpSendClient.Connect(ipEndPointSend);
+                } else {
+                    CommLogWriter.EnqueueRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "SendAndCompare|Direct:" + address);
+                    udpSendClient.Connect(address, sendPort);
+                }
+                CommLogWriter.EnqueueFormattedRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "PktSend|", request, 0, request.Length);
+                // The reply must come to the separate socket on port 15001, not to the sending socket,
+                // which is closed at once.
+                udpSendClient.Send(request, request.Length);
+            } catch {
+                udpSendClient.Close();
+                udpReceiveClient.Close();
+                throw;
             }
-            CommLogWriter.EnqueueFormattedRecord(CommLogWriter.GetCallerMethodName(), FileCleaner.CompletedState, "PktSend|", request, 0, request.Length);
-            // The reply must come to the separate socket on port 15001, not to the sending socket,
-            // which is closed at once.
-            udpSendClient.Send(request, request.Length);
             udpSendClient.Close();
             timeStart = DateTime.Now;
 
@@ -783,12 +800,20 @@ namespace PrinterUpgrade {
                     break;
                 }
                 for(int i = 0; i < listIpAddr.Count; i++) {
-                    udpSendClient = new UdpClient(sendPort, AddressFamily.InterNetwork);
-                    IPEndPoint ipEndPointSend = new IPEndPoint(listIpAddr[i], sendPort);
-                    udpSendClient.Connect(ipEndPointSend);
-                    // The byte count passed is sSend.Length, which equals the encoded length only
-                    // while sSend is plain ASCII.
-                    udpSendClient.Send(enc.GetBytes(sSend), sSend.Length);
+                    udpSendClient = null;
+                    try {
+                        udpSendClient = new UdpClient(sendPort, AddressFamily.InterNetwork);
+                        IPEndPoint ipEndPointSend = new IPEndPoint(listIpAddr[i], sendPort);
+                        udpSendClient.Connect(ipEndPointSend);
+                        // The byte count passed is sSend.Length, which equals the encoded length only
+                        // while sSend is plain ASCII.
+                        udpSendClient.Send(enc.GetBytes(sSend), sSend.Length);
+                    } catch {
+                        if(udpSendClient != null)
+                            udpSendClient.Close();
+                        udpClientTestSearch.Close();
+                        throw;
+                    }
                     udpSendClient.Close();
                 }
                 CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format("PktSend|{0}|", sSend));
@@ -1083,6 +1108,7 @@ namespace PrinterUpgrade {
                 if(reply.Status != IPStatus.Success) {
                     CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.InitialState,
                         string.Format("Connect|PingErr:\"{0}\":{1}|", addr, port));
+                    Disconnect();
                     return -1;
                 }
                 aResult = ethernetClient.BeginConnect(ipAddr, port, null, null);
@@ -1093,6 +1119,7 @@ namespace PrinterUpgrade {
                 if(!success) {
     		        CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.InitialState,
                         string.Format("Connect|Err1:\"{0}\":{1}|", addr, port));
+                    Disconnect();
                     return -1;
                 }
                 if(!ethernetClient.Connected) {
@@ -1258,9 +1285,9 @@ namespace PrinterUpgrade {
             UTF8Encoding enc = new UTF8Encoding();
             // The listening socket is bound to port 15002, the same port the request is sent to.
             // Building the send client from IpAddress requires a non-null address left by Connect.
+            UdpClient udpSendClient = new UdpClient(IpAddress, 15002);
             UdpClient udpReceiveClient = new UdpClient(15002);
             udpReceiveClient.Client.ReceiveTimeout = 20 * CommandLineVars.TimeM;
-            UdpClient udpSendClient = new UdpClient(IpAddress, 15002);
             IPEndPoint ipEndPointSend = new IPEndPoint(IPAddress.Broadcast, 15002);
             string strReceive, marker;
             DateTime timeStart;
@@ -1351,9 +1378,9 @@ namespace PrinterUpgrade {
                 }
             } catch {
             }
-            // The saved millisecond value is passed back through SetRTimeout, which multiplies it
-            // by TimeM again.
-            SetRTimeout(savedTimeout);
+            // The saved millisecond value is restored as it was.
+            ReadTimeoutMs = savedTimeout;
+            networkStream.ReadTimeout = savedTimeout;
         }
 
         /// <summary>

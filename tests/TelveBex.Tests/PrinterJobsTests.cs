@@ -49,6 +49,20 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void EthernetReadTimeoutStaysWhenTheInputIsFlushed()
+        {
+            CommandLineVars.TimeM = 3;   // a slow network's timing multiplier
+            try
+            {
+                layer.Open(ComPort.COMMPORTTYPE.ETHERNET, "127.0.0.1:" + printer.ListenTcp(0), 0, 0, 700);
+                int timeout = layer.GetTimeoutRead();
+                layer.CleanRX();
+                Assert.Equal(timeout, layer.GetTimeoutRead());
+            }
+            finally { layer.Close(); CommandLineVars.Init(); }
+        }
+
+        [Fact]
         public void ReadSetupFillsPrinterData()
         {
             ReadSetup(true);   // the printer has no serial number: its read times out and the host keeps "-"
