@@ -278,7 +278,7 @@ namespace PrinterUpgrade
         /// <summary>
         /// Writes the start command, each bank in order and the closing command over the same
         /// connection, returning false on the first write that throws. The write packet size and
-        /// timeout are raised for the transfer and put back after the closing command.
+        /// timeout are raised for the transfer and put back before every return.
         /// </summary>
         bool SendBanks(CommLayer commLayer, List<byte[]> dataBuffers, ulong checksum, ulong frequency, bool isSameVersion, object formWaiting)
         {
@@ -293,8 +293,8 @@ namespace PrinterUpgrade
             session.Comm = commLayer;
             session.Succeeded = true;
 
-            // Saves the packet size and write timeout in force so they can be restored once the
-            // closing command is written.
+            // Saves the packet size and write timeout in force so they can be restored on every
+            // exit.
             oldTimeout = session.Comm.GetTimeoutWrite();
             session.Comm.GetWPacketSize(ref oldPacketSize);
             session.Comm.SetWPacketSize(packetSize);
@@ -320,6 +320,8 @@ namespace PrinterUpgrade
             catch (Exception)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Error while sending flashingInitialCommand during upgrade!");
+                session.Comm.SetWPacketSize(oldPacketSize);
+                session.Comm.SetTimeoutWrite(oldTimeout);
                 return false;
             }
 
@@ -343,6 +345,8 @@ namespace PrinterUpgrade
                 catch (Exception)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Error while sending flash initial");
+                    session.Comm.SetWPacketSize(oldPacketSize);
+                    session.Comm.SetTimeoutWrite(oldTimeout);
                     return false;
                 }
 
@@ -366,6 +370,8 @@ namespace PrinterUpgrade
             catch (Exception)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Error while sending flashingInitialCommand during upgrade!");
+                session.Comm.SetWPacketSize(oldPacketSize);
+                session.Comm.SetTimeoutWrite(oldTimeout);
                 return false;
             }
 
