@@ -368,6 +368,8 @@ namespace PrinterUpgrade
 			catch (Exception)
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Exception when send BINSTART");
+				context.Comm.SetWPacketSize(bufferSize);
+				context.Comm.SetTimeoutWrite(timeOut);
 				return false;
 			}
 
@@ -384,6 +386,8 @@ namespace PrinterUpgrade
 			catch (Exception)
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Exception SendFW");
+				context.Comm.SetWPacketSize(bufferSize);
+				context.Comm.SetTimeoutWrite(timeOut);
 				return false;
 			}
 
@@ -406,6 +410,8 @@ namespace PrinterUpgrade
 			catch (Exception)
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Exception when SendFWCRC");
+				context.Comm.SetWPacketSize(bufferSize);
+				context.Comm.SetTimeoutWrite(timeOut);
 				return false;
 			}
 
@@ -488,15 +494,15 @@ namespace PrinterUpgrade
 				{
 				}
 
+				if (bFR.HasValue)
+					break;
+
 				TimeSpan tsActual = DateTime.Now - iStartTime;
 				if (tsActual.TotalMilliseconds >= 30000)
 				{
 					bFR = null;
 					break;
 				}
-
-				if (bFR.HasValue)
-					break;
 			}
 
 			// The caller's read timeout is put back whether or not an answer arrived.
