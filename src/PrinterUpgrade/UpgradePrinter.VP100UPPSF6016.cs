@@ -175,15 +175,15 @@ namespace PrinterUpgrade
 				{
 				}
 				TimeSpan elapsed = DateTime.Now - startTime;
-				// The timeout is checked before the answer, so an answer found in the same pass as
-				// the timeout expiry is dropped and reported as no answer.
+				// The answer is checked before the timeout, so an answer found in the same pass as
+				// the timeout expiry is still used.
+				if (answer.HasValue)
+				{
+					break;
+				}
 				if (elapsed.TotalMilliseconds >= GenericConst.SENDMODULE_WAITANSW_TO)
 				{
 					answer = null;
-					break;
-				}
-				if (answer.HasValue)
-				{
 					break;
 				}
 			}
@@ -253,6 +253,8 @@ namespace PrinterUpgrade
 			// value of -1 from the metadata getter skips both setting and restoring that one.
 			int searchDriver = GenericFunctions.GetSearchDriverFromInternet();
 			int preventMetadata = GenericFunctions.GetPreventDeviceMetadataFromNetwork();
+			try
+			{
 			GenericFunctions.SetSearchDriverFromInternet(0);
 			if (preventMetadata != -1)
 			{
@@ -439,6 +441,15 @@ namespace PrinterUpgrade
 				GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
 			}
 			return true;
+			}
+			finally
+			{
+				GenericFunctions.SetSearchDriverFromInternet(searchDriver);
+				if (preventMetadata != -1)
+				{
+					GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
+				}
+			}
 		}
 
 		/// <summary>
