@@ -46,11 +46,11 @@ namespace TelveBex.Communication
         }
 
         /// <summary>
-        /// Calls base() without a message, so the inherited Message stays the framework default.
+        /// Passes the text built from ceError to base(), so it becomes the inherited Message.
         /// The text built from ceError, "CeError = " followed by the formatted enum value, is
-        /// stored only in the private ExceptionMessage field.
+        /// also stored in the private ExceptionMessage field.
         /// </summary>
-        public BribeVio(CommLayer.PridaRixError ceError) : base()
+        public BribeVio(CommLayer.PridaRixError ceError) : base(string.Format("CeError = {0}", ceError))
         {
             this.ExceptionMessage = "CeError composer exception...";
 
