@@ -654,7 +654,7 @@ using PrinterUpgrade;
                             {
                                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Falsches Paket erhalten!");
                                 ccomLayer.Close();
-                                throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PROTNOTSUP);
+                                throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PACKAGE);
                             }
                         }
                     }
