@@ -540,11 +540,12 @@ namespace TelveBex.Communication
                         try
                         {
                             // The slot info comes from the logo's position. An exception from the
-                            // lookup is ignored, which leaves tmpLogosInfo unchanged.
+                            // lookup leaves tmpLogosInfo without slot info for this logo.
                             tmpLogosInfo = printerData.LogosType.GetLogosInfoFromLogoPosition(iCnt);
                         }
                         catch (Exception)
                         {
+                            tmpLogosInfo = null;
                         }
 
                         if (tmpLogosInfo != null)
@@ -662,6 +663,8 @@ namespace TelveBex.Communication
                         tmpLogoDataLoSend.LogoImageSize = printerData.LogoItems[iCnt].LogoSizeX.ToString() + "x" + printerData.LogoItems[iCnt].LogoSizeY.ToString();
 
                         lLogoSendInfo.Add(tmpLogoDataLoSend);
+
+                        tmpLogo.Dispose();
                     }
 
                     // Skipped when no slot reported a total limit. Otherwise, for example, a limit
