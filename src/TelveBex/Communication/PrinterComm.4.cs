@@ -117,12 +117,17 @@ namespace TelveBex.Communication
 			printerData.ProtVersion = (ProtocollVersion)obj;
 			byte[] array = null;
 			LogosInfo logosInfo = null;
+			List<Bitmap> usedImages = new List<Bitmap>();
+			try
+			{
 			ccomLayer.Write(Commands.Cmd_CommandCAN);
 
 			// A new bitmap is made from the stored logo, so the cropping and conversions below
 			// work on it and leave LogoImage as it was.
 			Bitmap image = new Bitmap(printerData.LogoItems[indexlogo].LogoImage);
+			usedImages.Add(image);
 			GenericGraphicTools.ToFormat24bppRgb(ref image);
+			usedImages.Add(image);
 			try
 			{
 				// Any exception leaves logosInfo null. The image is then sent as a 1-bit BMP at
@@ -146,6 +151,7 @@ namespace TelveBex.Communication
 					printerData.LogoItems[indexlogo].LogoSizeX = logosInfo.MaxImageSizeX;
 					printerData.LogoItems[indexlogo].LogoSizeY = logosInfo.MaxImageSizeY;
 					GenericGraphicTools.Crop(ref image, 0, 0, logosInfo.MaxImageSizeX, logosInfo.MaxImageSizeY, image.PixelFormat);
+					usedImages.Add(image);
 				}
 				else if (image.Width > logosInfo.MaxImageSizeX || image.Height > logosInfo.MaxImageSizeY)
 				{
@@ -162,6 +168,7 @@ namespace TelveBex.Communication
 					printerData.LogoItems[indexlogo].LogoSizeX = width;
 					printerData.LogoItems[indexlogo].LogoSizeY = height;
 					GenericGraphicTools.Crop(ref image, 0, 0, width, height, image.PixelFormat);
+					usedImages.Add(image);
 				}
 
 				// One-bit slots are dithered to black and white first. RST logos are then
@@ -170,6 +177,7 @@ namespace TelveBex.Communication
 				if (logosInfo.NumBitColorSupported == 1)
 				{
 					GenericGraphicTools.ToBlackWhiteWithFloydSteimbergUnsafe(ref image);
+					usedImages.Add(image);
 					array = GenericFunctions.GetBitmapBMPFile(image, 1);
 					if (printerData.LogoItems[indexlogo].Type == LogoItem.LogoType.BMP)
 					{
@@ -212,6 +220,26 @@ namespace TelveBex.Communication
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(UiHelpers.DecodeString(null, 1, 1108683212), printerSetError));
 				ccomLayer.Close();
 				throw new PrinterSetException(printerSetError);
+			}
+			}
+			catch (PrinterSetException)
+			{
+				throw;
+			}
+			catch (Exception)
+			{
+				ccomLayer.Close();
+				throw;
+			}
+			finally
+			{
+				foreach (Bitmap usedImage in usedImages)
+				{
+					if (usedImage != null)
+					{
+						usedImage.Dispose();
+					}
+				}
 			}
 
 			// The connection is closed on success too, so each call opens its own connection.
