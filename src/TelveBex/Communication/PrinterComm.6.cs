@@ -122,6 +122,7 @@ namespace TelveBex.Communication
             if (!ccomLayer.HandshakeCommunication())       // check handshake
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689609088, 2, 3L));
+                ccomLayer.Close();
                 throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PRNNOTFOUND);
             }
 
