@@ -39,5 +39,20 @@ namespace TelveBex.Tests
                 Assert.Equal(new[] { plain.Take(16), plain.Skip(16) }, printer.Model.BanksReceived);
             }
         }
+
+        [Fact]
+        public void BootloaderModeWithoutAnUpgradeModeIsRefused()
+        {
+            PSWFile psw = new PSWFile();
+            Assert.Equal(true, psw.LoadPSWFromMemory(PswFileTests.Package(false, 5, PswFileTests.Plain), true));
+            CommandLineVars.Init();
+            CommandLineVars.BootloaderMode = UpgradePrinter.BOOTLOADERMODE.Bootloader1;
+            try
+            {
+                var e = Assert.Throws<PrinterSetException>(() => new PrinterComm().PrnCom_UpgradePrinter(new CommLayer(), psw, new CommPortSettings(), null, null, psw.Components));
+                Assert.Equal(PrinterSetException.PrinterSetError.ERR_UPGRADEMODENOTSUPPORTED, e.CErrorCode);
+            }
+            finally { CommandLineVars.Init(); }
+        }
     }
 }

@@ -102,6 +102,11 @@ namespace TelveBex.Communication
                 upInfo = new UpgradeDataInfo();
                 upInfo.UpgradeMode = CommandLineVars.UpgradeMode;
                 UPx = UpgradePrinter.GetUpgradeClass(upInfo.UpgradeMode);
+                if (UPx == null)
+                {
+                    StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "ERROR : Upgrade mode not supported: " + upInfo.UpgradeMode);
+                    throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_UPGRADEMODENOTSUPPORTED);
+                }
             }
             else
             {
