@@ -350,6 +350,7 @@ namespace TelveBex.Communication
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(GeneratedInternalTypeHelper.DecodeString(7, 1734062799, null), rest, restTmp));
                 if (rest != 0)
                 {
+                    ccomLayer.Close();
                     throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PARAMNOTOK);
                 }
             }
