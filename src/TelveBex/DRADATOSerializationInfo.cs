@@ -152,8 +152,9 @@ namespace TelveBex
                 return;
             }
 
-            // The text is encoded with the system's default code page before inversion.
-            byte[] buf = Encoding.Default.GetBytes(xmlDocFinal.OuterXml);
+            // The text is encoded as Deserialize's XmlDocument.Load reads it, with the encoding named in
+            // the XML declaration, or UTF-8 when none is named, before inversion.
+            byte[] buf = (string.IsNullOrEmpty(declaration.Encoding) ? Encoding.UTF8 : Encoding.GetEncoding(declaration.Encoding)).GetBytes(xmlDocFinal.OuterXml);
 
             for (int i = 0; i < buf.Length; i++)
             {
