@@ -212,7 +212,7 @@ namespace TelveBex
             ListExportObj.Insert( 0, imgPortrait );
 
             // The StreamWriter path constructor creates the file, or overwrites an existing one.
-            StreamWriter sw = new StreamWriter( Filename );
+            using ( StreamWriter sw = new StreamWriter( Filename ) ) {
             for ( int i = 0; i < ListExportObj.Count; i++ ) {
                 ObjectToExport objExport = ListExportObj[i];
                 // Items write a separator, the description and the text. Titles sit between two
@@ -238,6 +238,7 @@ namespace TelveBex
                 }
             }
             sw.Close();
+            }
 
             return true;
         }
@@ -350,6 +351,7 @@ namespace TelveBex
                             logoInfo = mainPData.LogosType.GetLogosInfoFromLogoPosition( i );
                         }
                         catch ( Exception ) {
+                            logoInfo = null;
                         }
 
                         if ( logoInfo != null ) {
@@ -391,6 +393,8 @@ namespace TelveBex
                         }
                         else
                             bmpBuffer = GenericFunctions.GetBitmapBMPFile( LogoBitmap, 1 );
+
+                        LogoBitmap.Dispose();
 
                         LogoDataToSend item = new LogoDataToSend();
                         item.LogoID = mainPData.LogoItems[i].LogoId;
@@ -468,13 +472,14 @@ namespace TelveBex
 
             // Each list entry becomes one line of the file, in list order, overwriting any
             // existing file.
-            StreamWriter sw = new StreamWriter( Filename );
+            using ( StreamWriter sw = new StreamWriter( Filename ) ) {
 
             for ( int i = 0; i < ListZpl.Count; i++ ) {
                 sw.WriteLine( ListZpl[i] );
             }
 
             sw.Close();
+            }
 
             return true;
         }
