@@ -150,6 +150,7 @@ namespace TelveBex
             System.Windows.Media.ImageSource result;
             Bitmap bitmap = icon.ToBitmap();
             IntPtr hbitmap = bitmap.GetHbitmap();
+            bitmap.Dispose();
             result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hbitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             if (!DeleteObject(hbitmap))
             {
@@ -316,7 +317,7 @@ namespace TelveBex
                     int num8 = pixel.B + brightness;
                     if (num6 < 0)
                     {
-                        num6 = 1;
+                        num6 = 0;
                     }
                     if (num6 > 255)
                     {
@@ -324,7 +325,7 @@ namespace TelveBex
                     }
                     if (num7 < 0)
                     {
-                        num7 = 1;
+                        num7 = 0;
                     }
                     if (num7 > 255)
                     {
@@ -332,7 +333,7 @@ namespace TelveBex
                     }
                     if (num8 < 0)
                     {
-                        num8 = 1;
+                        num8 = 0;
                     }
                     if (num8 > 255)
                     {
@@ -474,6 +475,7 @@ namespace TelveBex
                 }
             }
             currentBitmap = (Bitmap)bitmap.Clone();
+            bitmap.Dispose();
         }
 
         /// <summary>
@@ -535,6 +537,7 @@ namespace TelveBex
                         }
                     }
                     currentBitmap = (Bitmap)bitmap.Clone();
+                    bitmap.Dispose();
                     return;
                 }
             }
@@ -596,9 +599,11 @@ namespace TelveBex
             imageAttributes.SetColorMatrix(colorMatrix);
             graphics.DrawImage(currentBitmap, new Rectangle(0, 0, currentBitmap.Width, currentBitmap.Height), 0, 0, currentBitmap.Width, currentBitmap.Height, GraphicsUnit.Pixel, imageAttributes);
             graphics.Dispose();
+            imageAttributes.Dispose();
             // The result is a new Bitmap built from the drawn image, and it replaces the caller's
             // reference.
             currentBitmap = new Bitmap(image);
+            image.Dispose();
         }
 
         /// <summary>
@@ -986,9 +991,9 @@ namespace TelveBex
             BitmapSource bitmapSource = (BitmapSource)srcImage.Source;
             int pixelWidth = bitmapSource.PixelWidth;
             int pixelHeight = bitmapSource.PixelHeight;
-            int bytesPerPixel = (bitmapSource.Format.BitsPerPixel + 7) / 8;
+            int bytesPerPixel = (System.Windows.Media.PixelFormats.Bgra32.BitsPerPixel + 7) / 8;
             int num3 = bitmapSource.PixelWidth * bytesPerPixel;
-            WriteableBitmap writeableBitmap = new WriteableBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, bitmapSource.Format, null);
+            WriteableBitmap writeableBitmap = new WriteableBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, System.Windows.Media.PixelFormats.Bgra32, null);
             for (int i = 0; i < pixelHeight; i++)
             {
                 // The row offset assumes packed rows with no padding, matching the buffer
@@ -1030,6 +1035,7 @@ namespace TelveBex
             byte[,] result = new byte[currentBitmap.Width, currentBitmap.Height];
             Bitmap currentBitmap2 = (Bitmap)currentBitmap.Clone();
             ToGrayscale(ref currentBitmap2, ref result);
+            currentBitmap2.Dispose();
             return result;
         }
 
@@ -1048,8 +1054,8 @@ namespace TelveBex
 
         /// <summary>
         /// Converts a WPF source to a GDI+ Bitmap by encoding it as BMP into a memory stream and
-        /// constructing the Bitmap from that stream. The stream is disposed before the method
-        /// returns.
+        /// constructing the Bitmap from a copy of that stream's bytes, which stays open for the
+        /// Bitmap's lifetime. The encoding stream is disposed before the method returns.
         /// </summary>
         public static Bitmap BitmapFromSource(BitmapSource bitmapsource)
         {
@@ -1061,7 +1067,7 @@ namespace TelveBex
                 encoder = new BmpBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bitmapsource));
                 encoder.Save(memoryStream);
-                result = new Bitmap(memoryStream);
+                result = new Bitmap(new MemoryStream(memoryStream.ToArray()));
             }
             finally
             {
@@ -1100,7 +1106,9 @@ namespace TelveBex
                     graphics.Dispose();
                 }
             }
-            return (Bitmap)bitmap.Clone();
+            Bitmap merged = (Bitmap)bitmap.Clone();
+            bitmap.Dispose();
+            return merged;
         }
     }
 }
