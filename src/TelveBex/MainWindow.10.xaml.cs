@@ -190,7 +190,7 @@ namespace TelveBex
       }
 
       String[] files = (String[])e.Data.GetData(DataFormats.FileDrop);
-      if (files.Length == 1)
+      if (files != null && files.Length == 1)
       {
         String pathFileName = files[0];
         LoadFileInBackground(pathFileName);
