@@ -241,6 +241,9 @@ namespace TelveBex
 			// DoDragDrop blocks until the drop ends, so for an internal drag OnLogoListDrop runs
 			// while this call is still pending and still sees dropIndex.
 			DragDrop.DoDragDrop(parent, data, DragDropEffects.Move);
+
+			// The drag is over, so a later drop from outside the list is not taken as a move.
+			dropIndex = -1;
 		}
 
 		/// <summary>
