@@ -191,6 +191,7 @@ namespace TelveBex
             {
                 // Without grid mode, the bitmap is converted and shown synchronously, then sized.
                 PreviewImage.Source = GenericFunctions.ToBitmapSource(state.Picture);
+                state.Picture.Dispose();
                 ImagePreviewGrid.Visibility = Visibility.Visible;
                 FitPreviewImage(null, null);
             }
