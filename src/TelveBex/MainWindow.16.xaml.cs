@@ -286,6 +286,8 @@ namespace TelveBex
 
                 // Writes the closing line of this logo's block before the next logo starts.
                 writer.WriteLine(TelveBex.Tools.ConsoleManager.DecodeText(1057311281, 8, null));
+
+                bitmap.Dispose();
             }
 
             // The file is closed only after every logo is written, and the confirmation follows
