@@ -211,6 +211,10 @@ namespace TelveBex
                 backgroundWorker.RunWorkerAsync(strFileName);
                 waitingWindow.ShowDialog();
             }
+            else
+            {
+                editableGridSetup.DrawType = drawTypeTemp;
+            }
         }
 
         private void OnValidateAndRunClick(object sender, RoutedEventArgs e)
