@@ -114,11 +114,11 @@ public partial class MainWindow : Window {
 		}
         // Reloads the grid so it shows the glyph at lastCharIndex after the table update.
         editableGridSetup.LoadFont(
-            moduleFontData.moduleData.fontData[selectedFontIndex].charData[lastCharIndex],
-            moduleFontData.moduleData.fontData[selectedFontIndex].SizeX,
-            moduleFontData.moduleData.fontData[selectedFontIndex].SizeY,
-            moduleFontData.moduleData.fontData[selectedFontIndex].DxMargin,
-            moduleFontData.moduleData.fontData[selectedFontIndex].Baseline
+            moduleFontData.moduleData.fontData[lastFontIndex].charData[lastCharIndex],
+            moduleFontData.moduleData.fontData[lastFontIndex].SizeX,
+            moduleFontData.moduleData.fontData[lastFontIndex].SizeY,
+            moduleFontData.moduleData.fontData[lastFontIndex].DxMargin,
+            moduleFontData.moduleData.fontData[lastFontIndex].Baseline
         );
     }
 
@@ -222,7 +222,7 @@ public partial class MainWindow : Window {
             iAsciiEnd = currentFont.CharEnd;
         }
 
-        StreamWriter sw = new StreamWriter(filePath);
+        using(StreamWriter sw = new StreamWriter(filePath)) {
 
         string headLine = string.Format(" * {2} {0}x{1}", currentFont.SizeX, currentFont.SizeY, currentFont.Name);
 
@@ -245,6 +245,7 @@ public partial class MainWindow : Window {
             sw.WriteLine("");
         }
         sw.Close();
+        }
 
         CustomMessageBox.ShowOK(Properties.Resources.MainWindow_LangStr025, "Cfm File Loaded", MessageBoxImage.Asterisk);
     }
