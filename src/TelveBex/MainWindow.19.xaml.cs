@@ -212,6 +212,8 @@ namespace TelveBex
             if (desCanvas != null)
                 lBitmaps.Add(GenericFunctions.CanvasToBitmap(desCanvas, 96));
 
+            b.Dispose();
+
             return lBitmaps.ToArray();
         }
 
@@ -239,8 +241,8 @@ namespace TelveBex
 
         /// <summary>
         /// Does nothing while there is no font list window. Otherwise it lets editableGridSetup
-        /// update the character at lastFontIndex/lastCharIndex. Size and DxMargin come from that
-        /// font, but Baseline comes from the font at selectedFontIndex.
+        /// update the character at lastFontIndex/lastCharIndex. Size, DxMargin and Baseline come
+        /// from that font.
         /// </summary>
         public void UpdateLastcharFont()
         {
@@ -249,7 +251,7 @@ namespace TelveBex
 
             CharData cd = moduleFontData.moduleData.fontData[lastFontIndex].charData[lastCharIndex];
 
-            editableGridSetup.UpdateFont(ref cd, moduleFontData.moduleData.fontData[lastFontIndex].SizeX, moduleFontData.moduleData.fontData[lastFontIndex].SizeY, moduleFontData.moduleData.fontData[lastFontIndex].DxMargin, moduleFontData.moduleData.fontData[selectedFontIndex].Baseline);
+            editableGridSetup.UpdateFont(ref cd, moduleFontData.moduleData.fontData[lastFontIndex].SizeX, moduleFontData.moduleData.fontData[lastFontIndex].SizeY, moduleFontData.moduleData.fontData[lastFontIndex].DxMargin, moduleFontData.moduleData.fontData[lastFontIndex].Baseline);
 
             // cd is passed by ref to UpdateFont, so it is stored back into the array in case the
             // call replaced it.
