@@ -232,7 +232,7 @@ namespace TelveBex
 
                                     // The fixed-size marker mirrors the slot's MaxImageSizeFixed
                                     // flag, both ways.
-                                    if (logosInfo.MaxImageSizeFixed)
+                                    if (logosInfo != null && logosInfo.MaxImageSizeFixed)
                                     {
                                         infoItem.FixedSizeVisibility = Visibility.Visible;
                                     }
@@ -690,13 +690,15 @@ namespace TelveBex
                         {
                             thresholdPanel.Visibility = Visibility.Visible;
                             ScanView.SetPictureBWThreshold(blackmarkData.TemplateData[selected].BWThreshold.Value, false);
-                            ThresholdSlider.Value = blackmarkData.TemplateData[selected].BWThreshold.ValMin.Value;
+                            // Read first: moving the range can coerce Value, whose handler stores it in the template.
+                            int bwThreshold = blackmarkData.TemplateData[selected].BWThreshold.Value.Value;
+                            ThresholdSlider.Minimum = blackmarkData.TemplateData[selected].BWThreshold.ValMin.Value;
                             // Maximum is set before the final Value because WPF coerces Value into
                             // the slider's range. For example, with an old maximum of 100, a new
                             // maximum of 200 and a value of 150, setting Value first would leave
                             // 100.
                             ThresholdSlider.Maximum = blackmarkData.TemplateData[selected].BWThreshold.ValMax.Value;
-                            ThresholdSlider.Value = blackmarkData.TemplateData[selected].BWThreshold.Value.Value;
+                            ThresholdSlider.Value = bwThreshold;
                         }
                         else
                         {
