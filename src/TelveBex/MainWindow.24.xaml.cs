@@ -361,9 +361,9 @@ namespace TelveBex
             {
                 // The waiting window is closed first, whatever the outcome.
                 Waiter.Close();
-                ReturnFunc objRet = (ReturnFunc)e.Result;
+                ReturnFunc objRet = e.Error == null ? (ReturnFunc)e.Result : null;
 
-                if (objRet.Return)
+                if (objRet != null && objRet.Return)
                 {
                     // On success the window reloads every data type and then its configuration
                     // values.
@@ -406,7 +406,7 @@ namespace TelveBex
                 {
                     // Failure always shows an error box, with the job's message appended when one
                     // exists.
-                    if (objRet.Message != null)
+                    if (objRet != null && objRet.Message != null)
                     {
                         CustomMessageBox.ShowOK(ConsoleManager.DecodeTextWide(689610045, 8, 11L) + objRet.Message,
                                                 UiHelpers.DecodeString(null, 5, 1108682868),
