@@ -320,7 +320,7 @@ namespace TelveBex
 			int index = ElementSelector.SelectedIndex;
 
 			//save BWThreshold to current template
-			if (printerData.BlackmarkIntData != null)
+			if ((printerData.BlackmarkIntData != null) && (index >= 0))
 				printerData.BlackmarkIntData.TemplateData[index].BWThreshold.Value = (int)ThresholdSlider.Value;
 		}
 	}
