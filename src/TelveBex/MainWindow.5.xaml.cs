@@ -164,7 +164,7 @@ namespace TelveBex
         {
             previewGrid.Visibility = PrintTabItem.Visibility;
 
-            if (mainTabControl.SelectedItem == SecondaryTabControl)
+            if (mainTabControl.SelectedItem == PrintTabItem)
                 ContentFooterGrid.Visibility = PrintTabItem.Visibility;
 
             SideGrid.Visibility = TabItemOne.Visibility;
