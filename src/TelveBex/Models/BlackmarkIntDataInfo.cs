@@ -224,6 +224,10 @@ namespace TelveBex.Models
             BackgroundImage = dDataSource.BackgroundImage;
             DpiH = dDataSource.DpiH;
             DpiV = dDataSource.DpiV;
+            MaxHeight = dDataSource.MaxHeight;
+            ImgType = dDataSource.ImgType;
+            MType = dDataSource.MType;
+            BitmaskMeasures = dDataSource.BitmaskMeasures;
             BlackmarkTopPos = dDataSource.BlackmarkTopPos;
             BFeederStatus = dDataSource.BFeederStatus;
             TemplateData = dDataSource.TemplateData;
