@@ -94,7 +94,8 @@ namespace TelveBex.Models.BlackmarkIntItems
         #endregion
         #region//Save/Load/Compare
         /// <summary>
-        /// All eight entries must be set, since each writes itself under its own key. The keys must
+        /// The first six entries must be set, since each writes itself under its own key; a null
+        /// SControl entry is not written. The keys must
         /// match those in Serialize_Load; BlackmarkRightPos is stored under "pBlackmarkLEFT", and
         /// that key must stay as it is for data already written to load.
         /// </summary>
@@ -107,8 +108,8 @@ namespace TelveBex.Models.BlackmarkIntItems
             BlackmarkWidth.Serialize_Save(ref info, ref ctxt, "pBlackmarkWidth", strFileVersion, iID);
             BlackmarkHeight.Serialize_Save(ref info, ref ctxt, "pBlackmarkHeight", strFileVersion, iID);
             BlackmarkCutPos.Serialize_Save(ref info, ref ctxt, "pBlackmarkCUTPOS", strFileVersion, iID);
-            SControlCutPos.Serialize_Save(ref info, ref ctxt, "pSControlCUTPOS", strFileVersion, iID);
-            SControlHeight.Serialize_Save(ref info, ref ctxt, "pSControlHeight", strFileVersion, iID);
+            if (SControlCutPos != null) SControlCutPos.Serialize_Save(ref info, ref ctxt, "pSControlCUTPOS", strFileVersion, iID);
+            if (SControlHeight != null) SControlHeight.Serialize_Save(ref info, ref ctxt, "pSControlHeight", strFileVersion, iID);
         }
 
         /// <summary>
