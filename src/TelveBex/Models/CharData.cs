@@ -430,6 +430,7 @@ namespace TelveBex.Models
 			finally
 			{
 				DeleteObject(hbitmap);
+				bitmap.Dispose();
 			}
 			return result;
 		}
