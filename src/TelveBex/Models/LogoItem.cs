@@ -268,7 +268,9 @@ namespace TelveBex.Models
                     bitmapImage.EndInit();
 
                     limp.LogoId = 0;
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(GenericFunctions.BitmapImage2Bitmap(bitmapImage));
+                    System.Drawing.Bitmap bmp;
+                    using (var bmpSrc = GenericFunctions.BitmapImage2Bitmap(bitmapImage))
+                        bmp = new System.Drawing.Bitmap(bmpSrc);
                     GenericGraphicTools.ToFormat24bppRgb(ref bmp);
                     limp.LogoImage = bmp;
                     limp.LogoSizeX = limp.LogoImage.Width;
@@ -303,10 +305,11 @@ namespace TelveBex.Models
             {
                 int j;
                 LogosInfo logoInfoLocal;
-                // Without the flag, IDs stay as picked and each type is refreshed from its ID; if
-                // a lookup throws, that item keeps its previous type.
+                // Without the flag, IDs follow list order 1..n and each type is refreshed from its
+                // ID; if a lookup throws, that item keeps its previous type.
                 for (j = 0; j < truliLogoItems.Count; j++)
                 {
+                    truliLogoItems[j].LogoId = (ulong)(j + 1);
                     try
                     {
                         logoInfoLocal = prnData.LogosType.GetLogosInfoFromLogoID((int)truliLogoItems[j].LogoId);
@@ -433,7 +436,9 @@ namespace TelveBex.Models
                 try
                 {
                     limp.LogoId = 0;
-                    System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(GenericFunctions.BitmapImage2Bitmap(bitmapImageList[iFileIndex]));
+                    System.Drawing.Bitmap bmp;
+                    using (var bmpSrc = GenericFunctions.BitmapImage2Bitmap(bitmapImageList[iFileIndex]))
+                        bmp = new System.Drawing.Bitmap(bmpSrc);
                     GenericGraphicTools.ToFormat24bppRgb(ref bmp);
                     limp.LogoImage = bmp;
                     limp.LogoSizeX = limp.LogoImage.Width;
