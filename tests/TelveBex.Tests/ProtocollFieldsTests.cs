@@ -33,6 +33,17 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void HexFieldGivesTheSameIntegerAndFloat()
+        {
+            var fields = new ProtocollFields();
+
+            fields.CreateFields(Reply("<C1><0x1F>"));
+
+            Assert.Equal(31, fields.ListFields[2].FieldValueInt);
+            Assert.Equal(31f, fields.ListFields[2].FieldValueFloat);
+        }
+
+        [Fact]
         public void BytesBeforeStxAreNotFields()
         {
             var fields = new ProtocollFields();

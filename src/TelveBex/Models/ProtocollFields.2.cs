@@ -199,10 +199,9 @@ namespace TelveBex.Models
                             }
                             try
                             {
-                                // The float is always parsed with the invariant culture, so a dot
-                                // is the decimal separator regardless of the machine's regional
-                                // settings.
-                                protField.FieldValueFloat = float.Parse(strFieldValue, CultureInfo.InvariantCulture.NumberFormat);
+                                // The float takes the integer value converted from hex above, so
+                                // both readings of the field agree.
+                                protField.FieldValueFloat = protField.FieldValueInt;
                             }
                             catch (Exception)
                             {
