@@ -284,7 +284,7 @@ namespace TelveBex.Models
 			}
 
 			typeSetupItemString.DataMask = (ulong)curInfo.FieldValueInt;
-			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(ConsoleManager.DecodeTextObject(1145125760, null, 4), curInfo.FieldValueFloat));
+			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(ConsoleManager.DecodeTextObject(1145125760, null, 4), curInfo.FieldValueInt));
 
 			lCalcCkeckSum = lCalcCkeckSum + curInfo.FieldCksum;
 
