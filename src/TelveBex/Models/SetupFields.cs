@@ -121,9 +121,10 @@ namespace TelveBex.Models
 
             // Error code
             pf = ListFields[iLinear++];
-            // A NACK without a string error code returns false, so the caller sees no NACK even
-            // though one was received.
-            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE)
+            // A NACK without a string or int error code returns false, so the caller sees no NACK
+            // even though one was received.
+            if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VSTRING_VALUE &&
+                pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
             {
                 Log.Write(Log.MFNAMECLASS(), Log.LOGAPP, "Error code field not found");
                 return false;
@@ -2173,6 +2174,10 @@ namespace TelveBex.Models
             if (pf.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
             {
                 Log.Write(Log.MFNAMECLASS(), Log.LOGAPP, "Field type error: checksum expected");
+                if (logoImage != null)
+                {
+                    logoImage.Dispose();
+                }
                 return null;
             }
             // The logo checksum covers the command id, id, type, file name, size, data-size and
@@ -2180,6 +2185,10 @@ namespace TelveBex.Models
             if (pf.FieldValueInt != (long)(lCalcCheckSum & 0xFF))
             {
                 Log.Write(Log.MFNAMECLASS(), Log.LOGAPP, "Checksum error");
+                if (logoImage != null)
+                {
+                    logoImage.Dispose();
+                }
                 return null;
             }
 
