@@ -204,11 +204,15 @@ namespace TelveBex.Models
             if (fCurFileVersion >= fFileVersion109)
             {
                 // For file versions below FILE_VERSION_109 the "ValStr_" key is not read, and
-                // CurValue keeps the value it had after construction.
+                // CurValue is taken from the stored "UiValStr_" value below.
                 setupItemType.CurValue = (string)info.GetValue(string.Format("ValStr_{0:D4}", iID), typeof(string));
             }
             // The "UiValStr_" key is read for every file version.
             setupItemType.CurUIValue = (string)info.GetValue(string.Format("UiValStr_{0:D4}", iID), typeof(string));
+            if (fCurFileVersion < fFileVersion109)
+            {
+                setupItemType.CurValue = setupItemType.CurUIValue;
+            }
 
             // Decryption happens after both reads and mirrors the condition in Serialize_Save, so
             // only items whose stored mask has the password bit are decrypted.
@@ -300,7 +304,7 @@ namespace TelveBex.Models
             }
 
             // New value length must be correct with min and max
-            if ((CurUIValue.Length < params2._minLen) || (CurUIValue.Length > params2._maxLen))
+            if ((CurUIValue.Length < params2._minLen) || ((params2._maxLen != 0) && (CurUIValue.Length > params2._maxLen)))
             {
                 strReason = ConsoleManager.FormatString("IDS_LOG_BACKUP_ERROR_DIFF_LENGTH", this.Id);
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Error, ConsoleManager.FormatString("Length is smaller than minLength {0}: {1} < {2}", this.Id, CurUIValue.Length, params2._minLen));
