@@ -268,6 +268,8 @@ namespace TelveBex
         /// </summary>
         public object LoadPSWFromMemory(byte[] bBufferPSW, bool bCheckHeaderPSW)
         {
+            Components.ResetList();
+
             // Copiamos el contenido
             DataBufferFromFile = new byte[bBufferPSW.Length];
             Array.Copy(bBufferPSW, 0, DataBufferFromFile, 0, DataBufferFromFile.Length);
