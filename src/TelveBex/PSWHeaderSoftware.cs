@@ -97,7 +97,7 @@ namespace TelveBex
 
                 // The address is read big-endian over four bytes: 0x12 0x34 0x56 0x78 gives
                 // 0x12345678.
-                uiAddrStart = (ulong)((bBuffer[iPosition] << 24) | (bBuffer[iPosition + 1] << 16) | (bBuffer[iPosition + 2] << 8) | (bBuffer[iPosition + 3]));
+                uiAddrStart = (ulong)(((uint)bBuffer[iPosition] << 24) | ((uint)bBuffer[iPosition + 1] << 16) | ((uint)bBuffer[iPosition + 2] << 8) | ((uint)bBuffer[iPosition + 3]));
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Warning, "Addr:0x" + uiAddrStart.ToString());
 
                 iPosition = iPosition + 4;
