@@ -72,8 +72,15 @@ namespace TelveBex
             // Play works here because the element's LoadedBehavior is Manual.
             mediaPlayer.Play();
 
-            this.Width = this.MediaW;
-            this.Height = this.MediaH;
+            if (this.MediaW != 0)
+            {
+                this.Width = this.MediaW;
+            }
+            if (this.MediaH != 0)
+            {
+                this.Height = this.MediaH + 20 + this.videoGrid.RowDefinitions[1].Height.Value;
+            }
+            this.UpdateLayout();
 
             var appcur = System.Windows.Application.Current.MainWindow;
             // Centres over the main window: at Left 100 and Width 1000, a 640-wide window gets
