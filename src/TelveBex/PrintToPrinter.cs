@@ -360,6 +360,7 @@ namespace TelveBex
                     Preview.Document = docToPrint;
 
                     Preview.ShowDialog();
+                    Preview.Dispose();
                 }
                 else
                 {
@@ -371,6 +372,7 @@ namespace TelveBex
                     // HasMorePages false.
                     docToPrint.Print();
                 }
+                docToPrint.Dispose();
             }
             catch (System.Exception)
             {
@@ -390,9 +392,10 @@ namespace TelveBex
             float lineHeight = 0;
 
 
-            // The usable height is the visible clip height minus the top and bottom margin values;
-            // every fit test below compares the next position against it.
-            float docHeight = e.Graphics.VisibleClipBounds.Height - (e.MarginBounds.Top + e.MarginBounds.Bottom);
+            // The usable height is the margin bounds' height, given in hundredths of an inch and
+            // turned into millimetres, the page unit set above; every fit test below compares the
+            // next position against it.
+            float docHeight = e.MarginBounds.Height * 0.254f;
 
             float lineLeft = e.MarginBounds.Left + GenericConst.PRINT_LEFTMARGIN_DESCR;
             // The value column starts after the description column, plus the width
@@ -481,7 +484,7 @@ namespace TelveBex
                         if (objtoprt.Type == ObjectToPrint.ObjectToPrintType.PRNOBJ_PICTURE)
                         {
                             // Are we at the end of the page for this picture, then prepare other page
-                            if (lineHeight + objtoprt.Picture.Height + GenericConst.PRINT_BOTTOMMARGIN_PICTURE >= docHeight)
+                            if (lineHeight + PixelsToMm(objtoprt.Picture.Height, objtoprt.Picture.VerticalResolution) + GenericConst.PRINT_BOTTOMMARGIN_PICTURE >= docHeight)
                             {
                                 // PRINT_BOTTOMMARGIN_PICTURE is part of the fit test, so a picture
                                 // is drawn only if its trailing space fits as well.
@@ -495,14 +498,14 @@ namespace TelveBex
                             e.Graphics.DrawImageUnscaled(objtoprt.Picture, (int)lineLeft, (int)lineHeight);
 
                             // free space for next picture
-                            lineHeight += objtoprt.Picture.Height + GenericConst.PRINT_BOTTOMMARGIN_PICTURE;
+                            lineHeight += PixelsToMm(objtoprt.Picture.Height, objtoprt.Picture.VerticalResolution) + GenericConst.PRINT_BOTTOMMARGIN_PICTURE;
                         }
                         else
                             // Is it a font picture?
                             if (objtoprt.Type == ObjectToPrint.ObjectToPrintType.PRNOBJ_FONTPICTURE)
                             {
                                 // Are we at the end of the page for this picture, then prepare other page
-                                if (lineHeight + objtoprt.Picture.Height >= docHeight)
+                                if (lineHeight + PixelsToMm(objtoprt.Picture.Height, objtoprt.Picture.VerticalResolution) >= docHeight)
                                 {
                                     // Font pictures get no trailing space, so consecutive samples
                                     // sit directly under each other.
@@ -515,12 +518,12 @@ namespace TelveBex
                                 int picWidth = objtoprt.Picture.Width;
                                 int picHeight = objtoprt.Picture.Height;
 
-                                // The bitmap's pixel width and height are passed as the
-                                // destination size in the current page unit.
-                                e.Graphics.DrawImage(objtoprt.Picture, (int)lineLeft, (int)lineHeight, picWidth, picHeight);
+                                // The bitmap's pixel width and height are converted to
+                                // millimetres using its resolution for the destination size.
+                                e.Graphics.DrawImage(objtoprt.Picture, (int)lineLeft, (int)lineHeight, PixelsToMm(picWidth, objtoprt.Picture.HorizontalResolution), PixelsToMm(picHeight, objtoprt.Picture.VerticalResolution));
 
                                 // free space for next picture
-                                lineHeight += objtoprt.Picture.Height;
+                                lineHeight += PixelsToMm(picHeight, objtoprt.Picture.VerticalResolution);
                             }
                             else
                                 // Is it a LineFeed?
@@ -533,7 +536,7 @@ namespace TelveBex
                                     if (objtoprt.Type == ObjectToPrint.ObjectToPrintType.PRNOBJ_LOGOITEM)
                                     {
                                         // Are we at the end of the page for this picture, then prepare other page
-                                        if (lineHeight + this.PrnFnt_Descr.GetHeight(e.Graphics) + objtoprt.Picture.Height + GenericConst.PRINT_BOTTOMMARGIN_PICTURE >= docHeight)
+                                        if (lineHeight + this.PrnFnt_Descr.GetHeight(e.Graphics) + PixelsToMm(objtoprt.Picture.Height, objtoprt.Picture.VerticalResolution) + GenericConst.PRINT_BOTTOMMARGIN_PICTURE >= docHeight)
                                         {
                                             // The test covers the caption line, the image and the
                                             // spacing together, so a caption is never left alone
@@ -552,7 +555,7 @@ namespace TelveBex
                                         e.Graphics.DrawImageUnscaled(objtoprt.Picture, (int)lineLeft, (int)lineHeight);
 
                                         // free space for next picture
-                                        lineHeight += objtoprt.Picture.Height + GenericConst.PRINT_BOTTOMMARGIN_PICTURE;
+                                        lineHeight += PixelsToMm(objtoprt.Picture.Height, objtoprt.Picture.VerticalResolution) + GenericConst.PRINT_BOTTOMMARGIN_PICTURE;
                                     }
 
 
@@ -577,6 +580,11 @@ namespace TelveBex
             // Resetting after the last page lets the same PrintDocument be rendered again, as
             // happens when the user prints from the preview.
             CurrentObjToPrint = 0;
+        }
+
+        private static float PixelsToMm(int pixels, float dpi)
+        {
+            return pixels * 25.4f / dpi;
         }
     }
 }
