@@ -19,7 +19,7 @@ namespace TelveBex
 
         private const string RegKayCu = @"HKEY_CURRENT_USER";
         /// <summary>
-        /// Full registry path including the hive name, used only by CleanOldSWName; a const may
+        /// Full registry path including the hive name; a const may
         /// refer to RegKaySettingsPath even though that is declared below it.
         /// </summary>
         private const string RegKayPathCU = RegKayCu + @"\" + RegKaySettingsPath;
@@ -117,7 +117,7 @@ namespace TelveBex
         }
 
         /// <summary>
-        /// Passes the full-path constant and GenericConst.OLD_SOFTWARE_NAME to DeleteKeyAndSubKeys
+        /// Passes the settings subkey path and GenericConst.OLD_SOFTWARE_NAME to DeleteKeyAndSubKeys
         /// under CurrentUser; its result and any exception are ignored, so this call never fails
         /// outward.
         /// </summary>
@@ -125,7 +125,7 @@ namespace TelveBex
         {
           try
           {
-             DeleteKeyAndSubKeys(Microsoft.Win32.RegistryHive.CurrentUser, RegKayPathCU, GenericConst.OLD_SOFTWARE_NAME);
+             DeleteKeyAndSubKeys(Microsoft.Win32.RegistryHive.CurrentUser, RegKaySettingsPath, GenericConst.OLD_SOFTWARE_NAME);
           }
           catch (Exception)
           {
@@ -312,6 +312,7 @@ namespace TelveBex
                     // "HKEY_LOCAL_MACHINE\SOFTWARE\X\Child" gives pos 19, then 19 + 10 + 1 = 30,
                     // leaving "Child".
                     hr = sk.ToString();
+                    sk.Close();
                     pos = hr.IndexOf(strRegPath);
                     pos += strRegPath.Length + 1;
                     hr = hr.Substring(pos);
@@ -325,6 +326,10 @@ namespace TelveBex
             }
             catch (Exception)
             {
+                if (key != null)
+                {
+                    key.Close();
+                }
             }
             return keysList.ToArray();
         }
@@ -426,7 +431,7 @@ namespace TelveBex
 
                 // The subtree name is taken relative to the opened key, so this removes a key
                 // named strRegPath beneath it, not the opened key itself.
-                key.DeleteSubKeyTree(strRegPath);
+                key.DeleteSubKeyTree(strRegPath, false);
                 key.Close();
             }
             catch (Exception)
