@@ -398,15 +398,17 @@ namespace TelveBex
             i++;
             this.SymbolSet = fontBytes[i] << 8 | fontBytes[i + 1];
             int j;
-            // Steps three entries at a time, compares the symbol set's decimal text with the third
-            // entry of each group and keeps the first entry of the matching group.
+            // Steps three entries at a time, compares the symbol set's code text (value / 32
+            // followed by the letter value % 32 + 64, so 277 gives "8U") with the first entry of
+            // each group and keeps the second entry of the matching group.
+            string symbolSetCode = (this.SymbolSet >> 5).ToString() + (char)((this.SymbolSet & 0x1F) + 64);
             for (j = 0; j < this.SYMBOLSETS.Length; j+=3)
             {
-                if (this.SymbolSet.ToString() == this.SYMBOLSETS[j + 2])
+                if (symbolSetCode == this.SYMBOLSETS[j])
                     break;
             }
             if (j < this.SYMBOLSETS.Length)
-                this.SymbolSetDescription = this.SYMBOLSETS[j];
+                this.SymbolSetDescription = this.SYMBOLSETS[j + 1];
             // Fixed 15-byte name field; the loop also leaves i at 63, where the search for
             // character commands begins.
             for (i = 48; i < 63; i++)
