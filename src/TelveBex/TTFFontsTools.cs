@@ -102,7 +102,9 @@ namespace TelveBex
             else
             {
                 // The cloned bitmap is the one placed in the result.
-                printBmp = (Bitmap)GetPreview(curFont, strTextSample, iPreviewW, iPreviewH).Clone();
+                Bitmap previewBmp = GetPreview(curFont, strTextSample, iPreviewW, iPreviewH);
+                printBmp = (Bitmap)previewBmp.Clone();
+                previewBmp.Dispose();
                 preview.Add(printBmp);
             }
 
@@ -165,6 +167,7 @@ namespace TelveBex
                 // draws 200 pixels wide.
                 width = height * textBmp.Width / textBmp.Height;
                 graphics.DrawImage(textBmp, 0, 0, width, height);
+                textBmp.Dispose();
             }
             else
             {
@@ -193,6 +196,7 @@ namespace TelveBex
                 GenericGraphicTools.RotateFlip(ref textBmp, RotateFlipType.Rotate90FlipNone);
                 width = height * textBmp.Width / textBmp.Height;
                 graphics.DrawImage(textBmp, 0, 0, width, height);
+                textBmp.Dispose();
             }
 
             graphics.Dispose();
@@ -254,7 +258,6 @@ namespace TelveBex
                 hdl = AddFontMemResourceEx(fontPtr, (uint)fontBytes.Length, IntPtr.Zero, ref dummy);
                 // The GDI+ collection is what the family loop below enumerates.
                 collection.AddMemoryFont(fontPtr, fontBytes.Length);
-                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(fontPtr);
             }
             catch (Exception)
             {
@@ -284,7 +287,9 @@ namespace TelveBex
                 {
                     // The preview is drawn while the collection is still alive, because the
                     // collection is disposed at the end of this method.
-                    Bitmap printBmp = (Bitmap)GetPreViewImage(fontFamily, strTextSample, iPreviewW, iPreviewH).Clone();
+                    Bitmap previewBmp = GetPreViewImage(fontFamily, strTextSample, iPreviewW, iPreviewH);
+                    Bitmap printBmp = (Bitmap)previewBmp.Clone();
+                    previewBmp.Dispose();
                     preview.Add(printBmp);
                 }
                 #endregion
@@ -336,6 +341,8 @@ namespace TelveBex
             catch (Exception)
             {
             }
+
+            System.Runtime.InteropServices.Marshal.FreeCoTaskMem(fontPtr);
 
             #endregion
 
@@ -393,6 +400,7 @@ namespace TelveBex
 
             //获取相应的GraphicsPath  
             graphics.FillPath(Brushes.Black, graphicsPath);
+            graphicsPath.Dispose();
 
             graphics.Dispose();
 
@@ -431,6 +439,7 @@ namespace TelveBex
                 // descent over the em height.
                 fAscent = (float)(newFont.Height * iCellAscent) / fontFamily.GetEmHeight(fontStyle);
                 fDescent = (float)(newFont.Height * iCellDescent) / fontFamily.GetEmHeight(fontStyle);
+                newFont.Dispose();
 
                 // The first size whose truncated total reaches the target stops the search, and
                 // the size before it is returned. For a 40-pixel preview, if size 34 gives 39.6
