@@ -75,9 +75,9 @@ namespace TelveBex.Tools
                     id = id.Replace(ConsoleManager.DecodeTextWide(689607137, 0, 0L), "");
                 id = id.Replace(ConsoleManager.DecodeTextWide(689607472, 0, 10L), "");
                 SetupItemText item = new SetupItemText();
-                // After the prefix removals the remaining text must parse as a decimal uint, or
+                // After the prefix removals the remaining text must parse as a hexadecimal uint, or
                 // uint.Parse throws out of Init.
-                item.ID = uint.Parse(id);
+                item.ID = uint.Parse(id, System.Globalization.NumberStyles.HexNumber);
                 item.Description = name;
                 descriptions.Add(item);
             }
