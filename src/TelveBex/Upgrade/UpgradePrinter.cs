@@ -1132,15 +1132,15 @@ namespace TelveBex.Upgrade
         }
 
         /// <summary>
-        /// Compares the name text of each member with the decimal text of uMode using a
+        /// Compares the decimal value text of each member with the decimal text of uMode using a
         /// culture-aware, case-sensitive comparison. It returns the first equal member, or NONE
-        /// when no name matches.
+        /// when no value matches.
         /// </summary>
         public static UPGRADEMODE GetUpgradeMode(int uMode)
         {
             foreach (UPGRADEMODE uval in Enum.GetValues(typeof(UPGRADEMODE)))
             {
-                string ustring = uval.ToString();
+                string ustring = string.Format("{0}", (int)uval);
                 string ucheckval = string.Format("{0}", uMode);
 
                 if (String.Compare(ustring, ucheckval) == 0)
