@@ -132,9 +132,9 @@ namespace TelveBex.Views
                 // Each write can raise TextChanged, and the flag set above makes
                 // TextBox_TextChanged skip rebuilding Address while the boxes hold a mix of old
                 // and new chunks.
-                for (int index = 0; index < ipChunk.Length; index++)
+                for (int index = 0; index < ((IPTextBox)d)._blocks.Count; index++)
                 {
-                    ((IPTextBox)d)._blocks[index].Text = ipChunk[index];
+                    ((IPTextBox)d)._blocks[index].Text = index < ipChunk.Length ? ipChunk[index] : string.Empty;
                 }
 
                 ((IPTextBox)d)._isSettingAddress = false;
