@@ -242,6 +242,7 @@ namespace TelveBex.Views
 
             /* resetto gli undo */
             undoHistory = new List<Boolean?[,]>();
+            redoHistory.Clear();
         }
 
 
