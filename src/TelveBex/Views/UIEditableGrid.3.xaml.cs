@@ -1,7 +1,7 @@
 /*
  * Edit commands for the grid: clearing, undo and redo, and copying or cutting a selected
  * rectangle. Undo and redo restore whole-grid snapshots of nullable cell states, and Undo hands
- * each popped snapshot to SaveRedo. Canc, Copy and Cut read the shared selection state and its
+ * the current grid state to SaveRedo before restoring the popped snapshot. Canc, Copy and Cut read the shared selection state and its
  * start and end points, and act only once an area has been selected. Every command ends by calling
  * DrawEverything so the screen matches the cells. Null cells are never changed and are never
  * copied.
@@ -43,9 +43,17 @@ namespace TelveBex.Views
 
             bool?[,] cell = this.undoHistory[undopos];
 
-            // The snapshot goes to the redo history before it is removed here, so Redo can still
-            // reach it.
-            this.SaveRedo(cell);
+            // The current state goes to the redo history before the snapshot is restored, so Redo
+            // can return to it.
+            bool?[,] current = new bool?[this.NumCellsX, this.NumCellsY];
+            for (int iy = 0; iy < this.NumCellsY; ++iy)
+            {
+                for (int ix = 0; ix < this.NumCellsX; ++ix)
+                {
+                    current[ix, iy] = this.cells[ix, iy].Set;
+                }
+            }
+            this.SaveRedo(current);
 
             this.undoHistory.RemoveAt(undopos);
 
@@ -95,6 +103,11 @@ namespace TelveBex.Views
 
             // Cutting is a copy that also clears each copied cell, under the same enabled and
             // selection checks.
+            if (this.selectionState == SelectionStates.AREA_SELECTIONED)
+            {
+                this.SaveUndo();
+                this.AlreadyModified = true;
+            }
             this.Copy(true);
         }
 
@@ -105,14 +118,14 @@ namespace TelveBex.Views
 
             int startx;
             int starty;
-            // The snapshot and the modified flag come before the selection check, so both happen
-            // even when nothing is selected.
-            this.SaveUndo();
-
-            this.AlreadyModified = true;
-
+            // The snapshot and the modified flag come after the selection check, so neither happens
+            // when nothing is selected.
             if (this.selectionState == SelectionStates.AREA_SELECTIONED)
             {
+                this.SaveUndo();
+
+                this.AlreadyModified = true;
+
                 starty = (int)this.selectionStart.Y;
                 // The end coordinates are exclusive, so a selection from (2,1) to (5,3) clears
                 // columns 2 to 4 of rows 1 and 2.
