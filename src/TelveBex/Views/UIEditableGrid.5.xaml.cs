@@ -93,7 +93,7 @@ namespace TelveBex.Views
 							if (cells[posX, posY].Set.HasValue)
 								tempState = cells[posX, posY].Set;
 							else
-								continue;
+								tempState = false;
 						}
 
 						arrTemp[x, y] = tempState;
