@@ -37,11 +37,6 @@ namespace TelveBex.Views
                 // which case control falls through and starts a new selection.
                 if (selectionState == SelectionStates.AREA_SELECTIONED)
                 {
-                    // The undo snapshot is taken before any pixel is cleared, so undo restores the
-                    // grid as it was before the lift.
-                    SaveUndo();
-                    AlreadyModified = true;
-
                     Rect selectionRectangle = new Rect();
                     // Cell coordinates are scaled by Margin horizontally and Padding vertically to
                     // get pixels. For example, start (2,3), end (5,7) and both values 10 give a
@@ -52,6 +47,11 @@ namespace TelveBex.Views
 
                     if (selectionRectangle.Contains(pos))
                     {
+                        // The undo snapshot is taken before any pixel is cleared, so undo restores the
+                        // grid as it was before the lift.
+                        SaveUndo();
+                        AlreadyModified = true;
+
                         ChangeCursorType(CursorTypes.GRABBER);
                         // Clearing dragStartPoint makes the first drag event record its own
                         // anchor.
@@ -108,6 +108,7 @@ namespace TelveBex.Views
                         // where the block now sits.
                         moveOrigin.X = cellPosition.X;
                         moveOrigin.Y = cellPosition.Y;
+                        dragStartPoint = null;
                     }
                     else
                     {
@@ -239,7 +240,7 @@ namespace TelveBex.Views
                     {
                         // Fakes a press at a point meant to lie outside the block, so the drop
                         // branch of Selection_Action stamps the pixels back and resets the state.
-                        Selection_Action(MouseButtonState.Pressed, new Point(-10, 10), false);
+                        Selection_Action(MouseButtonState.Pressed, new Point(double.NegativeInfinity, double.NegativeInfinity), false);
                         break;
                     }
             }
