@@ -38,6 +38,10 @@ namespace TelveBex.Views
 				// Warning selects yellow, error selects red, and any other family falls back to
 				// green; SetStatusImage repeats this three-way test to choose its cast.
 				stItem = value;
+				if (userControlImage != null)
+				{
+					layoutGrid.Children.Remove(userControlImage);
+				}
 				//...................................................
 				// Set LED ...
 				//...................................................
