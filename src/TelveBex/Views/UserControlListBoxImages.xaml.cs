@@ -25,6 +25,7 @@ namespace TelveBex.Views
         /// (0,0) on release.
         /// </summary>
         private Point startPoint; //for drag & drop
+        private bool leftButtonPressedInList; // true between a left-button press in the list and its release
         public List<ListBoxImagesItem> CurrentListItems { get; set; }
         
         public bool IsDragging { get; set; }
@@ -90,6 +91,7 @@ namespace TelveBex.Views
         {
             // remember the current mouse position on left button down
             startPoint = e.GetPosition(null);
+            leftButtonPressedInList = true;
             if (this.ListBoxPreviewMouseLeftButtonDown != null)
             {
                 // The host receives null event args here, so its handler must rely on sender
@@ -100,9 +102,10 @@ namespace TelveBex.Views
 
         private void ListBoxPreviewMouseLeftButtonUp_Handler(object sender, MouseButtonEventArgs e)
         {
-            // After release the reference point is the origin, so a later move with the button
-            // held is measured from (0,0) until the next press.
+            // After release the reference point is the origin, and moves are not measured until
+            // the next press inside the list.
             startPoint = new Point();
+            leftButtonPressedInList = false;
         }
 
         private void ListBoxDrop_Handler(object sender, DragEventArgs e)
@@ -122,7 +125,7 @@ namespace TelveBex.Views
         // Raise the mouse move event if the mouse move was > min horizontal / vertical distance
         private void ListBoxPreviewMouseMove_Handler(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton == MouseButtonState.Pressed)
+            if (e.LeftButton == MouseButtonState.Pressed && leftButtonPressedInList)
             {
                 // Moves that start on the scroll bar are ignored, so dragging the scroll thumb
                 // does not count as starting an item drag.
@@ -147,6 +150,11 @@ namespace TelveBex.Views
                         }
                     }
                 }
+            }
+            else if (e.LeftButton != MouseButtonState.Pressed)
+            {
+                // A release the list did not see (after a drag, or outside it) ends the press too.
+                leftButtonPressedInList = false;
             }
         }
 
