@@ -66,7 +66,7 @@ namespace TelveBex.Windows
 		int minX = 0;
 		int minY = 0;
 		/// <summary>
-		/// Set by UpdateCharsMap to i - start of the first real glyph, which is 0, and selected
+		/// Set by UpdateCharsMap to the list index i of the first real glyph, and selected
 		/// after a forced rebuild.
 		/// </summary>
 		int selIndex = -1;
@@ -194,7 +194,7 @@ namespace TelveBex.Windows
 				if (i >= start)
 				{
 					if (selIndex == -1)
-						selIndex = i - start;
+						selIndex = i;
 
 					item.Image.Source = fontData.charData[(i - start)].GetBitmapUnsafe();
 					RenderOptions.SetBitmapScalingMode(item.Image, BitmapScalingMode.NearestNeighbor);
@@ -372,6 +372,8 @@ namespace TelveBex.Windows
 		/// </summary>
 		private void Button_Save_Clicked(object sender, RoutedEventArgs e)
 		{
+			if (lastSel == null) return;
+
 			bool[,] fontBuffer = lastSel.FontBuffer;
 			int sizeX = (int)(lastSel.Size.Width);
 			int sizeY = (int)(lastSel.Size.Height);
