@@ -116,7 +116,7 @@ namespace TelveBex.Windows
             try
             {
                 //Get the number
-                this.Number = double.Parse(this.numberTextBox.Text.ToString(), CultureInfo.InvariantCulture);
+                this.Number = double.Parse(this.numberTextBox.Text.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture);
                 //Check if beyond the minimum value
                 if (this.Number < this.Min)
                 {
@@ -132,7 +132,7 @@ namespace TelveBex.Windows
                     return;
                 }
                 //Get the number with the correct step (discard the differences)
-                double diff = ((int)(this.Number / this.Step)) * this.Step;
+                double diff = Math.Floor(this.Number / this.Step) * this.Step;
                 if (this.Number - diff > this.Step / 2.0)
                     diff += this.Step;
                 this.Number = diff;
