@@ -37,8 +37,14 @@ namespace TelveBex.Windows
 
         private const string CommentChars = ".-_,!:()=+[];";
         
+        private struct CaretPoint
+        {
+            public int X;
+            public int Y;
+        }
+
         [System.Runtime.InteropServices.DllImport("user32.dll")]
-        private static extern bool GetCaretPos(out System.Windows.Point p);
+        private static extern bool GetCaretPos(out CaretPoint p);
         [System.Runtime.InteropServices.DllImportAttribute("user32.dll")]
         private static extern bool SetCaretPos(int X, int Y);
 
@@ -426,7 +432,7 @@ namespace TelveBex.Windows
             // Caret index and the Win32 caret position are read before the text is reset, because
             // assigning Text moves the caret.
             int caret = PrinterNameBox.CaretIndex;
-            System.Windows.Point pearl;
+            CaretPoint pearl;
             GetCaretPos(out pearl);
 
             if (PrinterName(deuce, AllowedChars))
