@@ -245,6 +245,7 @@ namespace TelveBex.Windows
                 }
             }
             BitmapSource emptyData = GenericFunctions.ToBitmapSource(bitmap);
+            bitmap.Dispose();
 
             int _startASCII = 0;
             int _endASCII = 0;
@@ -519,7 +520,7 @@ namespace TelveBex.Windows
             }
             else if (e.Key == Key.PageDown)
             {
-                if (fontComboBox.SelectedIndex + 1 <= fontComboBox.Items.Count)
+                if (fontComboBox.SelectedIndex + 1 < fontComboBox.Items.Count)
                 {
                     fontComboBox.SelectedIndex += 1;
                     cmbFonts_SelectionChanged(null, null);
@@ -616,8 +617,9 @@ namespace TelveBex.Windows
                         RefreshCanvas();
                     }
                 }
-                catch (Exception)
+                catch (Exception err)
                 {
+                    CustomMessageBox.ShowOK(err.Message, "Paste me error", MessageBoxImage.Hand);
                 }
             }
         }
