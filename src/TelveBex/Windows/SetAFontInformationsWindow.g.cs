@@ -116,7 +116,7 @@ namespace TelveBex.Windows {
             }
             
             if (valid && showFilename) {
-                if (!supportLongFileName && System.IO.Path.GetFileNameWithoutExtension(fontFilename).Length > 8) {
+                if (!supportLongFileName && fontFilename.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) < 0 && System.IO.Path.GetFileNameWithoutExtension(fontFilename).Length > 8) {
                     valid = false;
                 }
                 if (fontFilename.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0) {
