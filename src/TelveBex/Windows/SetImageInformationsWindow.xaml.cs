@@ -122,13 +122,14 @@ namespace TelveBex.Windows {
         bResult = false;
       }
       if (bResult) {
-        // Without long-name support, the name before the extension may have at most 8 characters,
-        // so ABCDEFGHI fails with 9.
-        if (((this.bSupportLongFileName == false) 
-                    && (Path.GetFileNameWithoutExtension(this.ImageFilename).Length > 8))) {
+        if ((this.ImageFilename.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)) {
           bResult = false;
         }
-        if ((this.ImageFilename.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)) {
+        // Without long-name support, the name before the extension may have at most 8 characters,
+        // so ABCDEFGHI fails with 9.
+        if ((bResult 
+                    && (this.bSupportLongFileName == false) 
+                    && (Path.GetFileNameWithoutExtension(this.ImageFilename).Length > 8))) {
           bResult = false;
         }
       }
