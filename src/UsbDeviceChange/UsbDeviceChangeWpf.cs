@@ -7,7 +7,7 @@
  * WaitArrive run the listen-and-poll loop on a BackgroundWorker while the calling thread keeps
  * pumping dispatcher messages, then report whether a matching arrival was seen. The window must be
  * shown first, because OnSourceInitialized supplies the handle every later step uses. Most state
- * is static, so the most recently constructed instance determines the handle, GUID and wait events
+ * is static, so the most recently constructed or shown instance determines the handle, GUID and wait events
  * for all instances.
  */
 using System;
@@ -61,17 +61,17 @@ namespace UsbDeviceChange
         public OnDeviceChangeUnPlugDelegate OnDeviceChangeUnPlugDelegateCallback;
         public OnDeviceChangeResetDelegate OnDeviceChangeResetDelegateCallback;
         /// <summary>
-        /// Static, so each new instance replaces it and OnSourceInitialized takes its handle from
-        /// the last window constructed.
+        /// Static, so each new instance replaces it; OnSourceInitialized takes the handle from the
+        /// window being initialized.
         /// </summary>
         private static Window currentWindow;
         private MODECHECK checkMode;
         private Boolean isListening;
         /// <summary>
-        /// Handle returned by registration and passed back when unregistering; shared by all
-        /// instances.
+        /// Handle returned by registration and passed back when unregistering; kept per
+        /// instance.
         /// </summary>
-        private static IntPtr notificationHandle;
+        private IntPtr notificationHandle;
         /// <summary>
         /// Set by WndProc only when checkMode is RESET, so only WaitReset can end before its
         /// timeout in that mode; arriveEvent is its counterpart for any other mode and WaitArrive.
@@ -236,7 +236,8 @@ namespace UsbDeviceChange
         /// </summary>
         protected override void OnSourceInitialized(EventArgs e)
         {
-            windowHandle = new WindowInteropHelper(currentWindow).Handle;
+            base.OnSourceInitialized(e);
+            windowHandle = new WindowInteropHelper(this).Handle;
         }
 
         //When your Windows form closes,
@@ -426,8 +427,7 @@ namespace UsbDeviceChange
         {
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, ConsoleManager.DecodeText(1057313652, 5, null));
 
-            // Uses the shared static handle, so the latest registration from any instance is the
-            // one undone.
+            // Uses this instance's handle, so only its own registration is undone.
             Win32.UnregisterDeviceNotification(notificationHandle);
             Marshal.FreeHGlobal(deviceInterfaceBuffer);
             deviceInterfaceBuffer = IntPtr.Zero;
