@@ -231,9 +231,9 @@ namespace PrinterUpgrade
             List<RecordBase> pending = new List<RecordBase>();
             List<TitledRecord> titled = new List<TitledRecord>();
             List<BinaryRecord> binary = new List<BinaryRecord>();
-            // Each pass checks stopEvent with a 1 ms wait, so the loop ends within one pass of
-            // Stop.
-            while (!ConsoleManager.WaitForHandle<WaitHandle>(stopEvent, 1, 758, 'ʆ'))
+            // Each pass checks stopEvent with a 1 ms wait after writing what is queued, so the loop
+            // ends within one pass of Stop and records queued before Stop are still written.
+            while (true)
             {
                 if (pendingRecords.Count > 0)
                 {
@@ -271,6 +271,7 @@ namespace PrinterUpgrade
                     }
                     pending = new List<RecordBase>();
                 }
+                if (ConsoleManager.WaitForHandle<WaitHandle>(stopEvent, 1, 758, 'ʆ')) break;
                 // Waits out the poll interval in 25 ms sleeps, checking stopEvent before each one.
                 // With a 1000 ms interval, a stop request is seen within about 25 ms instead of up
                 // to a second.
@@ -288,9 +289,6 @@ namespace PrinterUpgrade
                     }
                     elapsed = DateTime.Now.Subtract(waitStart);
                 } while (elapsed.TotalMilliseconds < pollInterval);
-                // A second stop check, so a stop signalled during the last sleep ends the loop
-                // without another drain pass.
-                if (stopEvent.WaitOne(1)) break;
             }
             // Always reached once the loop exits, so Stop's wait ends early instead of timing out.
             stoppedEvent.Set();
@@ -310,7 +308,8 @@ namespace PrinterUpgrade
             string format = ConsoleManager.DecodeTextObject(1145120140, null, 2);
             int threadId = SetDateTimeTag.GetManagedThreadId<Thread>(BlackmarkAutosetTag.GetCurrentThread('ͽ', 818), '˺', '˅');
             string prefix = ConsoleManager.FormatMessage<string, object>(format, threadId.ToString(), 'Ƀ', 'ɴ');
-            // Frame 1 of the stored trace gives both the declaring type name and the method name;
+            StackTrace stackTrace = new StackTrace();
+            // Frame 1 of a trace taken at the call gives both the declaring type name and the method name;
             // the current thread's managed id forms the prefix.
             string typeName = SetDateTimeTag.GetReflectedType<MemberInfo>(SetDateTimeTag.GetFrameMethod<StackFrame>(SetDateTimeTag.GetStackFrame<StackTrace>(stackTrace, 1, 704, 641), 843, '\u032C'), '\u0013', 25).Name;
             return string.Concat(prefix, typeName, BlackmarkAutosetTag.DecryptString(12L, 1070620060, 7, 1), stackTrace.GetFrame(1).GetMethod().Name);
