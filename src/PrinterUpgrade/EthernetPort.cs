@@ -1129,6 +1129,7 @@ namespace PrinterUpgrade {
                     } catch { }
     		        CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.InitialState,
                         string.Format("Connect|Err2:\"{0}\":{1}|", addr, port));
+                    Disconnect();
                     return -1;
                 }
                 // reader and writer wrap the same stream. With AutoFlush on, anything written
@@ -1143,6 +1144,7 @@ namespace PrinterUpgrade {
 		    	// -1.
 		    	CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.InitialState,
                     string.Concat("Connect|CatchEx2:", e.Message, "|"));
+				Disconnect();
 				return -1;
 			}
 			return 0;              // если всё нормально - выдавать признак того, что всё ок
@@ -1300,9 +1302,15 @@ namespace PrinterUpgrade {
             packet.Add((byte)'>');
             request = packet.ToArray();
             IPEndPoint ipEndPointReceive = new IPEndPoint(IPAddress.Any, 0);
-            udpSendClient.Connect(ipEndPointSend);
-            CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "UdpWriteRead|Send|");
-            udpSendClient.Send(request, request.Length);
+            try {
+                udpSendClient.Connect(ipEndPointSend);
+                CommLogWriter.EnqueueRecord(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "UdpWriteRead|Send|");
+                udpSendClient.Send(request, request.Length);
+            } catch {
+                udpSendClient.Close();
+                udpReceiveClient.Close();
+                throw;
+            }
             udpSendClient.Close();
             timeStart = DateTime.Now;
 
