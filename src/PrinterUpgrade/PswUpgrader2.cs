@@ -293,16 +293,16 @@ namespace PrinterUpgrade
 				
 				TimeSpan timeElapsed = DateTime.Now - dtStart;
 				
-				// The timeout is checked before the answer. An answer found in the same pass that
-				// reaches the limit is discarded and treated as no answer.
-				if (timeElapsed.TotalMilliseconds >= GenericConst.SENDMODULE_WAITANSW_TO)
+				// The answer is checked before the timeout, so an answer found in the same pass that
+				// reaches the limit is still used.
+				if (bAnswer.HasValue)
 				{
-					bAnswer = null;
 					break;
 				}
 				
-				if (bAnswer.HasValue)
+				if (timeElapsed.TotalMilliseconds >= GenericConst.SENDMODULE_WAITANSW_TO)
 				{
+					bAnswer = null;
 					break;
 				}
 			}
@@ -389,6 +389,8 @@ namespace PrinterUpgrade
 			// when its getter did not return -1.
 			int intSearchDriverFromInternet = GenericFunctions.GetSearchDriverFromInternet();
 			int intPreventDeviceMetadata = GenericFunctions.GetPreventDeviceMetadataFromNetwork();
+			try
+			{
 			GenericFunctions.SetSearchDriverFromInternet(0);
 			if (intPreventDeviceMetadata != -1)
 			{
@@ -603,6 +605,15 @@ namespace PrinterUpgrade
 				GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
 			}
 			return true;
+			}
+			finally
+			{
+				GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
+				if (intPreventDeviceMetadata != -1)
+				{
+					GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
+				}
+			}
 		}
 		
 		/// <summary>
