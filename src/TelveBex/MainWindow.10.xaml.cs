@@ -180,7 +180,7 @@ namespace TelveBex
         if (tab == TabItemFour)
         {
           String[] strings = (String[])e.Data.GetData(DataFormats.FileDrop);
-          if (strings.Length == 1)
+          if (strings != null && strings.Length == 1)
           {
             String filename = strings[0];
             LoadFileInBackground2(filename);

@@ -166,6 +166,8 @@ namespace TelveBex
                 writer = new System.IO.StreamWriter(fileName);
             }
 
+            try
+            {
             // Each logo is processed by its position, and that index is also the position passed
             // to GetLogosInfoFromLogoPosition.
             for (int index = 0; index < printerData.LogoItems.Length; index++)
@@ -290,9 +292,13 @@ namespace TelveBex
                 bitmap.Dispose();
             }
 
-            // The file is closed only after every logo is written, and the confirmation follows
-            // only after that.
-            writer.Close();
+            }
+            finally
+            {
+                // The file is closed after every logo is written, or when a write fails; the
+                // confirmation follows only after a full write.
+                writer.Close();
+            }
 
             TelveBex.Windows.CustomMessageBox.ShowOK(TelveBex.Tools.ConsoleManager.DecodeTextWide(689609755, 3, 2L), TelveBex.Models.ToolsItems.SetDateTimeTag.DecodeNameString(3, 782118728, null, typeof(TelveBex.Views.UIMainBHelp)), System.Windows.MessageBoxImage.Asterisk);
         }

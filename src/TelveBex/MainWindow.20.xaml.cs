@@ -304,6 +304,9 @@ namespace TelveBex
 			// DoDragDrop runs synchronously until the drop finishes or is cancelled, moving the
 			// item under the pointer.
 			DragDrop.DoDragDrop(listBox, item, DragDropEffects.Move);
+
+			// The drag is over, so a later drop from outside the list is not taken as a move.
+			dragIndex = -1;
 		}
 
 		private class SourceInfo { }

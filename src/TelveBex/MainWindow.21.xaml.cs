@@ -66,6 +66,9 @@ namespace TelveBex
                 // FileDrop data is an array of full paths for the files and folders dropped
                 // together.
                 string[] droppedFiles = (string[])dragArgs.Data.GetData(DataFormats.FileDrop, false);
+                // Data that is not a file list gives null, and nothing is added.
+                if (droppedFiles == null)
+                    droppedFiles = new string[0];
 
                 for (fileIndex = 0; fileIndex < droppedFiles.Length; fileIndex++)
                 {

@@ -39,7 +39,7 @@ public partial class MainWindow : Window, System.Windows.Markup.IComponentConnec
 		int selectedIndex = ElementSelector.SelectedIndex;
 		// The template is only updated once blackmark data has been loaded; the view threshold is
 		// applied regardless.
-		if (printerData.BlackmarkIntData != null)
+		if ((printerData.BlackmarkIntData != null) && (selectedIndex >= 0))
 		{
 			printerData.BlackmarkIntData.TemplateData[selectedIndex].BWThreshold.Value = new int?((int)ThresholdSlider.Value);
 		}

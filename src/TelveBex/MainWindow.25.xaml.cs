@@ -35,16 +35,14 @@ namespace TelveBex
                 // The wait dialog is closed before any dialog opens, so it never stays up while
                 // the outcome is shown.
                 Waiter.Close();
-                // Reading e.Result rethrows when the worker ended with an exception, so this
-                // handler only reaches its branches after work that completed.
-                ReturnFunc returnFunc = (ReturnFunc)e.Result;
+                ReturnFunc returnFunc = e.Error == null ? (ReturnFunc)e.Result : null;
 
-                if (!returnFunc.Return)
+                if (returnFunc == null || !returnFunc.Return)
                 {
                     string message = ConsoleManager.DecodeTextObject(1145118878, sender, 3);
                     // The extra detail is formatted in only when the job supplied a message, so a
                     // null Message yields the base text alone.
-                    if (returnFunc.Message != null)
+                    if (returnFunc != null && returnFunc.Message != null)
                     {
                         message = message + string.Format(global::PrinterUpgrade.UiHelpers.DecodeString(null, 7, 1108684101), returnFunc.Message);
                     }

@@ -35,6 +35,7 @@ namespace TelveBex
                 if (e.Result != null)
                 {
                     Processor.Owner.PreviewImage.Source = GenericFunctions.ToBitmapSource((System.Drawing.Bitmap)e.Result);
+                    ((System.Drawing.Bitmap)e.Result).Dispose();
                     Processor.Owner.ImagePreviewGrid.Visibility = Visibility.Visible;
                 }
                 else
