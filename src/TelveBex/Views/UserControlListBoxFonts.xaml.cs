@@ -34,6 +34,7 @@ namespace TelveBex.Views
         /// The starting point, used when checking whether a drag occured.
         /// </summary>
         private Point startPoint;
+        private bool leftButtonPressedInList; // true between a left-button press in the list and its release
 
         /// <summary>
         /// Collection of custom objects that our ItemsSource is bound to.
@@ -179,6 +180,7 @@ namespace TelveBex.Views
             // Measured relative to the root element, the same reference the move handler uses, so
             // the two points can be compared directly.
             this.startPoint = e.GetPosition(null);
+            leftButtonPressedInList = true;
         }
         /// <summary>
         /// Clear the last mouse button left position
@@ -190,6 +192,7 @@ namespace TelveBex.Views
             // The next left press overwrites this before any move with the button held is measured
             // against it.
             this.startPoint = new Point();
+            leftButtonPressedInList = false;
         }
 
         void ListBox_PreviewDrop(object sender, DragEventArgs e)
@@ -211,7 +214,7 @@ namespace TelveBex.Views
         {
             // Moves without the left button held are ignored, so no drag event can start from
             // hover alone.
-            if (e.LeftButton == MouseButtonState.Pressed)
+            if (e.LeftButton == MouseButtonState.Pressed && leftButtonPressedInList)
             {
                 Type temp = e.OriginalSource.GetType();
 
@@ -234,6 +237,11 @@ namespace TelveBex.Views
                         if (this.ListBoxFontsPreviewMouseMove != null) { this.ListBoxFontsPreviewMouseMove(sender, e); }
                     }
                 }
+            }
+            else if (e.LeftButton != MouseButtonState.Pressed)
+            {
+                // A release the list did not see (after a drag, or outside it) ends the press too.
+                leftButtonPressedInList = false;
             }
         }
 

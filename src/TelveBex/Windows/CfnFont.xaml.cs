@@ -170,6 +170,7 @@ namespace TelveBex.Windows
 				g.FillRectangle(brush, 0, 0, fontData.SizeX, fontData.SizeY);
 			}
 			BitmapSource nullBitMap = GenericFunctions.ToBitmapSource(cloneChar);
+			cloneChar.Dispose();
 
 			int start = 0;
 			int end = 0;
