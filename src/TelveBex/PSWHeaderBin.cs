@@ -47,8 +47,8 @@ namespace TelveBex
             if (iPswType == PSWFile.PSWTYPE.TYPE2)
             {
                 // Parse BIN length
-                uiBinLength = (UInt64)(bBuffer[iPosition] << 24 | bBuffer[iPosition + 1] << 16
-                | bBuffer[iPosition + 2] << 8 | bBuffer[iPosition + 3]);
+                uiBinLength = (UInt64)((uint)bBuffer[iPosition] << 24 | (uint)bBuffer[iPosition + 1] << 16
+                | (uint)bBuffer[iPosition + 2] << 8 | (uint)bBuffer[iPosition + 3]);
 
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "BinSize: %d\n" + uiBinLength);
 

@@ -69,8 +69,8 @@ namespace TelveBex
 
             if (iPswType == PSWFile.PSWTYPE.TYPE2)
             {
-                uiAddrStart = (UInt64)(bBuffer[iPosition] << 24 | bBuffer[iPosition + 1] << 16
-                | bBuffer[iPosition + 2] << 8 | bBuffer[iPosition + 3]);
+                uiAddrStart = (UInt64)((uint)bBuffer[iPosition] << 24 | (uint)bBuffer[iPosition + 1] << 16
+                | (uint)bBuffer[iPosition + 2] << 8 | (uint)bBuffer[iPosition + 3]);
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "AddrStart: 0x%08X" + uiAddrStart);
                 iPosition = iPosition + 4;
             }

@@ -224,19 +224,19 @@ namespace TelveBex
             iPosition++;
             // Reads four bytes, most significant first: bytes 00 01 02 03 give 0x00010203, which
             // is 66051.
-            uiAddrStart = (ulong)(((int)bBuffer[iPosition] << 24)
-                              | ((int)bBuffer[iPosition + 1] << 16)
-                              | ((int)bBuffer[iPosition + 2] << 8)
-                              | ((int)bBuffer[iPosition + 3]));
+            uiAddrStart = (ulong)(((uint)bBuffer[iPosition] << 24)
+                              | ((uint)bBuffer[iPosition + 1] << 16)
+                              | ((uint)bBuffer[iPosition + 2] << 8)
+                              | ((uint)bBuffer[iPosition + 3]));
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, App.ConcatPair<object, object>(UiHelpers.DecodeString(null, 1, 1108684598), uiAddrStart, 'ͬ', '͎'));
 
             // Skips the four address bytes so the size starts right after them, read in the same
             // byte order.
             iPosition += 4;
-            uiModuleSize = (ulong)(((int)bBuffer[iPosition] << 24)
-                          | ((int)bBuffer[iPosition + 1] << 16)
-                          | ((int)bBuffer[iPosition + 2] << 8)
-                          | ((int)bBuffer[iPosition + 3]));
+            uiModuleSize = (ulong)(((uint)bBuffer[iPosition] << 24)
+                          | ((uint)bBuffer[iPosition + 1] << 16)
+                          | ((uint)bBuffer[iPosition + 2] << 8)
+                          | ((uint)bBuffer[iPosition + 3]));
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, App.ConcatPair<object, object>(GeneratedInternalTypeHelper.DecodeString(2, 1734063291, null), uiModuleSize, 'Ɍ', 'ɮ'));
 
             // Now past the size field: from the skipped byte, a non-software header spans 12 bytes
