@@ -1811,7 +1811,7 @@ namespace TelveBex.Models
                 return null;
             }
             item.DataMask = (ulong)pf.FieldValueInt;
-            Log.Write(Log.MFNAMECLASS(), Log.LOGAPP, string.Format("Data mask: {0}", pf.FieldValueFloat));
+            Log.Write(Log.MFNAMECLASS(), Log.LOGAPP, string.Format("Data mask: {0}", pf.FieldValueInt));
             lCalcCkeckSum = lCalcCkeckSum + pf.FieldCksum;
 
             // Default value
