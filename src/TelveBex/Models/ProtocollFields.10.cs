@@ -179,6 +179,10 @@ namespace TelveBex.Models
             if (info.FieldType != GenericConst.FieldDataType.FTYPE_VINT_VALUE)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, SetDateTimeTag.DecodeLiteral(null, 7, 1553387782));
+                if (image != null)
+                {
+                    image.Dispose();
+                }
                 return null;
             }
             // Only the low byte of the sum is compared; field checksums 0x12, 0xF0 and 0x20 add to
@@ -186,6 +190,10 @@ namespace TelveBex.Models
             if (info.FieldValueInt != (long)(checksum & 0xffL))
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, App.DecryptString(3, '¥', 13, 1812920891));
+                if (image != null)
+                {
+                    image.Dispose();
+                }
                 return null;
             }
 
