@@ -156,6 +156,7 @@ namespace TelveBex
                     // LeftOffset shifts the glyph from the pen, and baseline minus TopOffset
                     // lowers its top so every glyph sits on the font's baseline row.
                     textGraphics.DrawImage(charImage, X + info.LeftOffset, Y + (baseline - info.TopOffset));
+                    charImage.Dispose();
                     // The advance is a quarter of DeltaX, truncated by integer division; for
                     // example, a DeltaX of 50 moves the pen 12 pixels.
                     X += info.DeltaX / 4;//计算下一字符的横坐标
@@ -187,6 +188,7 @@ namespace TelveBex
                         continue;
                     }
                     textGraphics.DrawImage(charImage, X + (baseline + info.LeftOffset), Y - info.TopOffset);
+                    charImage.Dispose();
                     Y -= info.DeltaX / 4;//计算下一字符的纵坐标
                 }
                 textGraphics.Dispose();
