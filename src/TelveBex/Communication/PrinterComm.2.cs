@@ -43,10 +43,10 @@ using PrinterUpgrade;
             // They are reset before each single read, but only once before the whole ID loop, so
             // for the setup items they add up over all IDs. Their final values are checked at the
             // end and returned to the caller.
-            UInt64 lengthCommands = 0;
-            UInt64 struklengthCommands = 0;
+            UInt64 systemErrorCount = 0;
+            UInt64 valueErrorCount = 0;
 
-            UInt64[] lengts;
+            UInt64[] errorCounts;
 
             // i is 64-bit to match numberOfID and is cast to Int32 whenever it indexes a list; j
             // sums link counts as Int32 because it sizes the link array.
@@ -124,11 +124,11 @@ using PrinterUpgrade;
                 throw new PrinterSetException(retError);
             }
 
-            lengthCommands = 0;
-            struklengthCommands = 0;
+            systemErrorCount = 0;
+            valueErrorCount = 0;
 
             //Aus den Felder die Struktur erzeugen
-            createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+            createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
             // A null result leaves printerData.ProtVersion as it was and the read goes on; only a
             // non-null object of another type counts as a wrong package.
             if (createdObject != null)
@@ -172,10 +172,10 @@ using PrinterUpgrade;
                 //Antwort in Felder dekodieren
                 protocollFields.CreateFields(dataBlock);
 
-                lengthCommands = 0;
-                struklengthCommands = 0;
+                systemErrorCount = 0;
+                valueErrorCount = 0;
                 
-                createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                 if (createdObject != null)
                 {
                     if (createdObject is ProtocollDataAvailable)
@@ -243,10 +243,10 @@ using PrinterUpgrade;
                     //Antwort in Felder dekodieren
                     protocollFields.CreateFields(dataBlock);
 
-                    lengthCommands = 0;
-                    struklengthCommands = 0;
+                    systemErrorCount = 0;
+                    valueErrorCount = 0;
 
-                    createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                    createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                     // There is no CheckAnswer and no null test here: anything other than a
                     // SetupItemHeader, including null or an error answer, throws ERR_PACKAGE.
                     if (createdObject is SetupItemHeader)
@@ -302,10 +302,10 @@ using PrinterUpgrade;
                         }
                         else
                         {
-                            lengthCommands = 0;
-                            struklengthCommands = 0;
+                            systemErrorCount = 0;
+                            valueErrorCount = 0;
 
-                            createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                            createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                             // A wrong object type is fatal for the life information, unlike a
                             // missing or error answer.
                             if (createdObject is InfoItemPrnLifeInfo)
@@ -356,10 +356,10 @@ using PrinterUpgrade;
                         }
                         else
                         {
-                            lengthCommands = 0;
-                            struklengthCommands = 0;
+                            systemErrorCount = 0;
+                            valueErrorCount = 0;
 
-                            createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                            createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                             // A wrong object type is fatal for the device information, just as for
                             // the life information.
                             if (createdObject is InfoItemPrnDeviceInfo)
@@ -409,10 +409,10 @@ using PrinterUpgrade;
                         }
                         else
                         {
-                            lengthCommands = 0;
-                            struklengthCommands = 0;
+                            systemErrorCount = 0;
+                            valueErrorCount = 0;
 
-                            createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                            createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                             // Unlike the life and device information, a wrong object type is not
                             // fatal here; the head information becomes a new empty
                             // InfoItemPrnHeadInfo and the read goes on.
@@ -477,7 +477,7 @@ using PrinterUpgrade;
                         else
                         {
                             // This CreateClassItem overload takes no counters, so the serial
-                            // number answer does not change lengthCommands or struklengthCommands.
+                            // number answer does not change systemErrorCount or valueErrorCount.
                             createdObject = protocollFields.CreateClassItem();
                             if (createdObject is String)
                             {
@@ -564,8 +564,8 @@ using PrinterUpgrade;
 
                 // Reset once for the whole loop, not per ID, so the counters sum what all setup
                 // items report.
-                lengthCommands = 0;
-                struklengthCommands = 0;
+                systemErrorCount = 0;
+                valueErrorCount = 0;
 
                 for (i = 0; i < numberOfID; i++)
                 {
@@ -636,7 +636,7 @@ using PrinterUpgrade;
 
                         // Counters are passed by ref and keep accumulating across IDs, since they
                         // are not reset inside the loop.
-                        createdObject = protocollFields.CreateClassItem(ref lengthCommands, ref struklengthCommands);
+                        createdObject = protocollFields.CreateClassItem(ref systemErrorCount, ref valueErrorCount);
                         if (createdObject is SetupItemType)
                         {
                             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "SetupItemType vom Drucker empfangen: " + currentId);
@@ -729,15 +729,15 @@ using PrinterUpgrade;
             // happens with the connection already closed.
             ccomLayer.Close();
 
-            // Non-zero counters after all reads are logged; only a non-zero lengthCommands throws
-            // ERR_PARAMNOTOK, while a non-zero struklengthCommands alone is only logged and
+            // Non-zero counters after all reads are logged; only a non-zero systemErrorCount throws
+            // ERR_PARAMNOTOK, while a non-zero valueErrorCount alone is only logged and
             // returned. Without setup data, the counters hold what the version or availability
             // conversion left.
-            if ((lengthCommands != 0) || (struklengthCommands != 0))
+            if ((systemErrorCount != 0) || (valueErrorCount != 0))
             {
-                StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, String.Format("PrnCom_ReadSetupData = Falsche Anzahl Kommandos erhalten - {0} / Strukturkommandos - {1} not expected!", lengthCommands, struklengthCommands));
+                StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, String.Format("PrnCom_ReadSetupData = Falsche Anzahl Kommandos erhalten - {0} / Strukturkommandos - {1} not expected!", systemErrorCount, valueErrorCount));
 
-                if (lengthCommands != 0)
+                if (systemErrorCount != 0)
                 {
                     throw new PrinterSetException(PrinterSetException.PrinterSetError.ERR_PARAMNOTOK);
                 }
@@ -745,14 +745,14 @@ using PrinterUpgrade;
 
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, "The data was successfully read");
 
-            // Because a non-zero lengthCommands throws above, lengts[0] is always 0 on return;
-            // lengts[1] carries the struklengthCommands value.
-            lengts = new UInt64[2];
+            // Because a non-zero systemErrorCount throws above, errorCounts[0] is always 0 on return;
+            // errorCounts[1] carries the valueErrorCount value.
+            errorCounts = new UInt64[2];
 
-            lengts[0] = lengthCommands;
-            lengts[1] = struklengthCommands;
+            errorCounts[0] = systemErrorCount;
+            errorCounts[1] = valueErrorCount;
 
-            return lengts;
+            return errorCounts;
         }
     }
 }

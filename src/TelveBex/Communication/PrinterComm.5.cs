@@ -69,15 +69,15 @@ namespace TelveBex.Communication
                 // printerData.ProtDataAvailable flags. Those flags are read only after this call
                 // has had the chance to update printerData through ref. The last argument is true
                 // here, while the logo read passes false.
-                ulong[] printerpabilityready = PrnCom_ReadSetupData(ccomlayer, ref printerData, ref comunicationPort, true);
+                ulong[] errorCounts = PrnCom_ReadSetupData(ccomlayer, ref printerData, ref comunicationPort, true);
                 // The first element of the returned array is copied out here, but only the second
                 // element affects control flow below.
-                ulong pabilitysize = printerpabilityready[0];
-                ulong readdatasize = printerpabilityready[1];
+                ulong systemErrorCount = errorCounts[0];
+                ulong valueErrorCount = errorCounts[1];
 
                 // Example: a result of {x, 0} leaves talkToPrinter false; a result of {x, 12} sets
                 // it to true. The value x has no effect on either outcome.
-                if (readdatasize > 0) talkToPrinter = true;
+                if (valueErrorCount > 0) talkToPrinter = true;
 
                 // Reached only when both the read and the indexing succeed. The log after the
                 // catch blocks formats this value.

@@ -165,14 +165,14 @@ namespace TelveBex.Models
         /// <returns>null - если объект не удалось создать иначе объект класса - потомка PacketProt.</returns>
         public object CreateClassItem(ProtocollVersion protVersion = null)
         {
-            ulong ndummy, nIndex;
+            ulong numSystemErrors, numValueErrors;
 
-            ndummy = 0;
-            nIndex = 0;
+            numSystemErrors = 0;
+            numValueErrors = 0;
 
             // Both counters start at zero and their changed values are discarded, so callers of
             // this overload only get the created object or null.
-            return CreateClassItem(ref ndummy, ref nIndex, protVersion);
+            return CreateClassItem(ref numSystemErrors, ref numValueErrors, protVersion);
         }
     }
 }
