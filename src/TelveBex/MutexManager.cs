@@ -70,20 +70,20 @@ namespace TelveBex
             // only in this spelling and allows no other backslash, so it is put back once.
             string strFullMutexName = "Global\\" + pstrMutexName.Substring(pstrMutexName.IndexOf('\\') + 1);
             bool bOwn = false;
-            bool bMutexExists = false;
+            bool bCreatedNew = false;
             Mutex oMutexLocal = null;
             try
             {
                 // The mutex is opened without initial ownership. Exceptions such as access denied
                 // are swallowed and leave it null.
-                oMutexLocal = new Mutex(bOwn, strFullMutexName, out bMutexExists);
+                oMutexLocal = new Mutex(bOwn, strFullMutexName, out bCreatedNew);
             }
             catch (Exception)
             {
             }
-            // A handle is returned only when the mutex already existed. A newly created one is
-            // closed below and null is returned.
-            if (bMutexExists)
+            // A handle is returned only when this call created the mutex. One that already existed
+            // is held by another connection: it is closed below and null is returned.
+            if (bCreatedNew)
             {
                 if (oMutexLocal != null)
                 {
