@@ -60,7 +60,7 @@ namespace PrinterUpgrade
 			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, SetDateTimeTag.DecodeNameString(1, 782117505, null, typeof(TelveBex.MeasureTools.MeasuresType)));
 			
 			// USB printer, HID and scanner ports pass this gate. UpgradeRenesas applies a stricter
-			// check, though, and throws BribeVio for HID and scanner ports, and that
+			// check, though, and throws PridaRixException for HID and scanner ports, and that
 			// exception is not caught here.
 			if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.USBPRN &&
 			    objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.USBHID &&
@@ -378,7 +378,7 @@ namespace PrinterUpgrade
 				if (objComPortCommunication.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !objComPortCommunication.IsVirtualPort())
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689610458, 6, 0L));
-					throw new BribeVio(CommLayer.PridaRixError.PRIDARIXERR_UNSUPPORTEDPORT);
+					throw new PridaRixException(CommLayer.PridaRixError.PRIDARIXERR_UNSUPPORTEDPORT);
 				}
 				
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, SetDateTimeTag.DecodeLiteral(null, 4, 1553390271));

@@ -45,7 +45,7 @@ namespace PrinterUpgrade
 		/// upgraded or skipped, false on failure, null when the user declined. USB printer, HID and
 		/// scanner ports pass here, and serial ports pass only when virtual. The firmware step
 		/// accepts only a USB printer or virtual serial port, so HID and scanner ports still end in
-		/// a BribeVio thrown from it.
+		/// a PridaRixException thrown from it.
 		/// </summary>
 		public override bool? StartUpgrade_PSW1(UpgradeDataInfo upgradeData, CommLayer commLayer, PSWFile pswFile, CommPortSettings portSettings, Window owner, object waitingWindow, PSWComponents components, bool askConfirmation, bool extraOption, ref PrinterSetException.PrinterSetError error)
 		{
@@ -245,7 +245,7 @@ namespace PrinterUpgrade
 				if (commLayer.GetCommPortType() != ComPort.COMMPORTTYPE.SERIAL || !commLayer.IsVirtualPort())
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689610457, 5, 9L));
-					throw new BribeVio(CommLayer.PridaRixError.PRIDARIXERR_UNSUPPORTEDPORT);
+					throw new PridaRixException(CommLayer.PridaRixError.PRIDARIXERR_UNSUPPORTEDPORT);
 				}
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, SetDateTimeTag.DecodeLiteral(null, 8, 1553390259));
 			}

@@ -50,7 +50,7 @@ namespace TelveBex
           ret_f.Return = true;
           ret_f.GenericObj = ret;
         }
-        catch (BribeVio ex)
+        catch (PridaRixException ex)
         {
           StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
         }
@@ -92,7 +92,7 @@ namespace TelveBex
         printerComm.PrnComPrintPreviewLogoToPrinter(CommLayer, PrinterData, nItem, CommPortSettings, true);
         Retval = true;
       }
-      catch (BribeVio ex)
+      catch (PridaRixException ex)
       {
         StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
       }

@@ -320,7 +320,7 @@ namespace TelveBex
                 printerComm.PrnCom_WriteModule(prnCom, modData, portSettings, frmWriteProgress, this);
                 bRes = true;
             }
-            catch (BribeVio cELayerException)
+            catch (PridaRixException cELayerException)
             {
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, cELayerException);
             }

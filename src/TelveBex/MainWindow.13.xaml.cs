@@ -57,7 +57,7 @@ namespace TelveBex
                 printerComm.PrnCom_UpgradePrinter(commInterface, upgradeFile, portSettings, this, waitingWindow, component);
                 result = new ReturnFunc(true);
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
             }

@@ -130,7 +130,7 @@ namespace TelveBex
 
 				ICResult = true;
 			}
-			catch (BribeVio ICComException)
+			catch (PridaRixException ICComException)
 			{
 				StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ICComException);
 			}

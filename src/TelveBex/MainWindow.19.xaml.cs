@@ -289,7 +289,7 @@ namespace TelveBex
 
                     bSuccess = true;
                 }
-                catch (BribeVio ex) { StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex); }
+                catch (PridaRixException ex) { StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex); }
                 catch (PrinterSetException ex) { StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex); }
                 catch (Exception ex) { StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex); }
 

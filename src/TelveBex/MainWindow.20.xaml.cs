@@ -252,7 +252,7 @@ namespace TelveBex
 
 				result = true;
 			}
-			catch (BribeVio ex)
+			catch (PridaRixException ex)
 			{
 				StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
 			}

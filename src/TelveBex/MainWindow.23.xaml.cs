@@ -173,7 +173,7 @@ namespace TelveBex
         // printerComm.
         obj = this.printerComm.ExecOptionalFeatureOnPrinter(commLayer, printerData, parent, winWaiting, autosetBlackmarkLen, autosetMediaLen, autosetSpeed, portSettings, showAutoconfigReportAndMediaParams);
       }
-      catch (BribeVio ex)
+      catch (PridaRixException ex)
       {
         StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, (Exception) ex);
         obj = (object) ex;
@@ -244,7 +244,7 @@ namespace TelveBex
         WaitingWindow.SetWaitingWindowText(winWaiting, SetDateTimeTag.DecodeString(null, 2, 40860331, null), BlackmarkAutosetTag.DecryptString(13L, 1070617325, 7, 7), ConsoleManager.DecodeText(1057310132, 0, null));
         obj = this.printerComm.ExecRefreshOptionalFeatureOnPrinter(commLayer, printerData, parent, winWaiting, portSettings);
       }
-      catch (BribeVio ex)
+      catch (PridaRixException ex)
       {
         StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, (Exception) ex);
         obj = (object) ex;
@@ -278,7 +278,7 @@ namespace TelveBex
         // Returns the routine's own result. Any exception replaces it in the catch blocks below.
         obj = this.printerComm.ExecOptionalFeatureOnGenesys(commLayer, printerData, parent, winWaiting, autosetBlackmarkLen, autosetMediaLen, autosetSpeed, portSettings, showAutoconfigReportAndMediaParams);
       }
-      catch (BribeVio ex)
+      catch (PridaRixException ex)
       {
         StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, (Exception) ex);
         obj = (object) ex;

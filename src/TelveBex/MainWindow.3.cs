@@ -169,7 +169,7 @@ namespace TelveBex
                 // This is reached only when neither init nor tool execution threw.
                 bResult = true;
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 /* Debug */
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
@@ -217,7 +217,7 @@ namespace TelveBex
                 // they stand, so the caller must have prepared them.
                 tPrinterReply = printerComm.PrnCom_GetPrinterStatusGeneral(cCommLayer, psPrinterData, psPrinterSettings);
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 /* Debug */
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
@@ -253,7 +253,7 @@ namespace TelveBex
                 // As with the general status, no init is done here before the read.
                 tPrinterReply = printerComm.PrnCom_GetPrinterStatusExtended(cCommLayer, psPrinterData, psPrinterSettings);
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 /* Debug */
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
@@ -302,7 +302,7 @@ namespace TelveBex
                 // false.
                 tResult = true;
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 /* Debug */
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);

@@ -278,7 +278,7 @@ namespace TelveBex
 
 				result = true;
 			}
-			catch (BribeVio exCmL)
+			catch (PridaRixException exCmL)
 			{
 				StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, exCmL);
 			}

@@ -72,9 +72,9 @@ namespace TelveBex
                 printerComm.PrnCom_Init(commLayer, ref pdl, ref pcom);
                 flag = true;
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
-                // The order of the catch clauses matters. BribeVio and
+                // The order of the catch clauses matters. PridaRixException and
                 // PrinterSetException must be caught before the general Exception, or their
                 // handlers would never be reached. The same order is used in every step below.
                 StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
@@ -126,7 +126,7 @@ namespace TelveBex
                     setupDataChanged = true;
                 flag = true;
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 // str is set before the FlagFive check. On the fallback path this text stays in
                 // str, and it is returned with success unless the check at 505 replaces it.
@@ -156,7 +156,7 @@ namespace TelveBex
             }
             catch (PrinterSetException ex)
             {
-                // Same handling as the BribeVio branch above, including the
+                // Same handling as the PridaRixException branch above, including the
                 // InternalMode exception for the setup tab. Only the texts differ.
                 str = ConsoleManager.DecodeTextWide(689608490, 0, 7L);
                 if (FeatureFlags.FlagFive)
@@ -209,7 +209,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadLogos(commLayer, ref pdl, ref pcom, false);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)
@@ -285,7 +285,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadTools(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)
@@ -360,7 +360,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadStatusInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)
@@ -432,7 +432,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadBlackmarkIntInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)
@@ -505,7 +505,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadAdvancedFontsInfo(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)
@@ -577,7 +577,7 @@ namespace TelveBex
                     printerComm.PrnCom_ReadOptionalFeature(commLayer, ref pdl, ref pcom);
                     flag = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
                     if (FeatureFlags.FlagFive)

@@ -452,7 +452,7 @@ namespace TelveBex
 				{
 					err = ex.CErrorCode;
 				}
-				catch (BribeVio ex)
+				catch (PridaRixException ex)
 				{
 					StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.Information2, ex);
 					err = PrinterSetException.PrinterSetError.ERR_COMMUNICATION;

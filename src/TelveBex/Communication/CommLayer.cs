@@ -29,7 +29,7 @@ namespace TelveBex.Communication
     public sealed class CommLayer
     {
         /// <summary>
-        /// Error codes carried by BribeVio. Open throws CREATECOMMPORT when no port object
+        /// Error codes carried by PridaRixException. Open throws CREATECOMMPORT when no port object
         /// can be made for the type, INITCOMMPORT when the open helper returns FAILURE and
         /// COMMPORTBUSY when it returns FAILURE_PORTBUSY. Write, the chunked Write and WriteReadI0
         /// throw WRITE.
@@ -395,7 +395,7 @@ namespace TelveBex.Communication
         }
 
         /// <summary>
-        /// Throws BribeVio on any open failure. On success rxCom is open, with write
+        /// Throws PridaRixException on any open failure. On success rxCom is open, with write
         /// timeout 0 and read timeout FirstCount.
         /// </summary>
         public void Open(CommunicationPorts.ComPort.COMMPORTTYPE _cDeviceType, string _strportName, int _iBaudrate, int _iFlowControl, int _lReadTimeout, bool bIsAPrinter)
@@ -460,7 +460,7 @@ namespace TelveBex.Communication
             if (m_cDeviceType == CommunicationPorts.ComPort.COMMPORTTYPE.NONE)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, CommLayer.PridaRixError.PRIDARIXERR_CREATECOMMPORT.ToString());
-                throw new BribeVio(PridaRixError.PRIDARIXERR_CREATECOMMPORT);
+                throw new PridaRixException(PridaRixError.PRIDARIXERR_CREATECOMMPORT);
             }
 
             //Create comm layer object
@@ -469,7 +469,7 @@ namespace TelveBex.Communication
                 // InitCommunication returns FAILURE only for types outside the five port classes
                 // it knows, so this throw covers those values.
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, CommLayer.PridaRixError.PRIDARIXERR_CREATECOMMPORT.ToString());
-                throw new BribeVio(PridaRixError.PRIDARIXERR_CREATECOMMPORT);
+                throw new PridaRixException(PridaRixError.PRIDARIXERR_CREATECOMMPORT);
             }
 
             //Last wait between OpenClose, if necessary
@@ -511,7 +511,7 @@ namespace TelveBex.Communication
                 // USB names hold three fields split by '|': path, bus location and d2xx path. So
                 // 'a|b|c' gives 'a', 'b' and 'c', and the last field keeps any further '|'. With
                 // fewer than two separators, IndexOf returns -1 and Substring throws
-                // ArgumentOutOfRangeException instead of a BribeVio.
+                // ArgumentOutOfRangeException instead of a PridaRixException.
                 iPos = 0;
                 iNextPos = _strportName.IndexOf('|', iPos);
                 strPortPath = _strportName.Substring(iPos, iNextPos - iPos);
@@ -565,12 +565,12 @@ namespace TelveBex.Communication
             if (iRet == FAILURE)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, CommLayer.PridaRixError.PRIDARIXERR_INITCOMMPORT.ToString());
-                throw new BribeVio(PridaRixError.PRIDARIXERR_INITCOMMPORT);
+                throw new PridaRixException(PridaRixError.PRIDARIXERR_INITCOMMPORT);
             }
             if (iRet == FAILURE_PORTBUSY)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, CommLayer.PridaRixError.PRIDARIXERR_COMMPORTBUSY.ToString());
-                throw new BribeVio(PridaRixError.PRIDARIXERR_COMMPORTBUSY);
+                throw new PridaRixException(PridaRixError.PRIDARIXERR_COMMPORTBUSY);
             }
 
             //Set base timeouts
@@ -650,7 +650,7 @@ namespace TelveBex.Communication
         }
         /// <summary>
         /// Queries the GSI value and the firmware release, and copies them into printerData when it
-        /// is not null. Returns false on a failed query or a BribeVio; other exceptions
+        /// is not null. Returns false on a failed query or a PridaRixException; other exceptions
         /// pass to the caller.
         /// </summary>
         public bool HandshakeCommunication(ref TelveBex.Models.PrinterData printerData)
@@ -744,7 +744,7 @@ namespace TelveBex.Communication
                     return false;
                 }
             }
-            catch (BribeVio eErrLayer)
+            catch (PridaRixException eErrLayer)
             {
                 // Port errors thrown by Write during the handshake end here as false, after the
                 // error code is logged.
@@ -1159,7 +1159,7 @@ namespace TelveBex.Communication
             if (rxCom.SupportSecondInterface == false)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeText(1057311856, 7, null));
-                throw (new BribeVio(PridaRixError.PRIDARIXERR_WRITE));
+                throw (new PridaRixException(PridaRixError.PRIDARIXERR_WRITE));
             }
 
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, SetDateTimeTag.DecodeNameString(7, 782118358, null, typeof(UploadSptFileTag)));
@@ -1169,7 +1169,7 @@ namespace TelveBex.Communication
             if (iRet != SUCCESS)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(ConsoleManager.DecodeTextWide(689610249, 7, 2L), CommLayer.PridaRixError.PRIDARIXERR_WRITE.ToString(), iRet));
-                throw (new BribeVio(PridaRixError.PRIDARIXERR_WRITE));
+                throw (new PridaRixException(PridaRixError.PRIDARIXERR_WRITE));
             }
 
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, App.DecryptString(6, '¨', 8, 1812918826));
@@ -1190,7 +1190,7 @@ namespace TelveBex.Communication
             if ((iRet = WriteData(bTxBuffer)) != SUCCESS)
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(ConsoleManager.DecodeTextWide(689610252, 2, 0L), CommLayer.PridaRixError.PRIDARIXERR_WRITE.ToString(), iRet));
-                throw (new BribeVio(PridaRixError.PRIDARIXERR_WRITE));
+                throw (new PridaRixException(PridaRixError.PRIDARIXERR_WRITE));
             }
 
             StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, App.DecryptString(1, 'U', 11, 1812918829));
@@ -1236,7 +1236,7 @@ namespace TelveBex.Communication
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(ConsoleManager.DecodeTextWide(689610250, 4, 2L), CommLayer.PridaRixError.PRIDARIXERR_WRITE.ToString(), iRet));
                     SetWPacketSize(cWritePacket);
                     SetRPacketSize(cReadPacket);
-                    throw (new BribeVio(PridaRixError.PRIDARIXERR_WRITE));
+                    throw (new PridaRixException(PridaRixError.PRIDARIXERR_WRITE));
                 }
 
                 // The pause follows every slice, including the last one.

@@ -83,7 +83,7 @@ namespace TelveBex.Communication
                 // catch blocks formats this value.
                 readingallok = true;
             }
-            catch (BribeVio ex)
+            catch (PridaRixException ex)
             {
                 // This errorMsg is assigned before the flag test. Under FlagFive nothing later
                 // clears it, so it survives into the successful result unless the final branches
@@ -123,7 +123,7 @@ namespace TelveBex.Communication
             }
             catch (PrinterSetException ex)
             {
-                // The catches are tried in order. BribeVio is matched first, then
+                // The catches are tried in order. PridaRixException is matched first, then
                 // PrinterSetException, and Exception receives only what neither of them matched.
                 errorMsg = ConsoleManager.DecodeTextWide(689608489, 3, 1L);
                 if (FeatureFlags.FlagFive)
@@ -194,7 +194,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadLogos(ccomlayer, ref printerData, ref comunicationPort, false);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     // Unlike the setup step, the exception is logged before the flag test, so it
                     // is recorded whether or not FlagFive is set.
@@ -211,7 +211,7 @@ namespace TelveBex.Communication
                         // This line is reached only without FlagFive. It logs readingallok as
                         // false before the method gives up.
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(TelveBex.Models.ToolsItems.BlackmarkAutosetTag.DecryptString(7L, 1070617669, 4, 1), readingallok));
-                        // This message is returned as the failure text for a BribeVio
+                        // This message is returned as the failure text for a PridaRixException
                         // during the logo read. The other two catches build their own text.
                         errorMsg = TelveBex.Models.ToolsItems.SetDateTimeTag.DecodeNameString(1, 782115554, null, typeof(MeasureTools.MeasuresType));
                         rcmdout = new ReturnFunc(false, errorMsg);
@@ -282,7 +282,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadTools(ccomlayer, ref printerData, ref comunicationPort);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     // Every failure in this step is first logged with its exception, whatever
                     // FlagFive says.
@@ -371,7 +371,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadStatusInfo(ccomlayer, ref printerData, ref comunicationPort);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
                     if (FeatureFlags.FlagFive)
@@ -384,7 +384,7 @@ namespace TelveBex.Communication
                     else
                     {
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(ConsoleManager.DecodeTextWide(689608476, 3, 8L), readingallok));
-                        // BribeVio and the general Exception catch produce the same
+                        // PridaRixException and the general Exception catch produce the same
                         // error text in this step. PrinterSetException uses a different call.
                         errorMsg = ConsoleManager.DecodeText(1057310201, 6, null);
                         rcmdout = new ReturnFunc(false, errorMsg);
@@ -457,7 +457,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadBlackmarkIntInfo(ccomlayer, ref printerData, ref comunicationPort);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
                     if (FeatureFlags.FlagFive)
@@ -470,7 +470,7 @@ namespace TelveBex.Communication
                     else
                     {
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(XamlGeneratedNamespace.GeneratedInternalTypeHelper.DecodeString(4, 1734060892, null), readingallok));
-                        // Failure text for a BribeVio in this step. Each of the three
+                        // Failure text for a PridaRixException in this step. Each of the three
                         // catches here builds its own text.
                         errorMsg = TelveBex.Models.ToolsItems.BlackmarkAutosetTag.DecryptString(2L, 1070618063, 7, 14);
                         rcmdout = new ReturnFunc(false, errorMsg);
@@ -538,7 +538,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadAdvancedFontsInfo(ccomlayer, ref printerData, ref comunicationPort);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
                     if (FeatureFlags.FlagFive)
@@ -619,7 +619,7 @@ namespace TelveBex.Communication
                     PrnCom_ReadOptionalFeature(ccomlayer, ref printerData, ref comunicationPort);
                     readingallok = true;
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.LogException(StatusLogger.GetCallerName(), FileCleaner.InitialState, ex);
                     if (FeatureFlags.FlagFive)
@@ -633,7 +633,7 @@ namespace TelveBex.Communication
                     else
                     {
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(TelveBex.Models.ToolsItems.SetDateTimeTag.DecodeString(null, 1, 40860916, null), readingallok));
-                        // Failure text for a BribeVio in this step. The other two
+                        // Failure text for a PridaRixException in this step. The other two
                         // catches build their own text.
                         errorMsg = ConsoleManager.DecodeTextWide(689608685, 6, 5L);
                         rcmdout = new ReturnFunc(false, errorMsg);

@@ -1,7 +1,7 @@
 /*
  * Opens a CommLayer link to a printer through whichever port type the settings name, using one
  * branch per type that calls Open with that type's address and arguments. Each branch logs a
- * Warning message before the attempt. If Open throws BribeVio, the branch logs two
+ * Warning message before the attempt. If Open throws PridaRixException, the branch logs two
  * Information2 messages (the second carries the exception's error code), closes the layer and
  * throws PrinterSetException with ERR_PRNNOTFOUND. Other exception types are not caught here and
  * reach the caller unchanged.
@@ -38,7 +38,7 @@ namespace TelveBex.Communication
 					// numeric positions.
 					comLayer.Open(portSettings.CommPortType, portSettings.CommComPortName, ((Int32)(portSettings.ComPortBaudRate)), 1, 700);
 				}
-				catch(BribeVio ex)
+				catch(PridaRixException ex)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, BlackmarkAutosetTag.DecryptString(9L, 1070616895, 4, 13));
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, string.Format(SetDateTimeTag.DecodeLiteral(null, 5, 1553389746), ex.CErrorCode));
@@ -57,7 +57,7 @@ namespace TelveBex.Communication
 					// All three open UsbPortCompleteName with the same arguments.
 					comLayer.Open(portSettings.CommPortType, portSettings.UsbPortCompleteName, 0, 0, 700);
 				}
-				catch(BribeVio ex)
+				catch(PridaRixException ex)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, BlackmarkAutosetTag.DecryptString(9L, 1070616888, 3, 11));
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, string.Format(SetDateTimeTag.DecodeLiteral(null, 0, 1553389751), ex.CErrorCode));
@@ -72,7 +72,7 @@ namespace TelveBex.Communication
 				{
 					comLayer.Open(portSettings.CommPortType, portSettings.UsbPortCompleteName, 0, 0, 700);
 				}
-				catch(BribeVio ex)
+				catch(PridaRixException ex)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, BlackmarkAutosetTag.DecryptString(10L, 1070616888, 3, 14));
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, string.Format(SetDateTimeTag.DecodeLiteral(null, 2, 1553389749), ex.CErrorCode));
@@ -87,7 +87,7 @@ namespace TelveBex.Communication
 				{
 					comLayer.Open(portSettings.CommPortType, portSettings.UsbPortCompleteName, 0, 0, 700);
 				}
-				catch(BribeVio ex)
+				catch(PridaRixException ex)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, BlackmarkAutosetTag.DecryptString(7L, 1070616891, 0, 13));
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, string.Format(SetDateTimeTag.DecodeLiteral(null, 5, 1553389746), ex.CErrorCode));
@@ -106,7 +106,7 @@ namespace TelveBex.Communication
 				{
 					comLayer.Open(portSettings.CommPortType, address, 0, 0, 700);
 				}
-				catch(BribeVio ex)
+				catch(PridaRixException ex)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, BlackmarkAutosetTag.DecryptString(10L, 1070616892, 7, 9));
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.Information2, string.Format(SetDateTimeTag.DecodeLiteral(null, 2, 1553389749), ex.CErrorCode));

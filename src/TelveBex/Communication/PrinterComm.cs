@@ -72,7 +72,7 @@ namespace TelveBex.Communication
                                             300);
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Comm port opened");
                     }
-                    catch (BribeVio ex)
+                    catch (PridaRixException ex)
                     {
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Open port KO");
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: err=" + ex.CErrorCode);
@@ -118,7 +118,7 @@ namespace TelveBex.Communication
                         StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Init KO");
                         ccomLayer.Close();
                     }
-                    catch (BribeVio ex)
+                    catch (PridaRixException ex)
                     {
                         // An exception thrown by the handshake is treated like a false result: it
                         // is logged, the port is closed, and the next rate is tried, so the error
@@ -165,7 +165,7 @@ namespace TelveBex.Communication
                                         300);
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Comm port opened");
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Open port KO");
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: err=" + ex.CErrorCode);
@@ -217,7 +217,7 @@ namespace TelveBex.Communication
                                         300);
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Comm port opened");
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Open port KO");
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: err=" + ex.CErrorCode);
@@ -264,7 +264,7 @@ namespace TelveBex.Communication
                                         300);
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Comm port opened");
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Open port KO");
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: err=" + ex.CErrorCode);
@@ -327,7 +327,7 @@ namespace TelveBex.Communication
                                         300);
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Comm port opened");
                 }
-                catch (BribeVio ex)
+                catch (PridaRixException ex)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: Open port KO");
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: err=" + ex.CErrorCode);

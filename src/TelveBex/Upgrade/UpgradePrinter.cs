@@ -855,12 +855,12 @@ namespace TelveBex.Upgrade
                 // SENDMODULE_SLEEP pause between them.
                 ccomLayer.Write(bBufferToSend, GenericConst.SENDMODULE_SLEEP, GenericConst.SENDMODULE_PACKSIZE);
             }
-            catch (BribeVio ceue)
+            catch (PridaRixException ceue)
             {
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, GlobalStrings.STR_ID_112_TX_ERROR);
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, string.Format(GlobalStrings.STR_ID_137_SEND_MODULE_TIMEOUT, ceue.CErrorCode));
 				
-                // Only BribeVio is handled here, and the timeout is restored before
+                // Only PridaRixException is handled here, and the timeout is restored before
                 // rethrowing so the port does not keep the raised module value.
                 ccomLayer.SetTimeoutWrite(BaseTimeWrite);
                 if (bCloseOnError == true)

@@ -8,7 +8,7 @@ namespace TelveBex.Communication
     using System;
     using System.Runtime.Serialization;
 
-    public class BribeVio : Exception
+    public class PridaRixException : Exception
     {
         private CommLayer.PridaRixError cErrorCode;
 
@@ -19,24 +19,24 @@ namespace TelveBex.Communication
             get { return cErrorCode; }
         }
 
-        public BribeVio() : base()
+        public PridaRixException() : base()
         {
             this.ExceptionMessage = "Base exception...";
         }
 
-        public BribeVio(String message)
+        public PridaRixException(String message)
             : base(message)
         {
             this.ExceptionMessage = "Message exception...";
         }
 
-        public BribeVio(String message, Exception inner)
+        public PridaRixException(String message, Exception inner)
             : base(message, inner)
         {
             this.ExceptionMessage = "Message + Inner exception...";
        }
 
-        public BribeVio(String message, Exception inner, CommLayer.PridaRixError ceError)
+        public PridaRixException(String message, Exception inner, CommLayer.PridaRixError ceError)
             : base(message, inner)
         {
             this.ExceptionMessage = "Message + Inner exception + CeError...";
@@ -50,7 +50,7 @@ namespace TelveBex.Communication
         /// The text built from ceError, "CeError = " followed by the formatted enum value, is
         /// also stored in the private ExceptionMessage field.
         /// </summary>
-        public BribeVio(CommLayer.PridaRixError ceError) : base(string.Format("CeError = {0}", ceError))
+        public PridaRixException(CommLayer.PridaRixError ceError) : base(string.Format("CeError = {0}", ceError))
         {
             this.ExceptionMessage = "CeError composer exception...";
 
@@ -58,7 +58,7 @@ namespace TelveBex.Communication
             cErrorCode = ceError;
         }
 
-        protected BribeVio(SerializationInfo info, StreamingContext context)
+        protected PridaRixException(SerializationInfo info, StreamingContext context)
         {
             this.ExceptionMessage = "Serializing exception...";
         }
