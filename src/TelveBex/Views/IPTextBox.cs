@@ -258,7 +258,7 @@ namespace TelveBex.Views
         private void JumpLeft()
         {
             var currentTextBox = FocusManager.GetFocusedElement(this) as TextBox;
-            this.GetCaretIndex(currentTextBox);
+            this.GoToPreviousWhenCaretAtStart(currentTextBox);
         }
 
         /// <summary>
@@ -310,9 +310,9 @@ namespace TelveBex.Views
                 && currentTextBox.Text.Length == 3
                 && currentTextBox.CaretIndex == 3)
             {
-                // Together with GetSelectedTextLength, this repeats the three tests of
+                // Together with GoToNextWhenNothingSelected, this repeats the three tests of
                 // IsTextBoxFull before calling GoTxtBoxTo.
-                this.GetSelectedTextLength(currentTextBox);
+                this.GoToNextWhenNothingSelected(currentTextBox);
             }
         }
 
@@ -320,7 +320,7 @@ namespace TelveBex.Views
         /// 指定格內
         /// </summary>
         /// <param name="b">指定格</param>
-        private void GetSelectedTextLength(TextBox b)
+        private void GoToNextWhenNothingSelected(TextBox b)
         {
             if (b?.SelectedText.Length == 0)
             {
@@ -332,7 +332,7 @@ namespace TelveBex.Views
         /// 往指定格
         /// </summary>
         /// <param name="b">指定格</param>
-        private void GetCaretIndex(TextBox b)
+        private void GoToPreviousWhenCaretAtStart(TextBox b)
         {
             if (b?.CaretIndex == 0)
             {

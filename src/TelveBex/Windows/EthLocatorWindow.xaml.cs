@@ -428,16 +428,16 @@ namespace TelveBex.Windows
         /// <param name="e"></param>
         private void nameofprinter_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string deuce = this.PrinterNameBox.Text;
+            string typedText = this.PrinterNameBox.Text;
             // Caret index and the Win32 caret position are read before the text is reset, because
             // assigning Text moves the caret.
             int caret = PrinterNameBox.CaretIndex;
-            CaretPoint pearl;
-            GetCaretPos(out pearl);
+            CaretPoint caretPoint;
+            GetCaretPos(out caretPoint);
 
-            if (PrinterName(deuce, AllowedChars))
+            if (PrinterName(typedText, AllowedChars))
             {
-                previousName = deuce;
+                previousName = typedText;
             }
             else
             {
@@ -456,7 +456,7 @@ namespace TelveBex.Windows
                 }
 
                 // Puts the Win32 caret back at the screen point read before the reset.
-                SetCaretPos((int)pearl.X, (int)pearl.Y);
+                SetCaretPos(caretPoint.X, caretPoint.Y);
             }
         }
 
