@@ -33,10 +33,10 @@ namespace PrinterUpgrade {
         /// form (see UsbPrnPort.FindPortDevice), which the upgraders watch for the reset; null for
         /// a real port or when the device is not found.
         /// </summary>
-        public string l_;
+        public string deviceId;
 
         public string Device {
-            get { return l_; }
+            get { return deviceId; }
         }
 
         public BitSourceType() : base() {
@@ -99,7 +99,7 @@ namespace PrinterUpgrade {
             }
             m_port = port;
             IsVirtualPort = IsVirtualComPort(strComPort);
-            l_ = IsVirtualPort ? UsbPrnPort.FindPortDevice(strComPort) : null;
+            deviceId = IsVirtualPort ? UsbPrnPort.FindPortDevice(strComPort) : null;
             return 0;
         }
 

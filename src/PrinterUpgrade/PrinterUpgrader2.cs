@@ -409,7 +409,7 @@ namespace PrinterUpgrade
                         context.Session = session;
                         context.ComPort = (BitSourceType)session.Comm.GetComPort();
 
-                        if (context.ComPort.l_ != null)
+                        if (context.ComPort.deviceId != null)
                         {
                             Dispatcher portDispatcher = Application.Current.Dispatcher;
                             if (portAction == null)

@@ -593,9 +593,9 @@ namespace PrinterUpgrade
                     Context.Session = Session;
                     Context.Port = (BitSourceType)(object)Session.Comm.GetComPort();
 
-                    // When the port's l_ member is null, the method waits 30 s and reports success
+                    // When the port's deviceId member is null, the method waits 30 s and reports success
                     // without reading the port.
-                    if (Context.Port.l_ != null)
+                    if (Context.Port.deviceId != null)
                     {
                         Application.Current.Dispatcher.Invoke(new Action(Context.ReadPortInfo), new object[0]);
                     }

@@ -145,7 +145,7 @@ namespace PrinterUpgrade
 		{
 			public void WaitVirtualPortResponse()
 			{
-				PrinterUpgrader.WatchDeviceReset(ComPort.l_);
+				PrinterUpgrader.WatchDeviceReset(ComPort.deviceId);
 				Session.Succeeded = true;
 			}
 		}
@@ -165,7 +165,7 @@ namespace PrinterUpgrade
 		{
 			public void ReadPortInfo()
 			{
-				PrinterUpgrader.WatchDeviceReset(Port.l_);
+				PrinterUpgrader.WatchDeviceReset(Port.deviceId);
 				Session.Succeeded = true;
 			}
 		}

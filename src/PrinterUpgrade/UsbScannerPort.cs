@@ -19,11 +19,11 @@ namespace PrinterUpgrade {
         /// Backing field of IsSpecialScanner. CommLayer.Open sets it for one fixed path and bus
         /// location; PrinterComm then gives up on the device instead of handshaking with it.
         /// </summary>
-        public bool c_;
+        public bool isSpecialScanner;
 
         public bool IsSpecialScanner {
-            get { return c_; }
-            set { c_ = value; }
+            get { return isSpecialScanner; }
+            set { isSpecialScanner = value; }
         }
 
         protected override Guid InterfaceGuid {

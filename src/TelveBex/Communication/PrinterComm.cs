@@ -283,7 +283,7 @@ namespace TelveBex.Communication
                 // returns that type once a USBSCANNER open has succeeded. When its c_ field is
                 // true, the handshake is skipped, the port is closed, and ERR_PRNNOTFOUND is
                 // thrown.
-                if (((UsbScannerPort)ccomLayer.GetComPort()).c_)
+                if (((UsbScannerPort)ccomLayer.GetComPort()).isSpecialScanner)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Communication Manager: scanner port KO");
                     ccomLayer.Close();
