@@ -1,6 +1,9 @@
 namespace TelveBex
 {
   using System;
+  using System.Collections.Generic;
+  using System.Drawing;
+  using System.Linq;
   using System.Runtime.Serialization;
   using System.Runtime.Serialization.Formatters.Binary;
   using System.Windows;
@@ -247,6 +250,7 @@ namespace TelveBex
         {
           FStream = new FileStream(filePathName, FileMode.Open, FileAccess.Read);
           binaryFormatter = new BinaryFormatter();
+          binaryFormatter.Binder = new PrinterDataBinder();
           reVal = binaryFormatter.Deserialize(FStream);
           PD = (PrinterData)reVal;
           retVal = true;
@@ -274,6 +278,38 @@ namespace TelveBex
       StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.QueuedState, $"[END]\tIsSuccess {retVal}");
 
       return retVal;
+    }
+
+    /// <summary>
+    /// Lets a settings file name only the types a saved PrinterData holds: the program's own
+    /// types, bitmaps, primitive values and strings, and arrays, lists and nullables of them. Any
+    /// other type stops the load before it is built.
+    /// </summary>
+    private sealed class PrinterDataBinder : SerializationBinder
+    {
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        Type type = Type.GetType(typeName + ", " + assemblyName, true);
+        if (!IsPrinterDataType(type))
+        {
+          throw new SerializationException(typeName);
+        }
+        return type;
+      }
+
+      private static bool IsPrinterDataType(Type type)
+      {
+        if (type.IsArray)
+        {
+          return IsPrinterDataType(type.GetElementType());
+        }
+        if (type.IsGenericType)
+        {
+          Type definition = type.GetGenericTypeDefinition();
+          return (definition == typeof(List<>) || definition == typeof(Nullable<>)) && type.GetGenericArguments().All(IsPrinterDataType);
+        }
+        return type.Assembly == typeof(PrinterData).Assembly || type == typeof(Bitmap) || type.IsPrimitive || type == typeof(string) || type == typeof(DateTime);
+      }
     }
  }
 }

@@ -30,6 +30,13 @@ namespace TelveBex.Tests
             using (FileStream fs = File.OpenRead(path)) bin = (PrinterData)new BinaryFormatter().Deserialize(fs);
             Assert.Equal(0x1234UL, bin.PrinterGSI);
             Assert.Equal("1.02", bin.PrinterFWRel);
+            // The main window opens it too, through its reader that admits only the types a saved file holds.
+            MainWindow window = (MainWindow)FormatterServices.GetUninitializedObject(typeof(MainWindow));
+            BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            DoWorkEventArgs e = new DoWorkEventArgs(path);
+            typeof(MainWindow).GetMethod("ReadPrinterSettings", field).Invoke(window, new object[] { null, e });
+            Assert.Equal(true, e.Result);
+            Assert.Equal("1.02", ((PrinterData)typeof(MainWindow).GetField("printerData", field).GetValue(window)).PrinterFWRel);
         }
 
         // The sections GetObjectData writes under plain keys read back through their own loaders.
