@@ -84,14 +84,13 @@ namespace PrinterUpgrade
             {
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Communication start - PSW2");
 
-                // Only a false result aborts. A null result, returned when the user declines a
-                // forced upgrade, is not false, so the flow goes on to the second module pass just
-                // as it does on true.
+                // A null result, returned when the user declines a forced upgrade, aborts too and
+                // is returned as null.
                 ret = StartCommunicationUpgrade(upgradeInfoData, commLayer, fileData, commPortSettings, mainWindow, formWaiting, isForceUpgrade);
-                if (ret == false)
+                if (ret != true)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Error during communication upgrade");
-                    return false;
+                    return ret;
                 }
             }
 

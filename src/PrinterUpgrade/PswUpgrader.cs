@@ -172,12 +172,12 @@ namespace PrinterUpgrade
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState,
                     string.Format("Upgrade_PSW result: {0}", bResultStatus));
 
-                // Only an explicit false stops here; a null result from SendPswData continues to
-                // the module step as if it had succeeded.
-                if (bResultStatus == false)
+                // A null result from SendPswData, where the user declined, stops here too and is
+                // returned as null.
+                if (bResultStatus != true)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Upgrade_PSW failed");
-                    return false;
+                    return bResultStatus;
                 }
 
                 // A package with firmware and no remaining modules ends here with true, skipping

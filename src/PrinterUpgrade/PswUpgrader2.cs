@@ -143,13 +143,11 @@ namespace PrinterUpgrade
 				bFinalResult = UpgradeRenesas(objUpgradeDataInfo, objComPortCommunication, objPSWFile, objCommPortSettings_Destination, caller, wndWaitingWindow, bUpgradeDevice);
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(BlackmarkAutosetTag.DecryptString(3L, 1070620093, 5, 2), bFinalResult));
 				
-				// Only an explicit false stops here. A null from a declined confirmation falls
-				// through, still waits 8 s, may still run the module step, and is returned as null
-				// at the end.
-				if (bFinalResult == false)
+				// A null from a declined confirmation stops here too and is returned as null.
+				if (bFinalResult != true)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, BlackmarkAutosetTag.DecryptString(15L, 1070619361, 7, 10));
-					return false;
+					return bFinalResult;
 				}
 				
 				WaitingWindow.SetWaitingWindowText(

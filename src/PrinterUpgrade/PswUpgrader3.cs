@@ -87,8 +87,8 @@ namespace PrinterUpgrade
         /// <summary>
         /// Runs three stages: the first SendAllModules pass, then the firmware through
         /// StartUpgrade_SendAndTest when the package has an FW component, then the second
-        /// SendAllModules pass. A failure in any stage returns false at once, and the result of the
-        /// second pass is the final result.
+        /// SendAllModules pass. A failure in any stage returns false at once, a declined firmware
+        /// dialog returns null, and the result of the second pass is the final result.
         /// </summary>
         public override Nullable<bool> StartUpgrade_PSW2(UpgradeDataInfo UPD, CommLayer Comm, PSWFile PSW, CommPortSettings Comm_Set, Window MainWindow, object WaitingWindow, PSWComponents PSWComponentsBin, bool Showinfo, bool AllowUpdateIfMInor, ref PrinterSetError DradaToError)
         {
@@ -156,12 +156,12 @@ namespace PrinterUpgrade
                 UpgradeSuccess = StartUpgrade_SendAndTest(UPD, Comm, PSW, Comm_Set, MainWindow, WaitingWindow, NrConvertModule, Showinfo, ref DradaToError);
                 StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(BlackmarkAutosetTag.DecryptString(6L, 1070620094, 6, 0), UpgradeSuccess));
 
-                // Only false stops here. A null result, meaning the user declined the dialog, is
-                // not equal to false, so it carries on to the later steps the same way true does.
-                if (UpgradeSuccess == false)
+                // A null result, meaning the user declined the dialog, stops here too and is
+                // returned as null, as StartUpgrade_PSW1 returns it.
+                if (UpgradeSuccess != true)
                 {
                     StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, SetDateTimeTag.DecodeNameString(7, 782117548, null, typeof(TelveBex.Views.UIToolsOpButton.ToolKind)));
-                    return false;
+                    return UpgradeSuccess;
                 }
 
                 // When the package has no after-modules, the method returns right after the
@@ -612,7 +612,7 @@ namespace PrinterUpgrade
                 #region Find Printer Online Again
                 // Over Ethernet, the method waits 5 s, closes the port and waits 2 s. It then
                 // checks once per second: up to 9 failed pings, or 2 failed handshakes, end with
-                // code 102.
+                // code 102. An attempt that throws counts as a failed handshake.
                 int PingRetries = 0;
                 int HandshakeFailures = 0;
                 string Ip = (string)Session.Comm.GetPortInfo_Ethernet_Ip();
@@ -690,7 +690,9 @@ namespace PrinterUpgrade
                         break;
                     }
                     catch (Exception)
-                    { }
+                    {
+                        HandshakeFailures++;
+                    }
                 }
                 #endregion
             }

@@ -81,12 +81,12 @@ namespace PrinterUpgrade
 
 			StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, "Result >> " + bRet);
 
-			// A null result (the user declined the release prompt) does not equal false, so
-			// declining still sends the after modules and the method returns true.
-			if (bRet == false)
+			// A null result (the user declined the release prompt) stops here too and is
+			// returned as null.
+			if (bRet != true)
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, "Fail to upgrade FW");
-				return false;
+				return bRet;
 			}
 
 			if (pswComponents.HasAfterModules())

@@ -108,12 +108,12 @@ namespace PrinterUpgrade
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, GeneratedInternalTypeHelper.DecodeString(7, 1734059179, null));
 				bool? result = CheckAndUpgradeFirmware(upgradeData, commLayer, pswFile, portSettings, owner, waitingWindow, askConfirmation);
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, string.Format(BlackmarkAutosetTag.DecryptString(13L, 1070620093, 5, 0), result));
-				// Only an explicit false stops here. A null result, where the user declined the
-				// release prompt, is not equal to false, so the second send still runs.
-				if (result == false)
+				// A null result, where the user declined the release prompt, stops here too and is
+				// returned as null.
+				if (result != true)
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, BlackmarkAutosetTag.DecryptString(15L, 1070619366, 0, 14));
-					return false;
+					return result;
 				}
 				WaitingWindow.SetWaitingWindowText(waitingWindow, App.DecryptString(3, 'h', 9, 1812918508), string.Format(App.DecryptString(7, '\u0005', 12, 1812919136)), ConsoleManager.DecodeText(1057311295, 6, null));
 				if (components.HasAfterModules())
