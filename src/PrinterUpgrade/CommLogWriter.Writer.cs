@@ -35,14 +35,14 @@ namespace PrinterUpgrade
 
         private static void WriteTitledRecords(TitledRecord[] records)
         {
-            if (File.Exists(logPath) && new FileInfo(logPath).Length >= maxFileSizeBytes)
-            {
-                string archive = Path.Combine(logDirectory, ArchiveFileName);
-                File.Delete(archive);
-                File.Move(logPath, archive);
-            }
             try
             {
+                if (File.Exists(logPath) && new FileInfo(logPath).Length >= maxFileSizeBytes)
+                {
+                    string archive = Path.Combine(logDirectory, ArchiveFileName);
+                    File.Delete(archive);
+                    File.Move(logPath, archive);
+                }
                 using (StreamWriter writer = File.AppendText(logPath))
                 {
                     foreach (TitledRecord record in records)

@@ -495,34 +495,34 @@ namespace PrinterUpgrade
             // One timestamp serves both the backup file name and the header of a new file within
             // this call.
             DateTime now = SetDateTimeTag.GetTimestamp('˞', 687);
-            if (App.FileExists<string>(ArchivePath, 'ȯ', 604))
-            {
-                FileInfo info = new FileInfo(ArchivePath);
-                // Rotation happens when the file length is at or above maxSizeBytes.
-                // FileCleaner.DeleteOldFiles runs on FilePath first, then the current file moves
-                // to a name built from FilePath and the formatted time.
-                if (App.GetFileLength<FileInfo>(info, 783, 878) >= maxSizeBytes)
-                {
-                    FileCleaner.DeleteOldFiles(FilePath);
-                    string backupPath = SetDateTimeTag.ConcatStrings<string, string, string, string>(FilePath, SetDateTimeTag.DecodeString(null, 8, 40858839, null), ConsoleManager.FormatMessage<string, object>(FileCleaner.ResourceNamePrimary, (object)now, 'Θ', 'ί'), SetDateTimeTag.DecodeString(null, 4, 40861084, null), 910, 907);
-                    SetDateTimeTag.MoveFile<string, string>(ArchivePath, backupPath, 137, 213);
-                }
-            }
-            // After a rotation, or on first use, a new file is created holding only a timestamped
-            // header line.
-            if (!App.FileExists<string>(ArchivePath, '\u0308', 891))
-            {
-                using (StreamWriter writer = GeneratedInternalTypeHelper.CreateStreamWriter<string>(ArchivePath, 'ˢ', 731))
-                {
-                    string headerLine = ConsoleManager.FormatMessage<string, object>(FileCleaner.ResourceNameSecondary, (object)now, '\u0088', '¿');
-                    GeneratedInternalTypeHelper.WriteValue<TextWriter, string>(writer, Cell.Concat<string, string>(headerLine, SetDateTimeTag.DecodeNameString(8, 782115660, null, typeof(BitSourceType.Entry)), 321, 332), 'ɑ', 557);
-                }
-            }
             try
             {
-                // Only the append step is wrapped in the try; errors from rotation or header
-                // creation are not caught here. Each record becomes one line of its timestamp text
-                // followed by its title.
+                if (App.FileExists<string>(ArchivePath, 'ȯ', 604))
+                {
+                    FileInfo info = new FileInfo(ArchivePath);
+                    // Rotation happens when the file length is at or above maxSizeBytes.
+                    // FileCleaner.DeleteOldFiles runs on FilePath first, then the current file moves
+                    // to a name built from FilePath and the formatted time.
+                    if (App.GetFileLength<FileInfo>(info, 783, 878) >= maxSizeBytes)
+                    {
+                        FileCleaner.DeleteOldFiles(FilePath);
+                        string backupPath = SetDateTimeTag.ConcatStrings<string, string, string, string>(FilePath, SetDateTimeTag.DecodeString(null, 8, 40858839, null), ConsoleManager.FormatMessage<string, object>(FileCleaner.ResourceNamePrimary, (object)now, 'Θ', 'ί'), SetDateTimeTag.DecodeString(null, 4, 40861084, null), 910, 907);
+                        SetDateTimeTag.MoveFile<string, string>(ArchivePath, backupPath, 137, 213);
+                    }
+                }
+                // After a rotation, or on first use, a new file is created holding only a timestamped
+                // header line.
+                if (!App.FileExists<string>(ArchivePath, '\u0308', 891))
+                {
+                    using (StreamWriter writer = GeneratedInternalTypeHelper.CreateStreamWriter<string>(ArchivePath, 'ˢ', 731))
+                    {
+                        string headerLine = ConsoleManager.FormatMessage<string, object>(FileCleaner.ResourceNameSecondary, (object)now, '\u0088', '¿');
+                        GeneratedInternalTypeHelper.WriteValue<TextWriter, string>(writer, Cell.Concat<string, string>(headerLine, SetDateTimeTag.DecodeNameString(8, 782115660, null, typeof(BitSourceType.Entry)), 321, 332), 'ɑ', 557);
+                    }
+                }
+                // Rotation, header creation and append are all in the try, so a failure drops
+                // these records instead of ending the writer thread. Each record becomes one line
+                // of its timestamp text followed by its title.
                 using (StreamWriter writer = UiHelpers.OpenAppendWriter<string>(ArchivePath, 417, 418))
                 {
                     foreach (TitledRecord record in records)

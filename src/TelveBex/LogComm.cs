@@ -359,40 +359,40 @@ namespace TelveBex
             {
                 // Rotation, creation and append all run under m_objLock, so two threads can never
                 // both rename the file or both create a new one.
-                if (File.Exists(LogFilePath))
-                {
-                    // About File Size --------
-                    FileInfo IfLogFileInfo = new FileInfo(LogFilePath);
-
-                    // If file size is bigger than we want to log, then move it away and start a new one
-                    if (IfLogFileInfo.Length >= MAXLOGFILESIZE)
-                    {
-                        DateTime TimeNow = DateTime.UtcNow;
-                        // The rotated name has the form folder\yyyyMMdd_HHmmss_comm.log, for
-                        // example Log\20240102_030405_comm.log, so a second rotation within the
-                        // same UTC second gives the same name again.
-                        String strOldLogFile = String.Format(@"{0}\{1:yyyyMMdd_HHmmss}_{2}", LogFolder, TimeNow, FILENAME_LSTATUS);
-                        // After the move no file exists at LogFilePath, so the next step opens a
-                        // fresh file that starts with the "New log file opened" line.
-                        File.Move(LogFilePath, strOldLogFile);
-                    }
-                    // About File Size -------- out
-                }
-
-                // Manually we need to know about creating this file
-                if (File.Exists(LogFilePath) == false)
-                {
-                    using (StreamWriter swNew = File.CreateText(LogFilePath))
-                    {
-                        swNew.WriteLine(strTime + " -- New log file opened");
-                    }
-                }
-
-                // Write to file
                 try
                 {
-                    // A failing append is swallowed so logging never throws into the caller; the
-                    // size check and File.Move above run outside this try and can still throw.
+                    if (File.Exists(LogFilePath))
+                    {
+                        // About File Size --------
+                        FileInfo IfLogFileInfo = new FileInfo(LogFilePath);
+
+                        // If file size is bigger than we want to log, then move it away and start a new one
+                        if (IfLogFileInfo.Length >= MAXLOGFILESIZE)
+                        {
+                            DateTime TimeNow = DateTime.UtcNow;
+                            // The rotated name has the form folder\yyyyMMdd_HHmmss_comm.log, for
+                            // example Log\20240102_030405_comm.log, so a second rotation within the
+                            // same UTC second gives the same name again.
+                            String strOldLogFile = String.Format(@"{0}\{1:yyyyMMdd_HHmmss}_{2}", LogFolder, TimeNow, FILENAME_LSTATUS);
+                            // After the move no file exists at LogFilePath, so the next step opens a
+                            // fresh file that starts with the "New log file opened" line.
+                            File.Move(LogFilePath, strOldLogFile);
+                        }
+                        // About File Size -------- out
+                    }
+
+                    // Manually we need to know about creating this file
+                    if (File.Exists(LogFilePath) == false)
+                    {
+                        using (StreamWriter swNew = File.CreateText(LogFilePath))
+                        {
+                            swNew.WriteLine(strTime + " -- New log file opened");
+                        }
+                    }
+
+                    // Write to file
+                    // A failing rotation, creation or append is swallowed so logging never throws
+                    // into the caller.
                     using (StreamWriter sw = File.AppendText(LogFilePath))
                     {
                         sw.WriteLine(strTime + strMessage);
