@@ -63,6 +63,20 @@ namespace TelveBex.Tests
         }
 
         [Fact]
+        public void EthernetReadTimeoutStaysWhenThePortIsReopened()
+        {
+            layer.Open(ComPort.COMMPORTTYPE.ETHERNET, "127.0.0.1:" + printer.ListenTcp(0), 0, 0, 700);
+            try
+            {
+                int timeout = layer.GetTimeoutRead();
+                layer.ReOpen();
+                layer.ReOpen();
+                Assert.Equal(timeout, layer.GetTimeoutRead());
+            }
+            finally { layer.Close(); }
+        }
+
+        [Fact]
         public void ReadSetupFillsPrinterData()
         {
             ReadSetup(true);   // the printer has no serial number: its read times out and the host keeps "-"

@@ -117,7 +117,7 @@ namespace TelveBex.Communication
         private bool m_bIsAnLpt;
         /// <summary>
         /// Shared timeout record. FirstCount is the base read timeout applied after each Open.
-        /// SecondCount is the saved flow control and ThirdCount the saved read timeout after its
+        /// SecondCount is the saved flow control and ThirdCount the saved read timeout before its
         /// type multiplier; ReOpen reuses both.
         /// </summary>
         private ConsoleManager.Counters m_eTimeouts;
@@ -442,7 +442,7 @@ namespace TelveBex.Communication
             }
 
             // With SavePortInfo off, ReOpen keeps using the arguments of the last Open that saved
-            // them. The saved timeout is the already scaled value, and ReOpen passes it back
+            // them. The saved timeout is the caller's unscaled value, as ReOpen passes it back
             // through this method.
             if (SavePortInfo)
             {
@@ -451,7 +451,7 @@ namespace TelveBex.Communication
                 m_bckOpenPortName = _strportName;
                 m_bckOpenBaudRate = _iBaudrate;
                 m_eTimeouts.SecondCount = _iFlowControl;
-                m_eTimeouts.ThirdCount = lReadTimeout;
+                m_eTimeouts.ThirdCount = _lReadTimeout;
             }
 
             m_cDeviceType = _cDeviceType;
