@@ -60,7 +60,7 @@ namespace TelveBex
                     // Example: with ImageHeight 400 and a control height of 50, a top of 370 plus
                     // a change of 40 would overflow, so the top becomes 400 - 50 = 350, flush with
                     // the bottom edge.
-                    Canvas.SetTop(control, this.ImageHeight - control.Height);
+                    Canvas.SetTop(control, this.ImageHeight - control.ActualHeight);
                 }
                 else
                 {

@@ -136,11 +136,11 @@ namespace TelveBex.Views
         }
 
         /// <summary>
-        /// Repaints on enable changes, subject to the unchanged-state check in Refresh.
+        /// Repaints on enable changes, even when the selection state is unchanged.
         /// </summary>
         private void Ui_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            Refresh();
+            Refresh(true);
         }
 
         public void Refresh(bool bForce = false)

@@ -607,7 +607,7 @@ namespace TelveBex.Views
 
             if (PositionChangedBMHeightDelegateCallback != null)
             {
-                diff1 = blackmarkTopControl.ActualHeight;
+                diff1 = blackmarkTopControl.Height;
                 PositionChangedBMHeightDelegateCallback(MeasureTools.GetMeasureFromDot((int)diff1, this.CurrentImageDpiV, this.CurrentMeasureType));
             }
 
