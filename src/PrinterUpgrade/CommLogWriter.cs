@@ -63,8 +63,6 @@ namespace PrinterUpgrade
 
         private static System.Threading.EventWaitHandle stoppedEvent;
 
-        private static System.Diagnostics.StackTrace stackTrace;
-
 
         private static byte logLevel;
         private static byte maxLogDepth;
@@ -445,7 +443,6 @@ namespace PrinterUpgrade
             // once while stopEvent remains set.
             stopEvent = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.ManualReset);
             stoppedEvent = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.ManualReset);
-            stackTrace = new System.Diagnostics.StackTrace();
             // Logging starts enabled, with depth limited to FileCleaner.ResetState and the size
             // limit set to FileCleaner.BufferSize megabytes.
             logLevel = FileCleaner.EnabledFlag;

@@ -48,11 +48,6 @@ namespace PrinterUpgrade
         /// </summary>
         private static EventWaitHandle stopEvent;
         private static EventWaitHandle stoppedEvent;
-        /// <summary>
-        /// Captured once in the static constructor; GetCallerName reads its frame 1 rather than
-        /// taking a fresh trace per call.
-        /// </summary>
-        private static StackTrace stackTrace;
         private static byte level;
         /// <summary>
         /// Entries whose severity is greater than this value are dropped, so a severity of 0 always
@@ -548,7 +543,6 @@ namespace PrinterUpgrade
             workerThread = null;
             stopEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
             stoppedEvent = new EventWaitHandle(false, EventResetMode.ManualReset);
-            stackTrace = new StackTrace();
             level = FileCleaner.EnabledFlag;
             threshold = FileCleaner.ResetState;
             maxSizeBytes = FileCleaner.BufferSize * 1048576;

@@ -60,11 +60,6 @@ namespace UsbDeviceChange
         public OnDeviceChangePlugDelegate OnDeviceChangePlugDelegateCallback;
         public OnDeviceChangeUnPlugDelegate OnDeviceChangeUnPlugDelegateCallback;
         public OnDeviceChangeResetDelegate OnDeviceChangeResetDelegateCallback;
-        /// <summary>
-        /// Static, so each new instance replaces it; OnSourceInitialized takes the handle from the
-        /// window being initialized.
-        /// </summary>
-        private static Window currentWindow;
         private MODECHECK checkMode;
         private Boolean isListening;
         /// <summary>
@@ -147,7 +142,6 @@ namespace UsbDeviceChange
             // The window is made invisible, transparent and kept out of the taskbar because it
             // exists only to receive WM_DEVICECHANGE messages.
             checkMode = _mode;
-            currentWindow = this;
             deviceGuid = _strGuid;
             this.Width = 0;
             this.Height = 0;
@@ -166,7 +160,6 @@ namespace UsbDeviceChange
         {
             vid = _strVid;
             checkMode = _mode;
-            currentWindow = this;
             deviceGuid = _strGuid;
             this.Width = 0;
             this.Height = 0;
@@ -192,7 +185,6 @@ namespace UsbDeviceChange
             vid = _strVid;
             pid = _strPid;
             checkMode = _mode;
-            currentWindow = this;
             deviceGuid = _strGuid;
             this.Width = 0;
             this.Height = 0;
@@ -218,7 +210,6 @@ namespace UsbDeviceChange
             pid = _strPid;
             serialNumber = _strSerialNumber;
             checkMode = _mode;
-            currentWindow = this;
             deviceGuid = _strGuid;
             this.Width = 0;
             this.Height = 0;
