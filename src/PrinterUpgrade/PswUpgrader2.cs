@@ -414,11 +414,6 @@ namespace PrinterUpgrade
 					if (intRetriesReOpen >= 9)
 					{
 						StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, GeneratedInternalTypeHelper.DecodeString(6, 1734058427, null));
-						GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-						if (intPreventDeviceMetadata != -1)
-						{
-							GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-						}
 						return false;
 					}
 				}
@@ -438,11 +433,6 @@ namespace PrinterUpgrade
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689609094, 4, 15L));
 					objComPortCommunication.Close();
-					GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-					if (intPreventDeviceMetadata != -1)
-					{
-						GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-					}
 					return false;
 				}
 				
@@ -485,11 +475,6 @@ namespace PrinterUpgrade
 						
 						if (!bConfirmed)
 						{
-							GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-							if (intPreventDeviceMetadata != -1)
-							{
-								GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-							}
 							return null;
 						}
 					}
@@ -500,22 +485,12 @@ namespace PrinterUpgrade
 					if (CommandLineVars.AllowUpdateIfMinor == false && bPerformDowngrade)
 					{
 						StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.RunningState, App.DecryptString(0, '³', 7, 1812918849));
-						GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-						if (intPreventDeviceMetadata != -1)
-						{
-							GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-						}
 						return true;
 					}
 					
 					if (CommandLineVars.AllowUpdateIfEqual == false && bSameRelease)
 					{
 						StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.RunningState, ConsoleManager.DecodeText(1057310895, 7, null));
-						GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-						if (intPreventDeviceMetadata != -1)
-						{
-							GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-						}
 						return true;
 					}
 				}
@@ -551,11 +526,6 @@ namespace PrinterUpgrade
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, UiHelpers.DecodeString(null, 2, 1108684450));
 					objComPortCommunication.Close();
-					GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-					if (intPreventDeviceMetadata != -1)
-					{
-						GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-					}
 					return false;
 				}
 			}
@@ -577,11 +547,6 @@ namespace PrinterUpgrade
 				}
 				
 				objComPortCommunication.Close();
-				GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-				if (intPreventDeviceMetadata != -1)
-				{
-					GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-				}
 				return false;
 			}
 			
@@ -589,19 +554,9 @@ namespace PrinterUpgrade
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, SetDateTimeTag.DecodeNameString(2, 782118280, null, typeof(TelveBex.Views.UiStatusLedYellow)));
 				objComPortCommunication.Close();
-				GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-				if (intPreventDeviceMetadata != -1)
-				{
-					GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-				}
 				return false;
 			}
 			
-			GenericFunctions.SetSearchDriverFromInternet(intSearchDriverFromInternet);
-			if (intPreventDeviceMetadata != -1)
-			{
-				GenericFunctions.SetPreventDeviceMetadataFromNetwork(intPreventDeviceMetadata);
-			}
 			return true;
 			}
 			finally

@@ -277,11 +277,6 @@ namespace PrinterUpgrade
 					if (retries >= 9)
 					{
 						StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, GeneratedInternalTypeHelper.DecodeString(6, 1734058427, null));
-						GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-						if (preventMetadata != -1)
-						{
-							GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-						}
 						return false;
 					}
 					Thread.Sleep(5000);
@@ -296,11 +291,6 @@ namespace PrinterUpgrade
 				if (!commLayer.HandshakeCommunication(ref printerData))
 				{
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, ConsoleManager.DecodeTextWide(689609093, 7, 0L));
-					GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-					if (preventMetadata != -1)
-					{
-						GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-					}
 					return false;
 				}
 				releaseInfo.PrinterFwRelease = printerData.PrinterFWRel;
@@ -332,11 +322,6 @@ namespace PrinterUpgrade
 						owner.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(context.ShowConfirmation));
 						if (!context.isDone)
 						{
-							GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-							if (preventMetadata != -1)
-							{
-								GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-							}
 							return null;
 						}
 					}
@@ -345,21 +330,11 @@ namespace PrinterUpgrade
 						if (!CommandLineVars.AllowUpdateIfMinor && olderRelease)
 						{
 							StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.RunningState, App.DecryptString(0, '(', 14, 1812918849));
-							GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-							if (preventMetadata != -1)
-							{
-								GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-							}
 							return true;
 						}
 						if (!CommandLineVars.AllowUpdateIfEqual && sameRelease)
 						{
 							StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.RunningState, ConsoleManager.DecodeText(1057310888, 0, null));
-							GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-							if (preventMetadata != -1)
-							{
-								GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-							}
 							return true;
 						}
 					}
@@ -398,11 +373,6 @@ namespace PrinterUpgrade
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.CompletedState, UiHelpers.DecodeString(null, 0, 1108684448));
 				commLayer.Close();
-				GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-				if (preventMetadata != -1)
-				{
-					GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-				}
 				return false;
 			}
 			PortState portState = PortState.Unknown;
@@ -417,28 +387,13 @@ namespace PrinterUpgrade
 					StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, GeneratedInternalTypeHelper.DecodeString(8, 1734059759, null));
 				}
 				commLayer.Close();
-				GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-				if (preventMetadata != -1)
-				{
-					GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-				}
 				return false;
 			}
 			if (!UpgradeFirmware(upgradeData, commLayer, devices[0], pswFile, portSettings, owner, waitingWindow, portIndex))
 			{
 				StatusLogger.Log(StatusLogger.GetCallerName(), FileCleaner.InitialState, SetDateTimeTag.DecodeNameString(0, 782118282, null, typeof(UiToolsSControl)));
 				commLayer.Close();
-				GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-				if (preventMetadata != -1)
-				{
-					GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
-				}
 				return false;
-			}
-			GenericFunctions.SetSearchDriverFromInternet(searchDriver);
-			if (preventMetadata != -1)
-			{
-				GenericFunctions.SetPreventDeviceMetadataFromNetwork(preventMetadata);
 			}
 			return true;
 			}
